@@ -1,0 +1,11 @@
+using USAL;
+
+namespace VirtualAutopilot
+{
+    /// <summary>
+    /// This static class declares no members.
+    /// </summary>
+    static class SET_RWY
+    {
+    }
+}

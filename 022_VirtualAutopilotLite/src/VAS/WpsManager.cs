@@ -1,0 +1,15 @@
+using VirtualAutopilotInterface;
+
+namespace VAS
+{
+    public class WpsManager
+    {
+        public WpsManager()
+        {
+          
+
+        }
+
+        
+    }
+}
