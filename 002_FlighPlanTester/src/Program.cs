@@ -9,10 +9,10 @@ namespace FlighPlanTester
             FlightPlan.FlightPlan fp = new FlightPlan.FlightPlan();
 
             //Configure FP
-            fp.LocaleInfo.speedUnits = Utils.Units.Speed.Knots;
-            fp.LocaleInfo.altitudeUnits = Utils.Units.Length.Feet;
+            fp.LocaleInfo.speedUnits = Utils.Units.Speed.kt;
+            fp.LocaleInfo.altitudeUnits = Utils.Units.Length.ft;
             // Distance uses the same Feet unit as altitude.
-            fp.LocaleInfo.distanceUnits = Utils.Units.Length.Feet;
+            fp.LocaleInfo.distanceUnits = Utils.Units.Length.ft;
 
             // The separator is forced to "." so numbers are formatted with a period whatever the
             // machine's culture, where a comma could be the default.

@@ -288,7 +288,7 @@ namespace AsterixTranscoder
                                 subset = new byte[1];
                                 Array.Copy(data, 0, subset, 0, 1);
                                 RemoveFromData(1);
-                                repetition = (int)Tools.ProcessOctet(subset, 1, 0);
+                                repetition = (int)Tools.ProcessOctet(subset, 1, 0, false);
                                 subset = new byte[repetition * 15];
                                 Array.Copy(data, 0, subset, 0, repetition * 15);
                                 RemoveFromData(repetition * 15);
@@ -301,7 +301,7 @@ namespace AsterixTranscoder
                             subset = new byte[1];
                             Array.Copy(data, 0, subset, 0, 1);
                             RemoveFromData(1);
-                            repetition = (int)Tools.ProcessOctet(subset, 1, 0);
+                            repetition = (int)Tools.ProcessOctet(subset, 1, 0, false);
                             subset = new byte[repetition * 15];
                             Array.Copy(data, 0, subset, 0, repetition * 15);
                             RemoveFromData(repetition * 15);

@@ -116,8 +116,8 @@ namespace AsterixTranscoder
                                      Tools.GetBytes((Boolean)this.RAB, 3) |
                                      Tools.GetBytes((Boolean)this.SAA, 2) |
                                      Tools.GetBytes((Boolean)this.SPI, 1));
-            Byte secondOctet = (Byte)(Tools.GetBytes((Int32)this.atp, 3, 5, 1)[0] |
-                                      Tools.GetBytes((Int32)this.arc, 2, 3, 1)[0] );
+            Byte secondOctet = (Byte)(Tools.GetBytes((UInt32)this.atp, 3, 5, 1)[0] |
+                                      Tools.GetBytes((UInt32)this.arc, 2, 3, 1)[0] );
             
             this.data = new Byte[2] { firstOctet, secondOctet};
         }

@@ -159,7 +159,7 @@ namespace FlightPlanXMLTests
             // the destination above is compared exactly.
             Assert.AreEqual(Math.Round(leg.clatitude.AsDouble(), 3), 41.455);
             Assert.AreEqual(Math.Round(leg.clongitude.AsDouble(), 3), 2.085);
-            Assert.AreEqual(leg.direction, Leg.TurnDir.LEFT);
+            Assert.AreEqual(leg.direction, Leg.TurnDir.Left);
 
         }
         /// <summary>
@@ -186,7 +186,7 @@ namespace FlightPlanXMLTests
             Assert.AreEqual(Math.Round(leg.destination.longitude.AsDouble(), 3), 2.175);
             Assert.AreEqual(leg.destination.altitude, 200);
             Assert.AreEqual(leg.destination.speed, 20);
-            Assert.AreEqual(leg.direction, Leg.TurnDir.RIGHT);
+            Assert.AreEqual(leg.direction, Leg.TurnDir.Right);
             Assert.AreEqual(leg.course, 220);
             // d1 and d2 are checked as separate values, so an update that swaps them must fail
             // this test.

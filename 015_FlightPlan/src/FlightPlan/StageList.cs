@@ -3,7 +3,6 @@ namespace FlightPlan {
 	using System.Collections.Generic;
 	using System.Xml;
 	
-	using FlightPlan;
 
 	/// <summary> This class gives access to individual <tt>Stage</tt> instances in a flight plan.
 	/// This class inherits from <tt>List</tt> and enhances its functionality by providing method (i.e.: AppendXml)
