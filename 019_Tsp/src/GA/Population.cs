@@ -39,9 +39,9 @@ namespace Tsp.GA
 					{
 						// A candidate is retried while it already has a successor (Connection2 not
 						// -1) or is the current city, so only a city not yet entered is accepted.
-						if ((rand.Next(100) < chanceToUseCloseCity) && cityList[next].CloseCities.Count > 0)
+						if ((rand.Next(100) < chanceToUseCloseCity) && cityList[currentCity].CloseCities.Count > 0)
 						{
-							randomCity = cityList[next].CloseCities[rand.Next(cityList[next].CloseCities.Count)];
+							randomCity = cityList[currentCity].CloseCities[rand.Next(cityList[currentCity].CloseCities.Count)];
 						}
 						else
 						{
