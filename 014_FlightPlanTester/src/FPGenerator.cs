@@ -58,7 +58,7 @@ namespace FlightPlanTester
 
         static Stage CreateStageTaxi1(FlightPlan.FlightPlan fp)
         {
-            Stage stageTaxi1 = CreateStage(fp, "taxi", Stage.Type.TAXI, "Taxi to runway");
+            Stage stageTaxi1 = CreateStage(fp, "taxi", Stage.Type.Taxi, "Taxi to runway");
             stageTaxi1.ManualOnly = true;
             stageTaxi1.Ignore = true;
             return stageTaxi1;
@@ -66,7 +66,7 @@ namespace FlightPlanTester
 
         static Stage CreateStageTakeOff(FlightPlan.FlightPlan fp)
         {
-            Stage stageTakeOff = CreateStage(fp, "takeoff", Stage.Type.TAKEOFF, "Take Off");
+            Stage stageTakeOff = CreateStage(fp, "takeoff", Stage.Type.TakeOff, "Take Off");
             stageTakeOff.Ignore = true;
             return stageTakeOff;
         }
@@ -76,7 +76,7 @@ namespace FlightPlanTester
         /// </summary>
         static Stage CreateStageDepart(FlightPlan.FlightPlan fp, Leg[] legList)
         {
-            Stage stageDepart = CreateStage(fp, "depart", Stage.Type.DEPART, "Depart stage");
+            Stage stageDepart = CreateStage(fp, "depart", Stage.Type.Departure, "Depart stage");
             stageDepart.Name = "Departure Procedure";
             stageDepart.Description = "With the VAS in WP Navigation, this leg actually implements a Takeoff.";
             Leg currLeg = legList[0];
@@ -92,7 +92,7 @@ namespace FlightPlanTester
 
         static Stage CreateStageRoute(FlightPlan.FlightPlan fp, Leg[] legList)
         {
-            Stage stageRoute = CreateStage(fp, "CtrlLegs", Stage.Type.ROUTE, "Traffic pattern extended with an iterative leg");
+            Stage stageRoute = CreateStage(fp, "CtrlLegs", Stage.Type.Route, "Traffic pattern extended with an iterative leg");
             stageRoute.Name = "Traffic pattern";
 
             if (legList.Length < 3)
@@ -113,7 +113,7 @@ namespace FlightPlanTester
 
         static Stage CreateStageArrival(FlightPlan.FlightPlan fp, Leg[] legList)
         {
-            Stage stageArrival = CreateStage(fp, "arrival", Stage.Type.ARRIVAL, "In this example, arrival actually finalizes the FP");
+            Stage stageArrival = CreateStage(fp, "arrival", Stage.Type.Arrival, "In this example, arrival actually finalizes the FP");
             stageArrival.Name = "Arrival";
             stageArrival.Description = "Set head of runway as destination together with 0kt speed.";
 
@@ -131,21 +131,21 @@ namespace FlightPlanTester
 
         static Stage CreateStageApproach(FlightPlan.FlightPlan fp)
         {
-            Stage stageApproach = CreateStage(fp, "approach", Stage.Type.APPROACH, "Approach stage");
+            Stage stageApproach = CreateStage(fp, "approach", Stage.Type.Approach, "Approach stage");
             stageApproach.Ignore = true;
             return stageApproach;
         }
 
         static Stage CreateStageLand(FlightPlan.FlightPlan fp)
         {
-            Stage stageLand = CreateStage(fp, "land", Stage.Type.LAND, "Landing stage");
+            Stage stageLand = CreateStage(fp, "land", Stage.Type.Land, "Landing stage");
             stageLand.Ignore = true;
             return stageLand;
         }
 
         static Stage CreateStageTaxi2(FlightPlan.FlightPlan fp)
         {
-            Stage stageTaxi2 = CreateStage(fp, "taxi2", Stage.Type.TAXI, "Final Taxi");
+            Stage stageTaxi2 = CreateStage(fp, "taxi2", Stage.Type.Taxi, "Final Taxi");
             stageTaxi2.ManualOnly = true;
             stageTaxi2.Ignore = true;
             return stageTaxi2;
@@ -171,9 +171,9 @@ namespace FlightPlanTester
         {
             // Altitude and distance both use feet; the separators are set so numbers are written
             // with a "." decimal point and no grouping.
-            fp.LocaleInfo.speedUnits = Utils.Units.Speed.KTS;
-            fp.LocaleInfo.altitudeUnits = Utils.Units.Length.FT;
-            fp.LocaleInfo.distanceUnits = Utils.Units.Length.FT;
+            fp.LocaleInfo.speedUnits = Utils.Units.Speed.kt;
+            fp.LocaleInfo.altitudeUnits = Utils.Units.Length.ft;
+            fp.LocaleInfo.distanceUnits = Utils.Units.Length.ft;
             fp.LocaleInfo.fprovider.NumberDecimalSeparator = ".";
             fp.LocaleInfo.fprovider.NumberGroupSeparator = "";
         }
@@ -249,8 +249,8 @@ namespace FlightPlanTester
                                                 -15000, // _begin
                                                 35000,   // _end
                                                 65.0,    // _interval
-                                                10000 // _radius
-                                                );
+                                                10000, // _radius
+                                                null, null, null, null);
 
             //torwy (TFLeg)
             Waypoint p5 = new Waypoint(null, null, new GPSCoords(41.202053345088943, true), new GPSCoords(2.0462758124405607, false), false, null);

@@ -6,6 +6,12 @@ namespace FlightPlanTester
 {
     public class Program
     {
+        /// <summary>
+        /// The folder that holds the test plans and receives the written ones; the first argument
+        /// replaces it.
+        /// </summary>
+        public static string TestsFolder = "FlightPlanManagerTests";
+
         public static FlightPlan.FlightPlan LoadFP(string fileName)
         {
             string all = File.ReadAllText(fileName);
@@ -36,7 +42,8 @@ namespace FlightPlanTester
 
         public static void Main(string[] args)
         {
-            FlightPlan.FlightPlan fp = LoadFP("E:/DRAVIRIO/FlightPlanManagerTests/Beechcraft-LEBL-BasicScan.xml");
+            if (args.Length > 0) TestsFolder = args[0];
+            FlightPlan.FlightPlan fp = LoadFP(Path.Combine(TestsFolder, "Beechcraft-LEBL-BasicScan.xml"));
             // Runs the leg-chaining check on a plan read from file before any generated plan is
             // tested.
             TestPrevLegs(fp);
@@ -54,7 +61,7 @@ namespace FlightPlanTester
             TestPrevLegs(fp);
             Console.WriteLine("done!");
 
-            string filePath = "E:/DRAVIRIO/FlightPlanManagerTests/demoFP.xml";
+            string filePath = Path.Combine(TestsFolder, "demoFP.xml");
             Console.WriteLine("Writing FP to {0}", filePath);
             FlightPlan.XMLFPWriter.Save(fp, filePath);
             Console.WriteLine("FP writed!");
@@ -69,12 +76,12 @@ namespace FlightPlanTester
 
         public static void Function2()
         {
-            string filePath = "E:/DRAVIRIO/FlightPlanManagerTests/FP_KML.xml";
+            string filePath = Path.Combine(TestsFolder, "FP_KML.xml");
             Console.WriteLine("Loading {0}...", filePath);
             FlightPlan.FlightPlan fp = LoadFP(filePath);
             Console.WriteLine("Done", filePath);
 
-            filePath = "E:/DRAVIRIO/FlightPlanManagerTests/demoFP.xml";
+            filePath = Path.Combine(TestsFolder, "demoFP.xml");
             Console.WriteLine("Writing FP to {0}", filePath);
             FlightPlan.XMLFPWriter.Save(fp, filePath);
             Console.WriteLine("FP writed!");
@@ -87,7 +94,7 @@ namespace FlightPlanTester
             TestPrevLegs(fp);
             Console.WriteLine("done!");
 
-            filePath = "E:/DRAVIRIO/FlightPlanManagerTests/demoFPOpt.xml";
+            filePath = Path.Combine(TestsFolder, "demoFPOpt.xml");
             Console.WriteLine("Writing FP to {0}", filePath);
             FlightPlan.XMLFPWriter.Save(fp, filePath);
             Console.WriteLine("FP writed!");
