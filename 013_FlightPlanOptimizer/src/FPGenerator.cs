@@ -66,7 +66,7 @@ namespace FlightPlan.Optimizer
 
         private static Stage CreateStageTaxi1(FlightPlan fp)
         {
-            Stage stage = CreateStage(fp, "taxi", Stage.Type.TAXI1, "Taxi to runway");
+            Stage stage = CreateStage(fp, "taxi", Stage.Type.Taxi, "Taxi to runway");
             stage.ManualOnly = true;
             stage.Ignore = true;
             return stage;
@@ -74,14 +74,14 @@ namespace FlightPlan.Optimizer
 
         private static Stage CreateStageTakeOff(FlightPlan fp)
         {
-            Stage stage = CreateStage(fp, "takeoff", Stage.Type.TAKEOFF, "Take Off");
+            Stage stage = CreateStage(fp, "takeoff", Stage.Type.TakeOff, "Take Off");
             stage.Ignore = true;
             return stage;
         }
 
         private static Stage CreateStageDepart(FlightPlan fp, Leg[] legList)
         {
-            Stage stage = CreateStage(fp, "depart", Stage.Type.DEPART, "Depart stage");
+            Stage stage = CreateStage(fp, "depart", Stage.Type.Departure, "Depart stage");
             stage.Name = "Departure Procedure";
             stage.Description = "With the VAS in WP Navigation, this leg actually implements a Takeoff.";
 
@@ -105,7 +105,7 @@ namespace FlightPlan.Optimizer
 
         private static Stage CreateStageRoute(FlightPlan fp, Leg[] legList)
         {
-            Stage stage = CreateStage(fp, "CtrlLegs", Stage.Type.ROUTE, "Traffic pattern extended with an iterative leg");
+            Stage stage = CreateStage(fp, "CtrlLegs", Stage.Type.Route, "Traffic pattern extended with an iterative leg");
             stage.Name = "Traffic pattern";
 
             // With fewer than 3 legs the route stage, which takes every leg between the first and
@@ -127,7 +127,7 @@ namespace FlightPlan.Optimizer
 
         private static Stage CreateStageArrival(FlightPlan fp, Leg[] legList)
         {
-            Stage stage = CreateStage(fp, "arrival", Stage.Type.ARRIVAL, "In this example, arrival actually finalizes the FP");
+            Stage stage = CreateStage(fp, "arrival", Stage.Type.Arrival, "In this example, arrival actually finalizes the FP");
             stage.Name = "Arrival";
             stage.Description = "Set head of runway as destination together with 0kt speed.";
 
@@ -150,14 +150,14 @@ namespace FlightPlan.Optimizer
 
         private static Stage CreateStageApproach(FlightPlan fp)
         {
-            Stage stage = CreateStage(fp, "approach", Stage.Type.APPROACH, "Approach stage");
+            Stage stage = CreateStage(fp, "approach", Stage.Type.Approach, "Approach stage");
             stage.Ignore = true;
             return stage;
         }
 
         private static Stage CreateStageLand(FlightPlan fp)
         {
-            Stage stage = CreateStage(fp, "land", Stage.Type.LAND, "Landing stage");
+            Stage stage = CreateStage(fp, "land", Stage.Type.Land, "Landing stage");
             stage.Ignore = true;
             return stage;
         }
@@ -165,7 +165,7 @@ namespace FlightPlan.Optimizer
         private static Stage CreateStageTaxi2(FlightPlan fp)
         {
             // The final taxi stage uses the same TAXI1 type as the first taxi stage.
-            Stage stage = CreateStage(fp, "taxi2", Stage.Type.TAXI1, "Final Taxi");
+            Stage stage = CreateStage(fp, "taxi2", Stage.Type.Taxi, "Final Taxi");
             stage.ManualOnly = true;
             stage.Ignore = true;
             return stage;
@@ -189,9 +189,9 @@ namespace FlightPlan.Optimizer
 
         private static void AddLocaleSettings(FlightPlan fp)
         {
-            fp.LocaleInfo.speedUnits = Units.Speed.KNOTS;
-            fp.LocaleInfo.altitudeUnits = Units.Length.FEET;
-            fp.LocaleInfo.distanceUnits = Units.Length.FEET;
+            fp.LocaleInfo.speedUnits = Units.Speed.kt;
+            fp.LocaleInfo.altitudeUnits = Units.Length.ft;
+            fp.LocaleInfo.distanceUnits = Units.Length.ft;
             // A fixed dot separator and no grouping keep written numbers independent of the
             // machine culture.
             fp.LocaleInfo.fprovider.NumberDecimalSeparator = ".";
@@ -253,26 +253,26 @@ namespace FlightPlan.Optimizer
 
             Waypoint begin = new Waypoint(240, 600, new GPSCoords(41.38765627165685, true), 
                                           new GPSCoords(2.122877987908149, false), false, null);
-            IFLeg depart = new IFLeg(null, "depart", begin);
+            IFLeg depart = new IFLeg(null, "depart", begin, null, null, null);
 
             Waypoint disOfTurn = new Waypoint(null, null, new GPSCoords(41.42878320802662, true),
                                     new GPSCoords(1.93906967322802, false), false, null);
-            DFLeg turn = new DFLeg(null, "toscan", disOfTurn, "basicScan");
+            DFLeg turn = new DFLeg(null, "toscan", disOfTurn, "basicScan", null, null);
 
             Waypoint papia = new Waypoint(null, null, new GPSCoords(41.14917883473012, true),
                                     new GPSCoords(1.646321457416098, false), false, null);
-            TFLeg hardTurn = new TFLeg(null, "basicScan", papia, "torwy");
+            TFLeg hardTurn = new TFLeg(null, "basicScan", papia, "torwy", null, null);
 
             BasicScan scan = new BasicScan(null, "basicScan",
                                     papia, "torwy", null, null,
-                                    -15000, 35000, 65, 10000);
+                                    -15000, 35000, 65, 10000, null, null, null, null);
 
             Waypoint finalLanding = new Waypoint(null, null, new GPSCoords(41.20205334508894, true),
                                     new GPSCoords(2.046275812440561, false), false, null);
-            TFLeg torwy = new TFLeg(null, "torwy", finalLanding);
+            TFLeg torwy = new TFLeg(null, "torwy", finalLanding, null, null, null);
 
             Waypoint liberty = new Waypoint(0, null, fix, false, null);
-            TFLeg arrival = new TFLeg(null, "final-approach", liberty);
+            TFLeg arrival = new TFLeg(null, "final-approach", liberty, null, null, null);
 
             Fix[] fixes = new Fix[]{ fix };
             Leg[] legs = new Leg[] { depart, turn, hardTurn, torwy, arrival };
@@ -300,11 +300,11 @@ namespace FlightPlan.Optimizer
                                     new GPSCoords(2.08484, false), false, null);
 
             // The legs chain by id: each TFLeg names the id of the next leg it links to.
-            IFLeg depart = new IFLeg(null, "depart", begin);
-            TFLeg turn = new TFLeg(null, "toscan", disOfTurn, "basicScan");
-            TFLeg hardTurn = new TFLeg(null, "basicScan", papia, "torwy");
-            TFLeg torwy = new TFLeg(null, "torwy", finalLanding);
-            TFLeg arrival = new TFLeg(null, "final-approach", liberty);
+            IFLeg depart = new IFLeg(null, "depart", begin, null, null, null);
+            TFLeg turn = new TFLeg(null, "toscan", disOfTurn, "basicScan", null, null);
+            TFLeg hardTurn = new TFLeg(null, "basicScan", papia, "torwy", null, null);
+            TFLeg torwy = new TFLeg(null, "torwy", finalLanding, null, null, null);
+            TFLeg arrival = new TFLeg(null, "final-approach", liberty, null, null, null);
 
             Fix[] fixes = new Fix[] { };
             Leg[] legs = new Leg[] { depart, turn, hardTurn, torwy, arrival };

@@ -14,7 +14,7 @@ namespace FlightPlan.Optimizer.Airports
         /// Returns the airport closest to any single feature, over all feature-airport pairs; with
         /// no features it returns null.
         /// </summary>
-        public Airport GetClosestAirport(FlightPlan.Optimizer.Wfs.FeatureTypes.ListOfFeaturesTypes features)
+        public Airport GetClosestAirport(global::FlightPlan.Optimizer.Wfs.FeatureTypes.ListOfFeaturesTypes features)
         {
             Airport toreturn = null;
 

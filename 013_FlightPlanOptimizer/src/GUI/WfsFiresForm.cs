@@ -186,7 +186,7 @@ namespace FlightPlan.Optimizer.GUI
         /// it throws, the previous list and path stay in place. Refresh and selection filtering are
         /// enabled only after a successful load.
         /// </summary>
-        private void LoadFromFile(string filename, FlightPlan.Optimizer.Wfs.FeatureType type)
+        private void LoadFromFile(string filename, global::FlightPlan.Optimizer.Wfs.FeatureType type)
         {
             try
             {
@@ -205,11 +205,11 @@ namespace FlightPlan.Optimizer.GUI
             }
         }
 
-        private void LoadFromWfsWebServer(FlightPlan.Optimizer.Wfs.FeatureType type)
+        private void LoadFromWfsWebServer(global::FlightPlan.Optimizer.Wfs.FeatureType type)
         {
-            if (type != FlightPlan.Optimizer.Wfs.FeatureType.FiresAll
-                && type != FlightPlan.Optimizer.Wfs.FeatureType.Fires7Days
-                && type != FlightPlan.Optimizer.Wfs.FeatureType.Fires30Days)
+            if (type != global::FlightPlan.Optimizer.Wfs.FeatureType.FiresAll
+                && type != global::FlightPlan.Optimizer.Wfs.FeatureType.Fires7Days
+                && type != global::FlightPlan.Optimizer.Wfs.FeatureType.Fires30Days)
             {
                 MessageBox.Show(this, "This form only is able to load 'Fire' data.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 this.Status = "Error: This form only is able to load 'Fire' data.";
@@ -310,8 +310,8 @@ namespace FlightPlan.Optimizer.GUI
             // it. The list is filtered by Id, and the view is rebuilt once at the end.
             foreach (ListViewItem item in _listView.SelectedItems)
             {
-                FlightPlan.Optimizer.Wfs.FeatureTypes.AbstractFeatureType fire = 
-                    (FlightPlan.Optimizer.Wfs.FeatureTypes.AbstractFeatureType)item.Tag;
+                global::FlightPlan.Optimizer.Wfs.FeatureTypes.AbstractFeatureType fire = 
+                    (global::FlightPlan.Optimizer.Wfs.FeatureTypes.AbstractFeatureType)item.Tag;
                 this.ListOfFires.FilterId(fire.Id);
             }
 
@@ -331,7 +331,7 @@ namespace FlightPlan.Optimizer.GUI
 
                 if (_listOfFires != null)
                 {
-                    foreach (FlightPlan.Optimizer.Wfs.FeatureTypes.AbstractFeatureType fire in _listOfFires)
+                    foreach (global::FlightPlan.Optimizer.Wfs.FeatureTypes.AbstractFeatureType fire in _listOfFires)
                     {
                         _listView.Items.Add(fire.ToListViewItem());
                     }

@@ -221,7 +221,7 @@ namespace FlightPlan.Optimizer.TSPAlgorithms
             Leg[] legs = new Leg[count];
 
             // Begin on the first IFLeg
-            legs[0] = new IFLeg(null, "depart", null);
+            legs[0] = new IFLeg(null, "depart", null, null, null, null);
 
             // Add points between
             for (int i = 1; i < count - 1; i++)
@@ -233,12 +233,12 @@ namespace FlightPlan.Optimizer.TSPAlgorithms
                 String idNext = String.Format("tf{0}", i + 1);
 
                 // Create and add
-                if (i == count - 2) legs[i] = new TFLeg(null, id, null);
-                else legs[i] = new TFLeg(null, id, null, idNext);
+                if (i == count - 2) legs[i] = new TFLeg(null, id, null, null, null, null);
+                else legs[i] = new TFLeg(null, id, null, idNext, null, null);
             }
 
             // Create the last one
-            legs[count - 1] = new TFLeg(null, "arrive", null);
+            legs[count - 1] = new TFLeg(null, "arrive", null, null, null, null);
 
             return legs;
         }

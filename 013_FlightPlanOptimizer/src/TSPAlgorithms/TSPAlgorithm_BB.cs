@@ -104,7 +104,7 @@ namespace FlightPlan.Optimizer.TSPAlgorithms
         private BranchAndBound CreateBaB(int nbNodes)
         {
             BranchAndBound bab = new BranchAndBound(false);
-            bab.branchingMethod = BranchAndBound.BranchingMethod.largestEdge;
+            bab.branchingMethod = BranchAndBound.BranchingMethod.State2;
             bab.nbKClosestEdgesToTake = this.Knn;
             // The polynomial initial solution is used only for fewer than 16 nodes.
             bab.usePolynomialInitialization = nbNodes < 16;

@@ -51,7 +51,7 @@ namespace FlightPlan.Optimizer.Wfs
         /// </summary>
         /// <param name="wp">Waypoint to check.</param>
         /// <returns>True if the waypoint lies inside the box; otherwise, false.</returns>
-        public bool IsInside(FlightPlanXML.Waypoint wp)
+        public bool IsInside(global::FlightPlan.Waypoint wp)
         {
             // A null waypoint counts as outside.
             if (wp == null)

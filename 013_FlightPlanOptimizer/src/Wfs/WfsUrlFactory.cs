@@ -4,7 +4,8 @@ namespace FlightPlan.Optimizer.Wfs
     {
         public WfsUrlFactory()
         {
-            BaseUrl = "http://geohub.jrc.ec.europa.eu:80/effis/wfs";
+            // The environment variable EFFIS_WFS_URL, when set, points the requests at another server.
+            BaseUrl = System.Environment.GetEnvironmentVariable("EFFIS_WFS_URL") ?? "http://geohub.jrc.ec.europa.eu:80/effis/wfs";
         }
 
         private string request = "GetFeature";

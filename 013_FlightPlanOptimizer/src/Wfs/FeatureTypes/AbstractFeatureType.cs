@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FlightPlanXML;
+using FlightPlan;
 
 namespace FlightPlan.Optimizer.Wfs.FeatureTypes
 {
@@ -171,7 +171,7 @@ namespace FlightPlan.Optimizer.Wfs.FeatureTypes
         {
             // Builds a new Waypoint on each call, unlike The_Geom_Waypoint, which is rebuilt only
             // when The_Geom is set.
-            return new Waypoint(null, null, new FlightPlanXML.GPSCoords(_the_geom_lat, true), new FlightPlanXML.GPSCoords(_the_geom_lon, false), false, null);
+            return new Waypoint(null, null, new global::FlightPlan.GPSCoords(_the_geom_lat, true), new global::FlightPlan.GPSCoords(_the_geom_lon, false), false, null);
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ namespace FlightPlan.Optimizer.Wfs.FeatureTypes
             _the_geom_lon = Double.Parse(components[1], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 
             // waypoint
-            The_Geom_Waypoint = new Waypoint(null, null, new FlightPlanXML.GPSCoords(_the_geom_lat, true), new FlightPlanXML.GPSCoords(_the_geom_lon, false), false, null);
+            The_Geom_Waypoint = new Waypoint(null, null, new global::FlightPlan.GPSCoords(_the_geom_lat, true), new global::FlightPlan.GPSCoords(_the_geom_lon, false), false, null);
 
         }
 

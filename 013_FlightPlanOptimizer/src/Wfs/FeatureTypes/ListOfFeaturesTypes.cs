@@ -193,8 +193,8 @@ namespace FlightPlan.Optimizer.Wfs.FeatureTypes
         /// <param name="dt">Date to filter by.</param>
         public void FilterDateBefore(DateTime dt)
         {
-            // Keeps dates from dt onward up to a fixed far-future limit, despite the name.
-            this.FilterByDate(dt.Date, new DateTime(2050, 1, 1));
+            // Keeps dates up to midnight at the start of dt, so later times that day are dropped.
+            this.FilterByDate(new DateTime(1900, 1, 1), dt.Date);
         }
 
         /// <summary>
@@ -203,8 +203,8 @@ namespace FlightPlan.Optimizer.Wfs.FeatureTypes
         /// <param name="dt">Date to filter by.</param>
         public void FilterDateAfter(DateTime dt)
         {
-            // Keeps dates up to midnight at the start of dt, so later times that day are dropped.
-            this.FilterByDate(new DateTime(1900, 1, 1), dt.Date);
+            // Keeps dates from dt onward up to a fixed far-future limit.
+            this.FilterByDate(dt.Date, new DateTime(2050, 1, 1));
         }
         
         /// <summary>
@@ -241,9 +241,9 @@ namespace FlightPlan.Optimizer.Wfs.FeatureTypes
         /// Obtain the an array containing all the waypoints of the list.
         /// </summary>
         /// <returns>Array of waypoints.</returns>
-        public FlightPlanXML.Waypoint[] GetWaypointsArray()
+        public global::FlightPlan.Waypoint[] GetWaypointsArray()
         {
-            FlightPlanXML.Waypoint[] toReturn = new FlightPlanXML.Waypoint[this.Count];
+            global::FlightPlan.Waypoint[] toReturn = new global::FlightPlan.Waypoint[this.Count];
             for (int i = 0; i < this.Count; i++)
                 toReturn[i] = this[i].The_Geom_Waypoint;
 
@@ -256,10 +256,10 @@ namespace FlightPlan.Optimizer.Wfs.FeatureTypes
         /// </summary>
         /// <param name="startWaypoint">Start waypoint.</param>
         /// <returns>Array of waypoints.</returns>
-        public FlightPlanXML.Waypoint[] GetWaypointsArray(FlightPlanXML.Waypoint startWaypoint)
+        public global::FlightPlan.Waypoint[] GetWaypointsArray(global::FlightPlan.Waypoint startWaypoint)
         {
             // Slot 0 holds the start waypoint, so the array is one longer than the list.
-            FlightPlanXML.Waypoint[] toReturn = new FlightPlanXML.Waypoint[this.Count + 1];
+            global::FlightPlan.Waypoint[] toReturn = new global::FlightPlan.Waypoint[this.Count + 1];
             toReturn[0] = startWaypoint;
             
             for (int i = 0; i < this.Count; i++)
