@@ -236,7 +236,7 @@ namespace FlightPlan
 			// Assign namespaces
 			element.SetAttribute("xmlns:fp",XMLFPParser.xs_flightplan_ns);
 			element.SetAttribute("xmlns:xsi",XMLFPParser.xs_instance_ns);
-			element.SetAttribute("xsi:schemaLocation",@"http://schemas.example/schema/FlightPlan/1.1 file:/home/user/Development/imp/src/fpspec/1.1/FlightPlan-1.1.xsd");
+			element.SetAttribute("xsi:schemaLocation",XMLFPParser.xs_flightplan_ns + @" file:/home/user/Development/imp/src/fpspec/1.1/FlightPlan-1.1.xsd");
 
 			// Local information
 			locale_info.AppendXml(element);

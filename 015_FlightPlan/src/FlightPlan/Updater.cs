@@ -17,7 +17,7 @@ namespace FlightPlan {
         private FlightPlan flight_plan;
         private XMLCommonParser common_parser;
 		private string xs_instance_ns = "http://www.w3.org/2001/XMLSchema-instance";
-		private string xs_flightplan_ns = "http://schemas.example/schema/FlightPlan/1.1";
+		private string xs_flightplan_ns = XMLFPParser.xs_flightplan_ns;
 		private string xs_update_ns = "http://schemas.example/schema/FlightPlanUpdate/1.1";
 	
 		/// <summary> Constructor for the Updater class.</summary>

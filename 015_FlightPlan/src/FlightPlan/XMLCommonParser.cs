@@ -29,7 +29,7 @@ namespace FlightPlan
 
         // XML Schema namespaces
         private string xs_instance_ns = "http://www.w3.org/2001/XMLSchema-instance";
-        private string xs_flightplan_ns = "http://fpschema.example/schema/FlightPlan/1.1";
+        private string xs_flightplan_ns = XMLFPParser.xs_flightplan_ns;
         private string xs_update_ns = "http://fpschema.example/schema/FlightPlanUpdate/1.1";
 
         public ArrayList emergencyFileRefs = null;
