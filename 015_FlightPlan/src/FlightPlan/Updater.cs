@@ -151,6 +151,10 @@ namespace FlightPlan {
 					}
 				}
 			}
+			// Recomputed as in the constructor, since the center or the destination may have changed.
+			double course, az2, radius;
+			Utils.Geodesy.geo_inverse_wgs_84(0, toChange.clatitude.AsDouble(), toChange.clongitude.AsDouble(), l.destination.latitude.AsDouble(), l.destination.longitude.AsDouble(), out course, out az2, out radius);
+			toChange.radius = radius;
 		}
 
 		/// <summary> Processes a 'Change' element to change an iterative leg's data. </summary>
@@ -658,6 +662,10 @@ namespace FlightPlan {
 					cond = (l as IterativeLeg).cond;
 				} else if(l is IntersectionLeg) {
 					cond = (l as IntersectionLeg).nextCond;
+				} else if(l is HFLeg) {
+					cond = (l as HFLeg).cond;
+				} else if(l is TOLeg) {
+					cond = (l as TOLeg).endOP;
 				} else {
 					// With a null condition needToUpdate stays true, so the SetResult call below
 					// throws NullReferenceException for any other kind of leg.
