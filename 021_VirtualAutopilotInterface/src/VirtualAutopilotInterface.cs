@@ -24,7 +24,59 @@ namespace VirtualAutopilotInterface
         SAFE_RETURN,
         SAFE_LAND,
         SAFE_REACTION,
-        MANUAL
+        MANUAL,
+
+        // States no name above stands for, as the callers spell them (added at the end, so the
+        // values above keep their numbers).
+        OUT_OF_RANGE,       // 020 VAS_States_Manager: passes every transition check
+        CLIMB,              // 020 AP04States: phases of the onboard autopilot's AUTOMATIC mode
+        DESCENT,
+        CRUISE,
+        RV,                 // 020 AP04States: targets of its MANUAL mode
+        BOR,
+        AUTOPILOT_LOCKED,   // 020 Rover
+        Ok,                 // 007 CompactVAS: running
+        brake_landed,       // 009 LandingControl
+        combat_auto,
+        Ele,                // 009 JoystickManagment: the joystick's modes
+        SemSen,
+        Awa,
+        Ali,
+
+        // Other spellings of the states above, one value each.
+        OFFLINE = STOP, STOPPED = STOP, Stop = STOP, firmware_disconnect = STOP,
+        CONFIGURE_AND_CHECK = CONFIGURE_CHECK, CONFIGUREANDCHECK = CONFIGURE_CHECK, Configure_Check = CONFIGURE_CHECK,
+        CHECK = CONFIGURE_CHECK, BOOT = CONFIGURE_CHECK,
+        PARKING_CHECK = PARKING, Parking_Check = PARKING, INITENG = PARKING,
+        AUTOTAXI = AUTO_TAXI, Auto_Taxi = AUTO_TAXI, TAXI = AUTO_TAXI, RDY2TXI = AUTO_TAXI,
+        MANUALTAXI = MANUAL_TAXI, Manual_Taxi = MANUAL_TAXI,
+        AUTO_TAKEOFF = AUTO_TAKE_OFF, AUTOTAKEOFF = AUTO_TAKE_OFF, Auto_Take_Off = AUTO_TAKE_OFF, TAKEOFF = AUTO_TAKE_OFF,
+        TAKE_OFF = AUTO_TAKE_OFF, take_off = AUTO_TAKE_OFF,
+        MANUAL_TAKEOFF = MANUAL_TAKE_OFF, MANUALTAKEOFF = MANUAL_TAKE_OFF, Manual_Take_Off = MANUAL_TAKE_OFF,
+        brake_take_off = TAKE_OFF_ABORT,
+        WAYPOINT_NAV = WAYPOINT_NAVIGATION, WAYPOINT = WAYPOINT_NAVIGATION, Waypoint_Navigation = WAYPOINT_NAVIGATION,
+        waypoint_navigation = WAYPOINT_NAVIGATION,
+        MANUAL_NAV = MANUAL_NAVIGATION, MANUALNAV = MANUAL_NAVIGATION, Manual_Navitagion = MANUAL_NAVIGATION,
+        combat_manual = MANUAL_NAVIGATION,
+        Directed = DIRECTED, HEADING = DIRECTED, combat_directed = DIRECTED,
+        HOLD_AT = HOLD, Hold_At = HOLD,
+        LAND_PATTERN = APPROACH, LANDPATTERN = APPROACH, Land_Pattern = APPROACH, land_aproach = APPROACH,
+        AUTOLAND = AUTO_LAND, Auto_Land = AUTO_LAND, LAND = AUTO_LAND, land_auto = AUTO_LAND,
+        MANUALLAND = MANUAL_LAND, Manual_Land = MANUAL_LAND, land_manual = MANUAL_LAND,
+        LANDABORT = LAND_ABORT, Land_Abort = LAND_ABORT, land_abort = LAND_ABORT, brake_land_aproach = LAND_ABORT,
+        SAFEHOLD = SAFE_HOLD, Safe_Hold = SAFE_HOLD,
+        SAFERETURN = SAFE_RETURN, Safe_Return = SAFE_RETURN, RTB = SAFE_RETURN,
+        SAFELAND = SAFE_LAND, Safe_Land = SAFE_LAND,
+        SAFEREACTION = SAFE_REACTION, Safe_Reaction = SAFE_REACTION, SAFE = SAFE_REACTION,
+        Man = MANUAL, manual = MANUAL, Manual = MANUAL,
+
+        // 022 VAS_States_Manager holds 020's transition checks state for state under these names.
+        ConfigureStep = STOP, Parking = PARKING, PreTakeOff = AUTO_TAXI,
+        Waiting_Take_Off = MANUAL_TAXI, TakeOff = AUTO_TAKE_OFF, TakingOff = MANUAL_TAKE_OFF,
+        Orbit = WAYPOINT_NAVIGATION, WaitingToLand_CanStart = MANUAL_NAVIGATION, Holding = DIRECTED,
+        Waiting_To_Land = HOLD, LeaningToLand = APPROACH, Landing = AUTO_LAND, Landed = MANUAL_LAND,
+        ManualNavigation = LAND_ABORT, LinedUp = SAFE_HOLD, TrafficLinedUp = SAFE_RETURN,
+        WaitingToLand_Reversal = SAFE_LAND, Traffic = SAFE_REACTION, SafeReaction = OUT_OF_RANGE
     }
 
     [Serializable()]
@@ -150,10 +202,14 @@ namespace VirtualAutopilotInterface
         /// changes the meaning of already serialized or exchanged states; add new members only at
         /// the end.
         /// </summary>
-        public Int32 vasStateType;
+        public VasStateType vasStateType;
         public StateParameters stateParameters;
 
         public VasStates()
+        {
+        }
+
+        public VasStates(VasStateType vasStateType) : this(vasStateType, null)
         {
         }
         /// <summary>
@@ -163,14 +219,12 @@ namespace VirtualAutopilotInterface
         public VasStates(VasStateType vasStateType, StateParameters stateParameters)
         {
             this.stateParameters = stateParameters;
-            this.vasStateType = (Int32)vasStateType;
+            this.vasStateType = vasStateType;
         }
 
         public VasStateType GetVasStateType()
         {
-            // Any integer is accepted by the cast; a value outside the enum comes back as an
-            // unnamed VasStateType rather than failing.
-            return (VasStateType)vasStateType;
+            return vasStateType;
         }
 
     }
