@@ -61,7 +61,7 @@ namespace Marea {
 					do {
 						bytesRead += port.Read(bytes, 0, 1);
 					} while(bytesRead < 1);
-					if (bytes[0] != RawData.DLE) {
+					if (bytes[0] != (byte)MagicBytes.DLE) {
 						//Synch error
 						if (log.IsDebugEnabled) log.Debug("Expected start of packet, but didn't get DLE byte: "+bytes[0].ToString("X"));
 						continue;
@@ -101,7 +101,7 @@ namespace Marea {
 					// and DLE followed by any other byte drops the packet.
 					while (true) {
 						b = (byte) port.ReadByte();
-						if (b == RawData.DLE) {
+						if (b == (byte)MagicBytes.DLE) {
 							if (expectingEtx) { // should never happen
 								if (bytesRead >= bytes.Length) {
 									log.Warn("Packet longer than receive buffer, waiting for packet start DLE");
@@ -123,7 +123,7 @@ namespace Marea {
 							bytes[bytesRead++] = b;
 						}
 						else {
-							if (b != RawData.ETX) {
+							if (b != (byte)MagicBytes.ETX) {
 								log.Warn("DLE unexpected, waiting for packet start DLE");
 								packet = null; // means error, start waiting for packet start DLE
 							}

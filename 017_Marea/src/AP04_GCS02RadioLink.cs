@@ -72,9 +72,9 @@ namespace Marea
             Packet p = new MareaMessage();
 
             if(safe)
-                p.SetType(MareaMessagePacket.MareaMessageReliable);
+                p.SetType(MareaMessagePacket.SAFE);
             else
-                p.SetType(MareaMessagePacket.MareaMessage);
+                p.SetType(MareaMessagePacket.FAST);
 
             p.data = buffer;          
             byte[] b = RawData.GetBytes(p);
@@ -246,11 +246,11 @@ namespace Marea
 
                         switch (((MareaMessage)p).type)
                         {
-                            case MareaMessagePacket.MareaMessage:
+                            case MareaMessagePacket.FAST:
                                 header = new SerialHeader();
                                 break;
 
-                            case MareaMessagePacket.MareaMessageReliable:
+                            case MareaMessagePacket.SAFE:
                                 header = new SafeSerialHeader();
                                 break;
 

@@ -43,7 +43,7 @@ namespace Marea
                     {
                         byte[] bytes = ((IpTransportAddress)ta).ipEndPoint.Address.GetAddressBytes();
                         bytes[0] = (byte) 0xE1;
-                        lastMulticast = new IpTransportAddress(new IPAddress(bytes), 1024, TransportMode.Naked);
+                        lastMulticast = new IpTransportAddress(new IPAddress(bytes), 1024, TransportMode.UDP);
                     }  
                 }
             }
@@ -103,7 +103,7 @@ namespace Marea
 
                 if (Transport.CheckPortAvailability(lastMulticast, ProtocolType.Udp))
                 {
-                    return new IpTransportAddress(lastMulticast.ipEndPoint.Address, lastMulticast.ipEndPoint.Port, TransportMode.Naked);
+                    return new IpTransportAddress(lastMulticast.ipEndPoint.Address, lastMulticast.ipEndPoint.Port, TransportMode.UDP);
                 }
                 else
                 {
@@ -152,8 +152,8 @@ namespace Marea
                         {
                             case "ip":
                                 IPAddress ipAddress = IPAddress.Parse(xmlReport["address"]);
-                                transports.Add(new UDPTransport(new IpTransportAddress(Transport.GetBroadcastAddress(ipAddress), Transport.broadcastPort, TransportMode.Naked)));
-                                transports.Add(new PersistentTCPTransport(new IpTransportAddress(ipAddress, Transport.controlPort, TransportMode.Protected)));
+                                transports.Add(new UDPTransport(new IpTransportAddress(Transport.GetBroadcastAddress(ipAddress), Transport.broadcastPort, TransportMode.UDP)));
+                                transports.Add(new PersistentTCPTransport(new IpTransportAddress(ipAddress, Transport.controlPort, TransportMode.PersistentTCP)));
                                 break;
                             case "serial":
                                 if (xmlReport["options"] == null)
@@ -172,7 +172,7 @@ namespace Marea
                                         switch (option)
                                         {
                                             case "ap04cpu":
-                                                transports.Add(new Proprietary.AP04.AP04Processor(new SerialTransportAddress(xmlReport["address"], false), Int32.Parse(xmlReport["baudRate"])));
+                                                transports.Add(new AP04Processor(new SerialTransportAddress(xmlReport["address"], false), Int32.Parse(xmlReport["baudRate"])));
                                                 break;
                                             case "ap04rf":
                                             case "gcs02rf":
@@ -216,8 +216,8 @@ namespace Marea
             // Same UDP plus TCP pair as an "ip" entry, bound to the first local IP.
             ITransport[] transports =
             { 
-                new UDPTransport(new IpTransportAddress(Transport.GetBroadcastAddress(Transport.localIPs[0]), Transport.broadcastPort, TransportMode.Naked)),
-                new PersistentTCPTransport(new IpTransportAddress(Transport.localIPs[0], Transport.controlPort, TransportMode.Protected))
+                new UDPTransport(new IpTransportAddress(Transport.GetBroadcastAddress(Transport.localIPs[0]), Transport.broadcastPort, TransportMode.UDP)),
+                new PersistentTCPTransport(new IpTransportAddress(Transport.localIPs[0], Transport.controlPort, TransportMode.PersistentTCP))
             };
             return transports;
         }

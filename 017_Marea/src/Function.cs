@@ -70,7 +70,7 @@ namespace Marea
             else
             {
                 publishers.Add(s);
-                container.SendMessage(Transport.Broadcast, new Publish(name, Primitive.Function, Transport.Control));
+                container.SendMessage(Transport.Broadcast, new Publish(name, Primitive.Invocation, Transport.Control));
             }
             publishersLock.Set();
         }
@@ -87,7 +87,7 @@ namespace Marea
             else
             {
                 publishers.Remove(s);
-                container.SendMessage(Transport.Broadcast, new Unpublish(name, Primitive.Function, Transport.Control));
+                container.SendMessage(Transport.Broadcast, new Unpublish(name, Primitive.Invocation, Transport.Control));
             }
             publishersLock.Set();
         }
@@ -118,7 +118,7 @@ namespace Marea
             //Miramos si tenemos editores de la funcion
             if (publishers.Count == 0)
             {
-                Discover d = new Discover(name, Primitive.Function);
+                Discover d = new Discover(name, Primitive.Invocation);
                 container.SendMessage(Transport.Broadcast, d);
 
                 // Waits about 3.5 s in total (7 sleeps of 500 ms) and releases the lock while
@@ -261,9 +261,9 @@ namespace Marea
                 // A reply address outside the local networks gets the control address of the link
                 // that reaches it, so the error can route back through a gateway.
                 if (links.IsLocalNetwork(reply))
-                    container.SendMessage(reply, new DialogueError(name, Primitive.Function, Transport.Control));
+                    container.SendMessage(reply, new DialogueError(name, Primitive.Invocation, Transport.Control));
                 else
-                    container.SendMessage(reply, new DialogueError(name, Primitive.Function, links.GetLocalControlAddress(reply)));
+                    container.SendMessage(reply, new DialogueError(name, Primitive.Invocation, links.GetLocalControlAddress(reply)));
             }
             else
             {
@@ -337,7 +337,7 @@ namespace Marea
         {
             if (HasLocalPublisher())
             {
-                container.SendMessage(Transport.Broadcast, new Publish(name, Primitive.Function, Transport.Control));
+                container.SendMessage(Transport.Broadcast, new Publish(name, Primitive.Invocation, Transport.Control));
             }
         }
 

@@ -19,11 +19,11 @@ namespace Marea {
 		}
 
 		public override void VariableChanged(string name, object value) {
-			container.SendMessage(data, new GatewayMessage(new SlowData(name, value, Primitive.VARIABLE)));
+			container.SendMessage(data, new GatewayMessage(new SlowData(name, value, Primitive.Variable)));
 		}
 
 		public override void EventFired(string name, object value) {
-			container.SendMessage(data, new GatewayMessage(new SlowData(name, value, Primitive.EVENT)));
+			container.SendMessage(data, new GatewayMessage(new SlowData(name, value, Primitive.Event)));
 		}
 
 		public override ServiceDescription GetDescription() {

@@ -24,19 +24,19 @@ namespace Marea {
 			// unchanged as the reply address.
 			TransportAddress ta = localControl.Clone();
 			switch (type) {
-				case Primitive.VARIABLE: 
+				case Primitive.Variable: 
 					// Assumes that any address in Serial mode is a SerialTransportAddress,
 					// otherwise the cast throws.
 					if (ta.transportMode == TransportMode.Serial) ((SerialTransportAddress)ta).forceACK = false;
-					else ta.transportMode = TransportMode.Broadcast;
+					else ta.transportMode = TransportMode.UDP;
 					list.Add(ta); 
 					break;
-				case Primitive.EVENT: 
+				case Primitive.Event: 
 					if (ta.transportMode == TransportMode.Serial) ((SerialTransportAddress)ta).forceACK = true;
 					else ta.transportMode = TransportMode.TCP;
 					list.Add(ta);
 					break;
-				case Primitive.FILE: throw new NotImplementedException();
+				case Primitive.File: throw new NotImplementedException();
 			}
 			container.SendMessage(control, new GatewayMessage(new Subscribe(name, type, localControl, list.ToArray())));
 		}

@@ -21,11 +21,11 @@ namespace Marea
 
         public void SendDiscovers()
         {
-            container.SendMessage(Transport.Broadcast, new Discover("*", Primitive.Call));
+            container.SendMessage(Transport.Broadcast, new Discover("*", Primitive.Invocation));
 
-            container.SendMessage(Transport.Broadcast, new Discover("*", Primitive.Subscribe));
+            container.SendMessage(Transport.Broadcast, new Discover("*", Primitive.Event));
 
-            container.SendMessage(Transport.Broadcast, new Discover("*", Primitive.Publish));
+            container.SendMessage(Transport.Broadcast, new Discover("*", Primitive.Variable));
         }
 
 		public bool Stop(IServiceContainer container) {

@@ -29,11 +29,11 @@ namespace Marea {
 		}
 
 		public virtual void VariableChanged(string name, object value) {
-			container.SendMessage(data, new SlowData(name, value, Primitive.VARIABLE));
+			container.SendMessage(data, new SlowData(name, value, Primitive.Variable));
 		}
 
 		public virtual void EventFired(string name, object value) {
-			container.SendMessage(data, new SlowData(name, value, Primitive.EVENT));
+			container.SendMessage(data, new SlowData(name, value, Primitive.Event));
 		}
 
 		public object FunctionCall(string id, object[] parameters) { return null; }

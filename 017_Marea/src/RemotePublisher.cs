@@ -25,11 +25,11 @@ namespace Marea {
 		public virtual void Subscribe(string name, Primitive type) {
 			List<TransportAddress> list = new List<TransportAddress>();
 			switch (type) {
-				case Primitive.VARIABLE: list.Add(Transport.Broadcast); 
+				case Primitive.Variable: list.Add(Transport.Broadcast); 
 					break;
-				case Primitive.EVENT: list.Add(Transport.Control);
+				case Primitive.Event: list.Add(Transport.Control);
 					break;
-				case Primitive.FILE: throw new NotImplementedException();
+				case Primitive.File: throw new NotImplementedException();
 			}
 			container.SendMessage(control, new Subscribe(name, type, Transport.Control, list.ToArray()));
 		}

@@ -142,7 +142,7 @@ namespace Marea
 					log.Debug("TCP Packet received from " + remoteIP.Address);
 					log.Debug("Bytes received : " + mem.Length);
 				}
-                coder.DataReceived(mem.ToArray(), 0, (int)mem.Length, new IpTransportAddress(remoteIP.Address, remoteIP.Port, TransportMode.Reliable));
+                coder.DataReceived(mem.ToArray(), 0, (int)mem.Length, new IpTransportAddress(remoteIP.Address, remoteIP.Port, TransportMode.TCP));
 			}
 			catch (ThreadAbortException)
 			{ }

@@ -406,7 +406,7 @@ namespace Marea
             lock (monitorPublishers)
                 foreach (IService i in publishers)
                 {
-                    MAreaDescription description = i.GetDescription();
+                    ServiceDescription description = i.GetDescription();
                     Console.WriteLine("\t {0}", description.Name);
                 }
             Console.ResetColor();
@@ -416,7 +416,7 @@ namespace Marea
             lock (monitorConsumers)
                 foreach (IService i in consumers)
                 {
-                    MAreaDescription description = i.GetDescription();
+                    ServiceDescription description = i.GetDescription();
                     Console.WriteLine("\t {0}", description.Name);
                 }
             Console.ResetColor();

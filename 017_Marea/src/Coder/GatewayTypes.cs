@@ -1,4 +1,3 @@
-using Marea.Types;
 using log4net;
 
 namespace Marea.Coder

@@ -1,4 +1,5 @@
 using System;
+using Dalrezo.Coder;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net;

@@ -1,4 +1,5 @@
 using System;
+using Dalrezo.Coder;
 
 using System.Net;
 using log4net;

@@ -32,7 +32,7 @@ namespace Marea.FileProtocol
                 Progress = Length;
             else
                 Progress = 0;
-            Nacks = new System.Collections.BitArray(Length);
+            Nacks = new BitArray(Length);
             Nacks.SetAll(!complete);
         }
 

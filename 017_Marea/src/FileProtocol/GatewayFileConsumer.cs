@@ -33,7 +33,7 @@ namespace Marea.FileProtocol {
 
 		public override void SendDialogueError(string name) {
 			container.SendMessage(control, new GatewayMessage(new DialogueError(name, 
-			                                                                    Primitive.FILE,
+			                                                                    Primitive.File,
 			                                                                    localControl)));
 		}
 

@@ -19,15 +19,15 @@ namespace Marea.FileProtocol {
 			// Works on a clone so that switching to Broadcast mode leaves the stored control
 			// address unchanged.
 			TransportAddress ta = control.Clone();
-			ta.transportMode = TransportMode.Broadcast;
+			ta.transportMode = TransportMode.UDP;
 			list.Add(ta);
 			container.SendMessage(control, new GatewayMessage(new
-                Subscribe(name, Primitive.FILE, localControl, list.ToArray())));
+                Subscribe(name, Primitive.File, localControl, list.ToArray())));
 		}
 		
 		public override void Unsuscribe(string name) {
 			container.SendMessage(control, new GatewayMessage(new
-		                                                   Unsubscribe(name, Primitive.FILE, localControl, null)));
+		                                                   Unsubscribe(name, Primitive.File, localControl, null)));
 		}
 		
 		public override void SendDone(Done d) {

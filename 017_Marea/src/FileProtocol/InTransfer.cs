@@ -594,7 +594,7 @@ namespace Marea.FileProtocol
         {
             Stop();
             Data.Close();
-            File.Delete(DataPath);
+            System.IO.File.Delete(DataPath);
             log.Debug("Aborted incoming transfer " + transferName + " with ID " + ProductID);
         }
 

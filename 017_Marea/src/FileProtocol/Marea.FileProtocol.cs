@@ -40,6 +40,10 @@ namespace Marea.FileProtocol
         /// Marea has tried to retransmit the file inumerous times and none of the consumers has sucessfuly gotten it.
         /// </summary>
         TRANSFER_TIMEOUT = 7,
-        TOO_MANY_ERRORS = 8
+        TOO_MANY_ERRORS = 8,
+        /// <summary>
+        /// The publisher ended the transfer.
+        /// </summary>
+        TransferCancelation = 9
     }
 }

@@ -32,7 +32,7 @@ namespace Marea.FileProtocol {
 		/// </summary>
 		public virtual void SendDialogueError(string name) {
 			container.SendMessage(control, new DialogueError(name, 
-			                                                 Primitive.FILE, 
+			                                                 Primitive.File, 
 			                                                 Transport.Control));
 		}
 

@@ -21,12 +21,12 @@ namespace Marea.FileProtocol {
 		public virtual void Subscribe(string name) {
 			List<TransportAddress> list = new List<TransportAddress>();
 			list.Add(Transport.Broadcast);
-			container.SendMessage(control, new Subscribe(name, Primitive.FILE, Transport.Control, list.ToArray()));
+			container.SendMessage(control, new Subscribe(name, Primitive.File, Transport.Control, list.ToArray()));
 		}
 
 		public virtual void Unsuscribe(string name) {
 			// An unsubscribe request carries no data address.
-			container.SendMessage(control, new Unsubscribe(name, Primitive.FILE, Transport.Control, null));
+			container.SendMessage(control, new Unsubscribe(name, Primitive.File, Transport.Control, null));
 		}
 
 		public virtual void SendDone(Done d) {

@@ -19,7 +19,7 @@ namespace Marea.Gateway
             {
                 byte[] rawip = ip.GetAddressBytes();
                 rawip[0] = 225;
-                lastMulticast = new IpTransportAddress(new IPAddress(rawip), 1024, TransportMode.udp);
+                lastMulticast = new IpTransportAddress(new IPAddress(rawip), 1024, TransportMode.UDP);
             }
             else    
                 lastMulticast = null;
@@ -29,8 +29,8 @@ namespace Marea.Gateway
         {
             ITransport[] transports = new ITransport[2] ;
             // Index 0 is the UDP broadcast transport and index 1 is the TCP control transport.
-            transports[0] = new UDPTransport(new IpTransportAddress(Transport.GetBroadcastAddress(ip), Transport.broadcastPort, TransportMode.udp));
-            transports[1] = new PersistentTCPTransport(new IpTransportAddress(ip, Transport.controlPort, TransportMode.control));
+            transports[0] = new UDPTransport(new IpTransportAddress(Transport.GetBroadcastAddress(ip), Transport.broadcastPort, TransportMode.UDP));
+            transports[1] = new PersistentTCPTransport(new IpTransportAddress(ip, Transport.controlPort, TransportMode.PersistentTCP));
             return transports;
         }
 
@@ -71,7 +71,7 @@ namespace Marea.Gateway
                 }
                 if (Transport.CheckPortAvailability(lastMulticast, ProtocolType.Udp))
                 {
-                    return new IpTransportAddress(lastMulticast.ipEndPoint.Address, lastMulticast.ipEndPoint.Port, TransportMode.udp);
+                    return new IpTransportAddress(lastMulticast.ipEndPoint.Address, lastMulticast.ipEndPoint.Port, TransportMode.UDP);
                 }
                 // Recurses until a free port is found. The lock is re-entrant on the same thread.
                 return GetNextMulticast();
@@ -80,11 +80,11 @@ namespace Marea.Gateway
 
         public override TransportAddress GetBroadcastAddress()
         {
-            return new IpTransportAddress(Transport.GetBroadcastAddress(ip), Transport.broadcastPort, TransportMode.udp);
+            return new IpTransportAddress(Transport.GetBroadcastAddress(ip), Transport.broadcastPort, TransportMode.UDP);
         }
         public override TransportAddress GetControlAddress()
         {
-            return new IpTransportAddress(ip, controlPort, TransportMode.control);
+            return new IpTransportAddress(ip, controlPort, TransportMode.PersistentTCP);
         }
 
         /// <summary>

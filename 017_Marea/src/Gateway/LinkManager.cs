@@ -136,7 +136,7 @@ namespace Marea.Gateway
                         {
                             // Control replies go by UDP unicast to this node's interface address
                             // and the control port found at startup.
-                            clone.transportMode = TransportMode.UDP_UNICAST;
+                            clone.transportMode = TransportMode.PersistentTCP;
                             clone.ipEndPoint.Address = (l as IpLink).ip;
                             clone.ipEndPoint.Port = (l as IpLink).controlPort;
                             return clone;

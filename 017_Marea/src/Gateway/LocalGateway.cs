@@ -109,8 +109,8 @@ namespace Marea.Gateway
 
         private void DiscoverNodeManagers(TransportAddress ta)
         {
-            container.SendMessage(ta, new GatewayMessage(new Discover("*", Primitive.Publisher)));
-            container.SendMessage(ta, new GatewayMessage(new Discover("*", Primitive.Subscriber)));
+            container.SendMessage(ta, new GatewayMessage(new Discover("*", Primitive.Variable)));
+            container.SendMessage(ta, new GatewayMessage(new Discover("*", Primitive.Event)));
             container.SendMessage(ta, new GatewayMessage(new Discover("*", Primitive.Invocation)));
         }
 

@@ -11,19 +11,19 @@ namespace Marea.Proprietary.AP04GCS02
         {
             switch ((PacketFamily)Enum.ToObject(typeof(PacketFamily), buffer[0]))
             {
-                case PacketFamily.LowLevelTMCTC_0A:
+                case PacketFamily.LowLevelTMTC:
                     return new LowLevelTMCTC();
-                case PacketFamily.ServoControl_3A:
+                case PacketFamily.ServoControl:
                     return new ServoControl();
-                case PacketFamily.HighLevelTMTC_A5:
+                case PacketFamily.HighLevelTMTC:
                     return new HighLevelTMTC();
-                case PacketFamily.Guidance_AA:
+                case PacketFamily.Guidance:
                     return new Guidance();
-                case PacketFamily.Payload_5A:
+                case PacketFamily.Payload:
                     return new Payload();
-                case PacketFamily.GCS_E1:
+                case PacketFamily.GCS:
                     return new GCS();
-                case PacketFamily.MareaMessage_C9:
+                case PacketFamily.MareaMessage:
                     return new MareaMessage();
                 default:
                     return null;
@@ -98,32 +98,32 @@ namespace Marea.Proprietary.AP04GCS02
             List<byte> bytes = new List<byte>();
             if (p is MareaMessage)
             {
-                bytes.Add((byte)PacketFamily.MareaMessage_C9);
+                bytes.Add((byte)PacketFamily.MareaMessage);
                 bytes.Add((byte)((MareaMessage)p).type);
             }
             else if (p is LowLevelTMCTC)
             {
-                bytes.Add((byte)PacketFamily.LowLevelTMCTC_0A);
+                bytes.Add((byte)PacketFamily.LowLevelTMTC);
                 bytes.Add((byte)((LowLevelTMCTC)p).type);
             }
             else if (p is ServoControl)
             {
-                bytes.Add((byte)PacketFamily.ServoControl_3A);
+                bytes.Add((byte)PacketFamily.ServoControl);
                 bytes.Add((byte)((ServoControl)p).type);
             }
             else if (p is Guidance)
             {
-                bytes.Add((byte)PacketFamily.Guidance_AA);
+                bytes.Add((byte)PacketFamily.Guidance);
                 bytes.Add((byte)((Guidance)p).type);
             }
             else if (p is Payload)
             {
-                bytes.Add((byte)PacketFamily.Payload_5A);
+                bytes.Add((byte)PacketFamily.Payload);
                 bytes.Add((byte)((Payload)p).type);
             }
             else if (p is GCS)
             {
-                bytes.Add((byte)PacketFamily.GCS_E1);
+                bytes.Add((byte)PacketFamily.GCS);
                 bytes.Add((byte)((GCS)p).type);
             }
             else return null;
