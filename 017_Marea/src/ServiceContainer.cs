@@ -69,6 +69,7 @@ namespace Marea
         {
             string config = System.IO.File.Exists("log4net.config") ? "log4net.config"
                 : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config");
+            GlobalContext.Properties["MareaFolder"] = Directory.GetCurrentDirectory();
             if (System.IO.File.Exists(config)) XmlConfigurator.Configure(new FileInfo(config));
             else BasicConfigurator.Configure();
 
