@@ -62,8 +62,8 @@ namespace Marea
 
         ~File() 
         {
-            // Directory.Delete without recursion needs the directory to be empty.
-            Directory.Delete(tmpPath);
+            // The folder may still hold the data of transfers.
+            Directory.Delete(tmpPath, true);
         }
         
         public FileId AddLocalPublisher(IService s, Stream f, Boolean closeStream) 

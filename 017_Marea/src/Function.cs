@@ -15,6 +15,7 @@ namespace Marea
 
         protected List<IService> publishers;
         private Dictionary<int, Call> currentCalls;
+        private int lastCall;
         /// <summary>
         /// Starts signalled and is used as a mutex around publishers. Every WaitOne must be matched
         /// by exactly one Set on every path, or later callers block for good.
@@ -151,6 +152,7 @@ namespace Marea
 
             //Si el publisher es nuestro
             object returnValue = null;
+            bool local = false;
 
             foreach (IService i in publishers)
             {
@@ -158,14 +160,14 @@ namespace Marea
                 {
                     //Hacemos la llamada
                     publishersLock.Set();
+                    local = true;
 
                     //Llamamos a la funcion y guardamos la llamada
                     int pos;
                     lock (currentCalls)
                     {
-                        // The key is the current count, so an entry kept under a random key by
-                        // RemoteCall can collide with it and make Add throw.
-                        pos = currentCalls.Count;
+                        // Each call takes the next number, so calls in progress never share a key.
+                        pos = ++lastCall;
                         currentCalls.Add(pos, new RemoteCall(new AutoResetEvent(false), s));
                     }
                     
@@ -191,7 +193,7 @@ namespace Marea
             }
 
             //Si no hay respuesta local, probamos con los remotos
-            if (returnValue == null)
+            if (!local)
             {
                 // Walks backwards so that RemoveAt does not shift the entries still to be visited.
                 for (int i = publishers.Count - 1; i > -1; i--)
@@ -301,7 +303,7 @@ namespace Marea
                 // must then be a RemotePublisher; the answer is relayed by ForwardedCall.Notify.
                 lock (currentCalls)
                 {
-                    int pos = currentCalls.Count;
+                    int pos = ++lastCall;
                     currentCalls.Add(pos, new ForwardedCall(name, idnum, reply));
                     ((RemotePublisher)publishers[0]).Call(name, parameters, pos);
                 }

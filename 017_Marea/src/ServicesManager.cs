@@ -177,8 +177,7 @@ namespace Marea
                                         {
                                             serviceInstance = serviceName;
                                         }
-                                          
-                                        serviceInstance = service.GetDescription().Name;
+
                                         ServiceStatus ss = new ServiceStatus(service, serviceInstance);
                                         localServices.Add(serviceInstance, ss);
                                         services.Add(ss);

@@ -582,7 +582,7 @@ namespace Marea.Coder
                             if (ob.GetType().FullName == ArrayFullType)//The first byte is to differenciate between this two cases
                             {
                                 buffer[bytesWritten++]=0xFF;
-                                bytesWritten += SerializeDefault(ob, buffer, bytesWritten, false);                                
+                                bytesWritten += SerializeDefault(ob, buffer, bytesWritten, true);                                
                             }
                             else
                             {
@@ -811,6 +811,12 @@ namespace Marea.Coder
         {
             bytesRead = offset;
             
+            if (t.IsEnum) // written with its name, as its base class is abstract
+            {
+                string name;
+                bytesRead += BasicTypes.ToString(buffer, bytesRead, out name);
+                return DeserializeDefault(buffer, bytesRead, t.FullName, out bytesRead);
+            }
             if (t.IsArray == false)
             {
                 string[] type = t.FullName.Split('.');
@@ -1251,6 +1257,10 @@ namespace Marea.Coder
                     {
                         ob = _Deserialize(buffer, true, bytesRead, out bytesreadbeforeread);
                     }
+                    else if (!field.FieldType.IsValueType && buffer[bytesRead] == 0x7F)
+                    {
+                        bytesreadbeforeread = bytesRead + 1; // null written by _Serialize
+                    }
                     else
                     {
                         ob = _Deserialize(buffer, field.FieldType,bytesRead, out bytesreadbeforeread);
@@ -1305,6 +1315,7 @@ namespace Marea.Coder
 
             if (nullbyte == 0x7F)   //When the array is null
             {
+                bytesRead++;
                 return null;
             }
 
@@ -1326,8 +1337,8 @@ namespace Marea.Coder
                     string fullType;
                     bytesRead += BasicTypes.ToString(buffer, bytesRead, out fullType);
 
-                    Type t = Type.GetType(fullType);
-                    object[] objects = new object[len];
+                    Type t = FindInAssemblies(fullType);
+                    object[] objects = (object[])Array.CreateInstance(t ?? typeof(object), len);
                     for (int i = 0; i < len; i++)
                     {
                         object obj;
@@ -1399,6 +1410,10 @@ namespace Marea.Coder
                 if (t.IsClass == true)
                 {
                     o = DeserializeClass(buffer, t, bytesRead, out bytesRead);
+                }
+                else if (t.IsEnum)
+                {
+                    o = Enum.ToObject(t, _Deserialize(buffer, Enum.GetUnderlyingType(t), bytesRead, out bytesRead));
                 }
                 else //Generic case
                 {

@@ -350,8 +350,8 @@ namespace Marea.Coder
         public static int FromServiceDescription(ServiceDescription description, byte[] buffer, int offset)
         {
             int bytesWritted = 0;
-            bytesWritted += BasicTypes.FromString(description.Name, buffer, offset + bytesWritted);
-            bytesWritted += BasicTypes.FromString(description.Description, buffer, offset + bytesWritted);
+            bytesWritted += FromNullableString(description.Name, buffer, offset + bytesWritted);
+            bytesWritted += FromNullableString(description.Description, buffer, offset + bytesWritted);
             
             if (description.Variables == null)
             {
@@ -412,8 +412,8 @@ namespace Marea.Coder
         {
             ServiceDescription description = new ServiceDescription();
             bytesRead = offset;
-            bytesRead += BasicTypes.ToString(buffer, bytesRead, out description.Name);
-            bytesRead += BasicTypes.ToString(buffer, bytesRead, out description.Description);
+            bytesRead += ToNullableString(buffer, bytesRead, out description.Name);
+            bytesRead += ToNullableString(buffer, bytesRead, out description.Description);
             
             byte size = buffer[bytesRead++];
             if (size == 127)
@@ -715,9 +715,9 @@ namespace Marea.Coder
         public static int FromParameterDescription(ParameterDescription description, byte[] buffer, int offset)
         {
             int bytesWritted = 0;
-            bytesWritted += BasicTypes.FromString(description.Name, buffer, offset + bytesWritted);
-            bytesWritted += BasicTypes.FromString(description.Description, buffer, offset + bytesWritted);
-            bytesWritted += BasicTypes.FromString(description.Type, buffer, offset + bytesWritted);
+            bytesWritted += FromNullableString(description.Name, buffer, offset + bytesWritted);
+            bytesWritted += FromNullableString(description.Description, buffer, offset + bytesWritted);
+            bytesWritted += FromNullableString(description.Type, buffer, offset + bytesWritted);
             return bytesWritted;
         }
 
@@ -725,9 +725,9 @@ namespace Marea.Coder
         {
             ParameterDescription description = new ParameterDescription();
             bytesRead = offset;
-            bytesRead += BasicTypes.ToString(buffer, bytesRead, out description.Name);
-            bytesRead += BasicTypes.ToString(buffer, bytesRead, out description.Description);
-            bytesRead += BasicTypes.ToString(buffer, bytesRead, out description.Type);
+            bytesRead += ToNullableString(buffer, bytesRead, out description.Name);
+            bytesRead += ToNullableString(buffer, bytesRead, out description.Description);
+            bytesRead += ToNullableString(buffer, bytesRead, out description.Type);
             return description;
         }
         #endregion

@@ -12,15 +12,8 @@ namespace Marea.Coder
         /// </summary>
         public static int FromFileDescription(FileDescription description, byte[] buffer, int offset)
         {
-            int bytesWritted = 0;
-            if (description.Name != null)
-                bytesWritted += BasicTypes.FromString(description.Name, buffer, offset + bytesWritted);
-            else
-                buffer[offset + bytesWritted++] = 127;
-            if (description.Description != null)
-                bytesWritted += BasicTypes.FromString(description.Description, buffer, offset + bytesWritted);
-            else
-                buffer[offset + bytesWritted++] = 127;
+            int bytesWritted = FromNullableString(description.Name, buffer, offset);
+            bytesWritted += FromNullableString(description.Description, buffer, offset + bytesWritted);
             return bytesWritted;
         }
 
@@ -28,16 +21,26 @@ namespace Marea.Coder
         {
             FileDescription description = new FileDescription();
             bytesRead = offset;
-            if (buffer[bytesRead] == 127)
-                bytesRead += 1;
-            else
-                bytesRead += BasicTypes.ToString(buffer, bytesRead, out description.Name);
-            if (buffer[bytesRead] == 127)
-                bytesRead += 1;
-            else
-                bytesRead += BasicTypes.ToString(buffer, bytesRead, out description.Description);
+            bytesRead += ToNullableString(buffer, bytesRead, out description.Name);
+            bytesRead += ToNullableString(buffer, bytesRead, out description.Description);
             return description;
         }
         #endregion
+
+        /// <summary>
+        /// A string, or 127 for null, as the description codecs write them.
+        /// </summary>
+        private static int FromNullableString(string s, byte[] buffer, int offset)
+        {
+            if (s != null) return BasicTypes.FromString(s, buffer, offset);
+            buffer[offset] = 127;
+            return 1;
+        }
+
+        private static int ToNullableString(byte[] buffer, int offset, out string s)
+        {
+            s = null;
+            return buffer[offset] == 127 ? 1 : BasicTypes.ToString(buffer, offset, out s);
+        }
     }
 }

@@ -559,7 +559,7 @@ namespace Marea.FileProtocol
         public bool PublisherEquals(TransportAddress control) 
         {
             // Comparing through the producer means the producer type decides what counts as equal.
-            return master.Equals((object)control);  //convoluted but this way equality comes from the producer class
+            return master.Equals(links.IsLocalNetwork(control) ? new RemoteFileProducer(control) : new GatewayFileProducer(control));
         }
 
 

@@ -19,7 +19,7 @@ namespace Marea.FileProtocol {
 		/// </summary>
 		public override bool Equals(object obj) {
 			if ((obj == null) || (this.GetType() != obj.GetType())) return false;
-			if (fileId.Equals(obj)) {
+			if (fileId.Equals(((LocalFileConsumer)obj).fileId)) {
 				return true;
 			}
 			else return false;

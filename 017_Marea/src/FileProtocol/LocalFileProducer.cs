@@ -17,7 +17,7 @@ namespace Marea.FileProtocol {
 		/// </summary>
 		public override bool Equals(object obj) {
 			if ((obj == null) || (this.GetType() != obj.GetType())) return false;
-			if (fileId.Equals(obj)) {
+			if (fileId.Equals(((LocalFileProducer)obj).fileId)) {
 				return true;
 			}
 			else return false;
