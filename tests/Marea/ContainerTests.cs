@@ -1,0 +1,322 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using File = System.IO.File;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Marea;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace Tests
+{
+    /// <summary>
+    /// The service container (017) as Program.Main runs it (Marea.exe in a working folder with
+    /// scripted console input) and, in this process, with probe services in TestContainer.
+    /// </summary>
+    [TestClass]
+    public class ContainerTests
+    {
+        /// <summary>
+        /// Runs Marea.exe in a new working folder with this startup.xml and console input; returns
+        /// the folder. The console output is in folder/out.txt.
+        /// </summary>
+        private static string RunMarea(string startup, string input)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "marea-run-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "startup.xml"), startup);
+            File.WriteAllText(Path.Combine(folder, "network.xml"), "<configuration><local type=\"ip\" address=\"127.0.0.1\"/></configuration>");
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + typeof(ServiceContainer).Assembly.Location + "\"");
+            psi.WorkingDirectory = folder;
+            psi.UseShellExecute = false;
+            psi.RedirectStandardInput = true;
+            psi.RedirectStandardOutput = true;
+            using (Process p = Process.Start(psi))
+            {
+                Task<string> output = p.StandardOutput.ReadToEndAsync();
+                p.StandardInput.Write(input);
+                p.StandardInput.Close();
+                Assert.IsTrue(p.WaitForExit(120000), "Marea.exe did not quit");
+                File.WriteAllText(Path.Combine(folder, "out.txt"), output.Result);
+            }
+            return folder;
+        }
+
+        [TestMethod]
+        public void StartLoadsStartupServicesAndLogsAMissingOne()
+        {
+            string folder = RunMarea("<startup><service name=\"NoSuchService\" start=\"true\"/>" +
+                "<service name=\"StartProbe\" start=\"true\"/></startup>", "1\nq\n");
+            string output = File.ReadAllText(Path.Combine(folder, "out.txt"));
+            StringAssert.Contains(output, "NodeManager [started]");
+            StringAssert.Contains(output, "StartProbe [started]");
+            StringAssert.Contains(File.ReadAllText(Path.Combine(folder, "marea.log")), "Cannot found service: NoSuchService");
+            // Quit shuts the container down, which stops the started service.
+            Assert.AreEqual("start\nstop\n", File.ReadAllText(Path.Combine(folder, "probe.log")));
+        }
+
+        [TestMethod]
+        public void MenuStopsAndStartsByNameAndShowsPrimitivesAndVersion()
+        {
+            string folder = RunMarea("<startup><service name=\"StartProbe\" start=\"false\"/></startup>",
+                "2\nStartProbe\n1\n4\n6\n3\nStartProbe\n1\n3\nNoSuchService\nv\nq\n");
+            string output = File.ReadAllText(Path.Combine(folder, "out.txt"));
+            StringAssert.Contains(output, "Started");
+            StringAssert.Contains(output, "StartProbe [started]");
+            StringAssert.Contains(output, "StartProbe.level");
+            StringAssert.Contains(output, "NodeManager -> ListServices");
+            StringAssert.Contains(output, "Stopped");
+            StringAssert.Contains(output, "StartProbe [stopped]");
+            StringAssert.Contains(output, "Could not stop the service");
+            StringAssert.Contains(output, "MAREA v1.9-346");
+            Assert.AreEqual("start\nstop\n", File.ReadAllText(Path.Combine(folder, "probe.log")));
+        }
+
+        private static string Unique(string name)
+        {
+            return "T" + Guid.NewGuid().ToString("N").Substring(0, 8) + "." + name;
+        }
+
+        [TestMethod]
+        public void VariableChangeReachesEverySubscriber()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string name = Unique("level");
+            Probe publisher = new Probe("Publisher") { Variables = new[] { name } };
+            Probe first = new Probe("First"), second = new Probe("Second");
+            publisher.Start(container);
+            container.SubscribeVariable(name, first);
+            container.SubscribeVariable(name, second);
+            try
+            {
+                container.VariableChange(name, 42);
+                Assert.IsTrue(Probe.WaitFor(() => first.Received.Count == 1 && second.Received.Count == 1));
+                Assert.AreEqual(name, first.Received.First().Key);
+                Assert.AreEqual(42, second.Received.First().Value);
+                Assert.AreEqual(publisher, container.GetVariablePublishers(name).Single());
+            }
+            finally
+            {
+                container.UnsubscribeVariable(name, first);
+                container.UnsubscribeVariable(name, second);
+                publisher.Stop(container);
+            }
+        }
+
+        [TestMethod]
+        public void EventFiredReachesSubscribers()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string name = Unique("alarm");
+            Probe publisher = new Probe("Publisher") { Events = new[] { name } };
+            Probe consumer = new Probe("Consumer");
+            publisher.Start(container);
+            container.SubscribeEvent(name, consumer);
+            try
+            {
+                container.EventFired(name, "fire");
+                Assert.IsTrue(Probe.WaitFor(() => consumer.Received.Count == 1));
+                Assert.AreEqual("fire", consumer.Received.First().Value);
+                Assert.AreEqual(consumer, container.GetEventConsumers(name).Single());
+            }
+            finally
+            {
+                container.UnsubscribeEvent(name, consumer);
+                publisher.Stop(container);
+            }
+        }
+
+        [TestMethod]
+        public void FunctionCallsReachTheProviderAndBringBackItsValue()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string name = Unique("next");
+            int calls = 0;
+            Probe provider = new Probe("Provider") { Functions = new[] { name } };
+            provider.OnCall = (id, p) =>
+            {
+                Interlocked.Increment(ref calls);
+                if ((int)p[0] < 0) throw new ArgumentException("negative");
+                return (int)p[0] + 1;
+            };
+            Probe caller = new Probe("Caller");
+            provider.Start(container);
+            try
+            {
+                Assert.AreEqual(42, container.CallFunctionT(name, caller, 41));
+                // An exception of the provider comes back as the value.
+                Assert.IsInstanceOfType(container.CallFunctionT(name, caller, -1), typeof(ArgumentException));
+                container.CallFunction(name, caller, 1);
+                Assert.IsTrue(Probe.WaitFor(() => calls == 3));
+            }
+            finally
+            {
+                provider.Stop(container);
+            }
+        }
+
+        [TestMethod]
+        public void OverlappingCallsOfOneFunctionAllReturn()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string name = Unique("gated");
+            ManualResetEvent[] gates = { new ManualResetEvent(false), new ManualResetEvent(false), new ManualResetEvent(true) };
+            int entered = 0;
+            Probe provider = new Probe("Provider") { Functions = new[] { name } };
+            provider.OnCall = (id, p) =>
+            {
+                Interlocked.Increment(ref entered);
+                gates[(int)p[0]].WaitOne();
+                return p[0];
+            };
+            provider.Start(container);
+            try
+            {
+                // The first call ends while the second is still in progress; a third call then
+                // starts and must not take the slot of the second.
+                Task<object> first = Task.Run(() => container.CallFunctionT(name, new Probe("Caller"), 0));
+                Assert.IsTrue(Probe.WaitFor(() => entered == 1));
+                Task<object> second = Task.Run(() => container.CallFunctionT(name, new Probe("Caller"), 1));
+                Assert.IsTrue(Probe.WaitFor(() => entered == 2));
+                gates[0].Set();
+                Assert.AreEqual(0, first.Result);
+                Assert.AreEqual(2, container.CallFunctionT(name, new Probe("Caller"), 2));
+                gates[1].Set();
+                Assert.AreEqual(1, second.Result);
+            }
+            finally
+            {
+                gates[0].Set();
+                gates[1].Set();
+                provider.Stop(container);
+            }
+        }
+
+        [TestMethod]
+        public void UnknownFunctionAnswersWithATimeout()
+        {
+            ServiceContainer container = TestContainer.Get();
+            object result = container.CallFunctionT(Unique("nobody"), new Probe("Caller"), 1);
+            Assert.IsInstanceOfType(result, typeof(TimeoutException));
+        }
+
+        [TestMethod]
+        public void PublishedFileReachesItsConsumers()
+        {
+            ServiceContainer container = TestContainer.Get();
+            byte[] content = Enumerable.Range(0, 100000).Select(i => (byte)(i * 7)).ToArray();
+            Probe publisher = new Probe("Publisher");
+
+            // Published first: the consumer gets a copy as it subscribes.
+            string name = Unique("map");
+            FileId published = container.PublishFile(name, new MemoryStream(content), publisher);
+            MemoryStream copy = new MemoryStream();
+            FileId got = container.GetFile(name, copy);
+            CollectionAssert.AreEqual(content, copy.ToArray());
+            Assert.AreEqual(1, got.Completed);
+
+            // Subscribed first: the copy comes when the file is published, with OnCompletion.
+            string later = Unique("photo");
+            MemoryStream waiting = new MemoryStream();
+            FileId pending = container.GetFile(later, waiting);
+            int completed = 0;
+            pending.OnCompletion += f => Interlocked.Increment(ref completed);
+            container.PublishFile(later, new MemoryStream(content), publisher);
+            Assert.IsTrue(Probe.WaitFor(() => completed == 1));
+            CollectionAssert.AreEqual(content, waiting.ToArray());
+            container.UnpublishFile(published);
+        }
+
+        [TestMethod]
+        public void UnregisterServiceRemovesItFromEveryPrimitive()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string variable = Unique("speed"), evt = Unique("done"), function = Unique("reset");
+            Probe service = new Probe("Leaving") { Variables = new[] { variable }, Events = new[] { evt }, Functions = new[] { function } };
+            Probe other = new Probe("Other") { Variables = new[] { variable } };
+            service.Start(container);
+            other.Start(container);
+            container.SubscribeEvent(evt, service);
+            service.Stop(container);
+            try
+            {
+                Assert.AreEqual(other, container.GetVariablePublishers(variable).Single());
+                Assert.AreEqual(0, container.GetEventPublishers(evt).Length);
+                Assert.AreEqual(0, container.GetEventConsumers(evt).Length);
+                Assert.IsInstanceOfType(container.CallFunctionT(function, other), typeof(TimeoutException));
+            }
+            finally
+            {
+                other.Stop(container);
+            }
+        }
+
+        [TestMethod]
+        public void NodeManagerFunctionsAnswerThroughTheContainer()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string name = Unique("watched");
+            Probe probe = new Probe(Unique("Probe"));
+            probe.Start(container);
+            container.SubscribeVariable(name, probe);
+            try
+            {
+                CollectionAssert.Contains((string[])container.CallFunctionT("ListServices", probe), "NodeManager");
+                Assert.AreEqual(true, container.CallFunctionT("IsStarted", probe, "NodeManager"));
+                ServiceDescription[] all = (ServiceDescription[])container.CallFunctionT("GetServiceDescription", probe);
+                Assert.IsTrue(all.Any(d => d.Name == probe.Name));
+                Assert.AreEqual(probe.Name, ((ServiceDescription)container.CallFunctionT("GetServiceDescription", probe, probe.Name)).Name);
+                Assert.AreEqual(1, ((Subscription[])container.CallFunctionT("GetSubscriptionList", probe)).Length);
+            }
+            finally
+            {
+                container.UnsubscribeVariable(name, probe);
+                probe.Stop(container);
+            }
+        }
+
+        [TestMethod]
+        public void NodeManagerAnswersSurviveTheCoder()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string name = Unique("watched");
+            Probe probe = new Probe(Unique("Probe")) { Variables = new[] { Unique("out") } };
+            probe.Start(container);
+            container.SubscribeVariable(name, probe);
+            try
+            {
+                // Each answer as a remote caller gets it: in a ReturnFunction through MareaCoder.
+                Func<string, object[], object> remote = (function, parameters) =>
+                {
+                    object value = container.CallFunctionT(function, probe, parameters);
+                    byte[] bytes = Marea.Coder.MareaCoder.Serialize(new ReturnFunction(function, 7, value));
+                    return ((ReturnFunction)Marea.Coder.MareaCoder.Deserialize(bytes)).value;
+                };
+                CollectionAssert.Contains((string[])remote("ListServices", new object[0]), "NodeManager");
+                ServiceDescription[] all = (ServiceDescription[])remote("GetServiceDescription", new object[0]);
+                ServiceDescription mine = all.Single(d => d.Name == probe.Name);
+                Assert.IsNull(mine.Description);
+                Assert.AreEqual(probe.Variables[0], mine.Variables.Single().Name);
+                ServiceDescription one = (ServiceDescription)remote("GetServiceDescription", new object[] { probe.Name });
+                Assert.AreEqual(probe.Variables[0], one.Variables.Single().Name);
+                Assert.AreEqual(1, ((Subscription[])remote("GetSubscriptionList", new object[0])).Length);
+            }
+            finally
+            {
+                container.UnsubscribeVariable(name, probe);
+                probe.Stop(container);
+            }
+        }
+
+        [TestMethod]
+        public void UnknownServiceIsNeitherStartedNorStopped()
+        {
+            ServiceContainer container = TestContainer.Get();
+            Probe caller = new Probe("Caller");
+            Assert.AreEqual(false, container.CallFunctionT("StartService", caller, "NoSuchService"));
+            Assert.AreEqual(false, container.CallFunctionT("StopService", caller, "NoSuchService"));
+            Assert.AreEqual(false, container.CallFunctionT("IsStarted", caller, "NoSuchService"));
+        }
+    }
+}
