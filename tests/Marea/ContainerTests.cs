@@ -18,28 +18,54 @@ namespace Tests
     public class ContainerTests
     {
         /// <summary>
-        /// Runs Marea.exe in a new working folder with this startup.xml and console input; returns
-        /// the folder. The console output is in folder/out.txt.
+        /// A new working folder for Marea.exe with this startup.xml and a network.xml naming
+        /// 127.0.0.1.
         /// </summary>
-        private static string RunMarea(string startup, string input)
+        internal static string NewFolder(string startup)
         {
             string folder = Path.Combine(Path.GetTempPath(), "marea-run-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "startup.xml"), startup);
             File.WriteAllText(Path.Combine(folder, "network.xml"), "<configuration><local type=\"ip\" address=\"127.0.0.1\"/></configuration>");
+            return folder;
+        }
+
+        /// <summary>
+        /// Starts Marea.exe in the folder with its console input and output redirected.
+        /// </summary>
+        internal static Process StartMarea(string folder)
+        {
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + typeof(ServiceContainer).Assembly.Location + "\"");
             psi.WorkingDirectory = folder;
             psi.UseShellExecute = false;
             psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
-            using (Process p = Process.Start(psi))
+            return Process.Start(psi);
+        }
+
+        /// <summary>
+        /// Types the input into Marea.exe and waits for it to quit; returns its console output.
+        /// </summary>
+        internal static string Finish(Process p, string input)
+        {
+            using (p)
             {
                 Task<string> output = p.StandardOutput.ReadToEndAsync();
                 p.StandardInput.Write(input);
                 p.StandardInput.Close();
                 Assert.IsTrue(p.WaitForExit(120000), "Marea.exe did not quit");
-                File.WriteAllText(Path.Combine(folder, "out.txt"), output.Result);
+                return output.Result;
             }
+        }
+
+        /// <summary>
+        /// Runs Marea.exe in a new folder with this startup.xml and console input; returns the
+        /// folder, with the console output in out.txt.
+        /// </summary>
+        private static string RunMarea(string startup, string input)
+        {
+            string folder = NewFolder(startup);
+            File.WriteAllText(Path.Combine(folder, "out.txt"), Finish(StartMarea(folder), input));
             return folder;
         }
 

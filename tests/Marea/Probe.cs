@@ -42,12 +42,12 @@ namespace Tests
             return true;
         }
 
-        public void VariableChanged(string id, object value)
+        public virtual void VariableChanged(string id, object value)
         {
             Received.Enqueue(new KeyValuePair<string, object>(id, value));
         }
 
-        public void EventFired(string id, object value)
+        public virtual void EventFired(string id, object value)
         {
             Received.Enqueue(new KeyValuePair<string, object>(id, value));
         }

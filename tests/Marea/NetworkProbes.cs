@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Threading;
+using Marea;
+using File = System.IO.File;
+
+namespace Tests
+{
+    /// <summary>
+    /// Loaded by Marea.exe from startup.xml in a working folder whose run.txt holds a name
+    /// prefix: publishes "prefix.level" (changed every 300 ms), "prefix.alarm" (fired every 300 ms),
+    /// the function "prefix.next" (returns its argument plus one) and the file "prefix.map"
+    /// (map.bin of the working folder).
+    /// </summary>
+    public class Talker : Probe
+    {
+        private Timer timer;
+        private int count;
+
+        public Talker() : base("Talker")
+        {
+            string prefix = File.ReadAllText("run.txt").Trim();
+            Variables = new[] { prefix + ".level" };
+            Events = new[] { prefix + ".alarm" };
+            Functions = new[] { prefix + ".next" };
+            OnCall = (id, p) => (int)p[0] + 1;
+        }
+
+        public override bool Start(IServiceContainer container)
+        {
+            base.Start(container);
+            container.PublishFile(Variables[0].Replace(".level", ".map"), Path.GetFullPath("map.bin"), this);
+            timer = new Timer(o =>
+            {
+                container.VariableChange(Variables[0], ++count);
+                container.EventFired(Events[0], "tick");
+            }, null, 0, 300);
+            return true;
+        }
+
+        public override bool Stop(IServiceContainer container)
+        {
+            timer.Dispose();
+            return base.Stop(container);
+        }
+    }
+
+    /// <summary>
+    /// The other end of Talker (same run.txt): subscribes its variable and event, calls its
+    /// function until it answers and fetches its file into received.bin; notes in heard.log the
+    /// first of each ("level", "alarm tick", "next 42", "map").
+    /// </summary>
+    public class Listener : Probe
+    {
+        private string prefix;
+        private volatile bool running;
+
+        public Listener() : base("Listener")
+        {
+            prefix = File.ReadAllText("run.txt").Trim();
+        }
+
+        private void Note(string line)
+        {
+            lock (this)
+            {
+                string log = File.Exists("heard.log") ? File.ReadAllText("heard.log") : "";
+                if (!log.Contains(line.Split(' ')[0])) File.AppendAllText("heard.log", line + "\n");
+            }
+        }
+
+        public override bool Start(IServiceContainer container)
+        {
+            base.Start(container);
+            running = true;
+            container.SubscribeVariable(prefix + ".level", this);
+            container.SubscribeEvent(prefix + ".alarm", this);
+            FileId file = container.GetFile(prefix + ".map", Path.GetFullPath("received.bin"));
+            file.OnCompletion += f => Note("map");
+            new Thread(() =>
+            {
+                while (running)
+                {
+                    object r = container.CallFunctionT(prefix + ".next", this, 41);
+                    if (r is int)
+                    {
+                        Note("next " + r);
+                        return;
+                    }
+                    Thread.Sleep(300);
+                }
+            }) { IsBackground = true }.Start();
+            return true;
+        }
+
+        public override bool Stop(IServiceContainer container)
+        {
+            running = false;
+            return base.Stop(container);
+        }
+
+        public override void VariableChanged(string id, object value)
+        {
+            Note("level " + value);
+        }
+
+        public override void EventFired(string id, object value)
+        {
+            Note("alarm " + value);
+        }
+    }
+}
