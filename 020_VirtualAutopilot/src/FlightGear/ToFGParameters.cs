@@ -61,7 +61,7 @@ namespace VirtualAutopilot.FlightGear
         public void SendAutopilot()
         {
             // Field order matters: three lock mode strings come first, then eight hold values and
-            // a trailing zero, then the line separator. The receiving side reads fields by
+            // a trailing zero, the four control inputs, then the line separator. The receiving side reads fields by
             // position, so reordering these calls shifts every value.
             FGMessage msg = new FGMessage();
             msg.AddString(this.headLock);
@@ -76,6 +76,11 @@ namespace VirtualAutopilot.FlightGear
             msg.AddFloat(this.trueHeadingValue);
             msg.AddFloat(this.verticalSpeedValue);
             msg.AddFloat(0);
+            // The control inputs follow; the simulator flies by them while the three locks are off.
+            msg.AddFloat(this.aileron);
+            msg.AddFloat(this.elevator);
+            msg.AddFloat(this.rudder);
+            msg.AddFloat(this.throttle);
             msg.AddLineSeparator();
 
             // The message is encoded as ASCII, so lock strings and numbers must stay plain ASCII

@@ -161,6 +161,10 @@ namespace VirtualAutopilotLite.FlightGear
         /// </summary>
         public void ChangeState(VasStates states)
         {
+            // A new state gives the holds back to the simulator's autopilot; ManualNavigation takes them off.
+            globalAreaFG.toFGparameters.AutopilotHeadingLock(HeadingLocks.TRUE_HEADING);
+            globalAreaFG.toFGparameters.AutopilotSpeedLock(SpeedLocks.SP_THROTTLE);
+            globalAreaFG.toFGparameters.AutopilotAltitudeLock(AltitudeLocks.ALTITUDE);
             switch (states.GetVasStateType())
             {
                 case VasStateType.STOP:
@@ -180,9 +184,17 @@ namespace VirtualAutopilotLite.FlightGear
                     break;
             }
         }
+        /// <summary>
+        /// Flies by hand: the autopilot locks go off and the deflections (scaled by 1/10000) go to the simulator.
+        /// </summary>
         public void ManualNavigation(SetDeflecSurfCont x)
         {
-            throw new NotSupportedException();
+            ToFGParameters to = globalAreaFG.toFGparameters;
+            to.AutopilotHeadingLock(HeadingLocks.NONE);
+            to.AutopilotSpeedLock(SpeedLocks.NONE);
+            to.AutopilotAltitudeLock(AltitudeLocks.NONE);
+            to.ActualizeControlData(x.AileronServoDeflec, x.ElevatorServoDeflec, x.ThrottleServoDeflec, x.RuderServoDeflec);
+            to.SendAutopilot();
         }
         /// <summary>
         /// Only listAP is replaced, with a new list of capacity 3. wpQueue and i are left
@@ -194,19 +206,27 @@ namespace VirtualAutopilotLite.FlightGear
         }
         public void RemoveWP(id_wp idWp)
         {
-            listAP.Remove(listAP.get_id_AP(idWp));
+            int idAP = listAP.get_id_AP(idWp);
+            if (idAP != -1)
+                listAP.Remove(idAP);
         }
+        /// <summary>
+        /// The speed, bearing (radians, sent in degrees) and altitude holds; each send keeps the other holds.
+        /// </summary>
         public void SendIAS(float ias)
         {
-            throw new NotSupportedException();
+            globalAreaFG.toFGparameters.speedWithThrottleValue = ias;
+            globalAreaFG.toFGparameters.SendAutopilot();
         }
         public void SendBRG(float brg)
         {
-            throw new NotSupportedException();
+            globalAreaFG.toFGparameters.trueHeadingValue = brg * 180.0 / Math.PI;
+            globalAreaFG.toFGparameters.SendAutopilot();
         }
         public void SendALT(float alt)
         {
-            throw new NotSupportedException();
+            globalAreaFG.toFGparameters.altitudeHoldValue = alt;
+            globalAreaFG.toFGparameters.SendAutopilot();
         }
 
 
