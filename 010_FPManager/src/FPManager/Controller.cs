@@ -336,6 +336,10 @@ namespace FPManager
         /// </summary>
         public void Standby()
         {
+            // Before Start() there is no consumer to honor the petition.
+            if (consumer == null)
+                return;
+
             // Callers take sent_queue's lock only after this returns, because the consumer needs
             // that lock to get back to the petition check.
             lock (state_lock)
@@ -351,6 +355,8 @@ namespace FPManager
         /// </summary>
         public void Resume()
         {
+            if (consumer == null)
+                return;
             log.DebugFormat("Resuming consumer");
             // Wakes the consumer whether it was paused or in Standby; if it is running, the signal
             // is kept and consumed by the next wait.

@@ -1,5 +1,4 @@
 using USAL;
-using FlightPlanXML;
 using FlightPlan;
 using Utils;
 

@@ -51,7 +51,8 @@ namespace FPManager
             // m.
             double turn_radius = Math.Pow (speed, 2) / (9.8 * Math.Tan (bank_angle));
 
-            bool clock_wise = (leg.direction == FlightPlan.Leg.TurnDir.CLOCKWISE);
+            // As in the other arc generators, a left turn is the one swept with decreasing azimuths.
+            bool clock_wise = (leg.direction == FlightPlan.Leg.TurnDir.Left);
             double ang_diff = Angles.AbsDistance (ang_orig_dest, ang_dest, clock_wise);
 			double distance = Angles.ArcLength (ang_diff, leg.radius);
             double max_angle_step = 30; // Degrees

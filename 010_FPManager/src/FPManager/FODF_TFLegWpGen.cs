@@ -96,7 +96,7 @@ namespace FPManager
             double resulting_course = 0.0;
             double resulting_distance = 0.0;
             // Calculate the final direct distance and the resulting course.
-            fy.Distance(tb, ref resulting_course, ref resulting_distance);
+            fy.Distance(tb, out resulting_course, out resulting_distance);
             // The destination is always appended, so the list is never empty.
             ret.Add(tb);
             // Adjust the DF/FO to the correct position.

@@ -52,7 +52,7 @@ namespace FPManager
             var leg_course = Angles.Distance(l.course, course);
             log.DebugFormat("entry procedure? fp course {0} leg course {1} angular dist {2}", 
                             course, l.course, leg_course);
-            if (l.direction == Leg.TurnDir.CWise) {
+            if (l.direction == Leg.TurnDir.Right) {
                 // Clockwise holds use teardrop for (110, 180] and parallel for (180, 290). Every
                 // other angle, including exactly 110 or 290, falls to direct entry.
                 if (leg_course > 110.0 && leg_course <= 180.0) return Procedure.Teardrop;
@@ -87,7 +87,7 @@ namespace FPManager
             // point where the previous one ended.
             var waypoints = lwpgen.ComputeWaypoints(ref context, ref origin);
 
-            bool turn_cw = (l.direction == Leg.TurnDir.CWise);
+            bool turn_cw = (l.direction == Leg.TurnDir.Right);
             double deltaCourse;
 
             var F = new Waypoint(B);
@@ -111,7 +111,7 @@ namespace FPManager
             
             // The second turn centre is on the same side as the first, abeam A.
             F = new Waypoint(A);
-            if (l.direction == Leg.TurnDir.CWise) F.Move(l.course + 90, l.radius);
+            if (l.direction == Leg.TurnDir.Right) F.Move(l.course + 90, l.radius);
             else F.Move(l.course - 90, l.radius);
             if (turn_cw) deltaCourse = l.course - 90 - alpha;
             else deltaCourse = l.course + 90 + alpha; 
@@ -139,7 +139,7 @@ namespace FPManager
             if (!A.hasTargetAlt) A.altitude = origin.WP.altitude; 
             if (!A.hasTargetSpeed) A.speed = origin.WP.speed;
 
-            bool turn_cw = (l.direction == Leg.TurnDir.CWise);
+            bool turn_cw = (l.direction == Leg.TurnDir.Right);
             Waypoint F = new Waypoint(A);
             if (turn_cw) F.Move(l.course + 90, l.radius);
             else F.Move(l.course - 90, l.radius);
@@ -202,7 +202,7 @@ namespace FPManager
             Waypoint E = new Waypoint(A);
             Waypoint F = new Waypoint(A);
             // F correspond to turning circle center
-            if (l.direction == Leg.TurnDir.CWise) {
+            if (l.direction == Leg.TurnDir.Right) {
                 F.Move(l.course + 90, l.radius);
                 E.Move(l.course + 90, l.radius * 2);
             } else {

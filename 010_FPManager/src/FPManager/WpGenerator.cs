@@ -199,6 +199,9 @@ namespace FPManager
         /// </summary>
         public void WaitUpdate()
         {
+            // Before Start() there is no generator thread to answer the petition.
+            if (generator == null)
+                return;
             lock (state_lock) {
                 if (CurrentState != State.AwaitingUpdate) {
                     CurrentState = State.AwaitingUpdate;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Utils;
-using FlightPlanXML;
 using FlightPlan;
 using log4net;
 
@@ -54,7 +53,7 @@ namespace FPManager
             double angle_delta = Angles.RadToDeg((double)(S / leg.radius));
             // A LEFT turn is flagged clockwise and gets a negative step, so azimuths decrease
             // along the arc.
-            bool clockwise = leg.direction == Leg.TurnDir.LEFT;
+            bool clockwise = leg.direction == Leg.TurnDir.Left;
             if (clockwise)
                 angle_delta = -angle_delta;
 

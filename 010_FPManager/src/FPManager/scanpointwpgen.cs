@@ -42,7 +42,7 @@ namespace FPManager
             log.DebugFormat("ScanPoint turn center 1: {0} {1}", lat1.AsDouble(), lon1.AsDouble());
 
             FlightPlan.RFLeg rflw2 = new FlightPlan.RFLeg(leg.stage, leg.id, new FlightPlan.Waypoint(wpt2), null, null, leg.emergency,
-                lat1, lon1, FlightPlan.Leg.TurnDir.RIGHT);
+                lat1, lon1, FlightPlan.Leg.TurnDir.Right);
             wps.AddRange(LegFactory.GetGeneratorLeg(rflw2).ComputeWaypoints(ref context, ref origin));
 
             tflw2 = new FlightPlan.TFLeg(leg.stage, leg.id, new FlightPlan.Waypoint(leg.destination), null, null, leg.emergency);
@@ -67,7 +67,7 @@ namespace FPManager
             log.DebugFormat("ScanPoint turn center 2: {0} {1}", lat2.AsDouble(), lon2.AsDouble());
 
             FlightPlan.RFLeg rflw3 = new FlightPlan.RFLeg(leg.stage, leg.id, new FlightPlan.Waypoint(wpt5), null, null, leg.emergency,
-                lat2, lon2, FlightPlan.Leg.TurnDir.LEFT);
+                lat2, lon2, FlightPlan.Leg.TurnDir.Left);
             wps.AddRange(LegFactory.GetGeneratorLeg(rflw3).ComputeWaypoints(ref context, ref origin));
 
             tflw2 = new FlightPlan.TFLeg(leg.stage, leg.id, new FlightPlan.Waypoint(leg.destination), null, null, leg.emergency);

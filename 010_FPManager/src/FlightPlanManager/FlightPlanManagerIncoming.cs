@@ -1,7 +1,6 @@
 using System;
-using MareaInterface;
 using System.CodeDom.Compiler;
-using FlightPlanXML;
+using FlightPlan;
 using FlightPlanManagerInterface;
 using USAL;
 using log4net;
@@ -122,8 +121,9 @@ namespace FlightPlanManager
             log.Info("Goto leg received.");
 
             // The leg lookup runs before the state check, so an unknown leg answers 503 even when
-            // no generation is running.
-            FlightPlan.Leg gotol = gen_controller.WpGenerator.FlightPlan.FindLeg(id.legId);
+            // no generation is running, or no plan is set.
+            FlightPlan.FlightPlan plan = gen_controller.WpGenerator.FlightPlan;
+            FlightPlan.Leg gotol = plan == null ? null : plan.FindLeg(id.legId);
 
             if (gotol == null)
             {

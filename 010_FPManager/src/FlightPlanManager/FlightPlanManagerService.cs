@@ -165,7 +165,7 @@ namespace FlightPlanManager
                     // A plan is refused until position, airspeed and angles have each been
                     // received at least once; position, airspeed and angles are what it is handed.
                     if (!pos_ready || !angles_ready || !speed_ready)
-                        fpma_outgoing.FlightPlanManagerACK((int)IDFPMAEvents.FlightPlanManagerACK.fail_undefined);
+                        fpma_outgoing.FlightPlanManagerACK(104);
                     else
                         fpma_incoming.FlightPlanReceived(value as string, angles, speed, pos);
                     break;
@@ -177,7 +177,7 @@ namespace FlightPlanManager
 					break;
                 case PLATE_NUM + "GoToLeg":
                     if (!pos_ready || !angles_ready || !speed_ready)
-                        fpma_outgoing.FlightPlanManagerACK((int)IDFPMAEvents.FlightPlanManagerACK.fail_undefined);
+                        fpma_outgoing.FlightPlanManagerACK(501);
                     else
                         fpma_incoming.GotoLeg(value as LegId, angles, speed, pos);
 					break;
@@ -188,7 +188,7 @@ namespace FlightPlanManager
 					break;
                 case PLATE_NUM + "Skip":
                     if (!pos_ready || !angles_ready || !speed_ready)
-                        fpma_outgoing.FlightPlanManagerACK((int)IDFPMAEvents.FlightPlanManagerACK.fail_undefined);
+                        fpma_outgoing.FlightPlanManagerACK(601);
                     else
                         fpma_incoming.Skip(angles, speed, pos);
 					break;
