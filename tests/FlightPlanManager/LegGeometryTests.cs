@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using FlightPlan;
+using FPManager;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Utils;
+
+namespace Tests.FPManagerTests
+{
+    /// <summary>
+    /// The waypoints the leg generators make for the arc R1 and the hold H1 of MultiStagePlan.xml,
+    /// generated with the shipped configuration (fly-by, 25 degrees of bank) at 30 m/s.
+    /// </summary>
+    [TestClass]
+    public class LegGeometryTests
+    {
+        static List<LiveWaypoint> path;
+        static FlightPlan.FlightPlan plan;
+
+        [ClassInitialize]
+        public static void Generate(TestContext context)
+        {
+            using (Stream s = File.OpenRead("FlightPlanManagerConfiguration.xml"))
+                FlightPlanManager.FlightPlanManagerService.ReadConfigurationFromFile(s);
+            XMLFPParser parser = new XMLFPParser();
+            parser.SetContent(File.ReadAllText(Path.Combine("FlightPlanManager", "MultiStagePlan.xml")));
+            plan = parser.Parse();
+            // Condition C1 = 0 takes the intersection into the loop around the hold.
+            Updater.UpdateCondition("C1", 0, plan);
+            FlightData start = new FlightData();
+            start.WP = new FlightPlan.Waypoint(30.0, 100.0, new GPSCoords(41.39, true), new GPSCoords(1.99, false), true, null);
+            WpGenerator generator = new WpGenerator();
+            generator.SetFlightPlan(plan, start);
+            path = generator.GetWaypointsInActivePath();
+        }
+
+        // Azimuth (degrees) and distance (m) from a point to a waypoint.
+        static void From(double lat, double lon, FlightPlan.Waypoint wp, out double az, out double dist)
+        {
+            double back;
+            Geodesy.geo_inverse_wgs_84(0, lat, lon, wp.latitude.AsDouble(), wp.longitude.AsDouble(), out az, out back, out dist);
+        }
+
+        [TestMethod]
+        public void ArcStaysOnItsRadiusAndTurnsRight()
+        {
+            RFLeg arc = (RFLeg)plan.FindLeg("R1");
+            double clat = arc.clatitude.AsDouble(), clon = arc.clongitude.AsDouble();
+            List<FlightPlan.Waypoint> points = path.Where(w => w.Waypoint.leg.id == "R1").Select(w => w.Waypoint).ToList();
+            Assert.IsTrue(points.Count > 5, "the arc is cut into steps");
+
+            double az, dist, swept = 0, lastAz;
+            From(clat, clon, path.Last(w => w.Waypoint.leg.id == "D1").Waypoint, out lastAz, out dist);
+            foreach (FlightPlan.Waypoint p in points)
+            {
+                From(clat, clon, p, out az, out dist);
+                // Points sit on the circumscribed polygon: between r and r / cos(15 degrees).
+                Assert.IsTrue(dist > arc.radius - 1 && dist < arc.radius / Math.Cos(Math.PI / 12), "distance {0} for radius {1}", dist, arc.radius);
+                double step = Angles.Normalize(az - lastAz);
+                Assert.IsTrue(step < 45, "a right turn sweeps growing azimuths (step {0})", step);
+                swept += step;
+                lastAz = az;
+            }
+            // From D1 (south-west of the centre) round to R1's end (north): the short way, clockwise.
+            Assert.AreEqual(135, swept, 15);
+            From(clat, clon, points.Last(), out az, out dist);
+            Assert.AreEqual(arc.radius, dist, 1, "the arc ends on its destination");
+        }
+
+        [TestMethod]
+        public void HoldFliesARacetrackOnItsTurnSide()
+        {
+            HFLeg hold = (HFLeg)plan.FindLeg("H1");
+            FlightPlan.Waypoint fix = hold.destination;
+            var laps = path.Where(w => w.Waypoint.leg.id == "H1").GroupBy(w => w.LegInstanceId).ToList();
+            Assert.AreEqual(2, laps.Count, "the loop IT1 flies the hold twice");
+
+            foreach (var lap in laps)
+            {
+                double minAlong = 0, maxAlong = 0, maxCross = 0;
+                foreach (LiveWaypoint w in lap)
+                {
+                    double az, dist;
+                    From(fix.latitude.AsDouble(), fix.longitude.AsDouble(), w.Waypoint, out az, out dist);
+                    double along = dist * Math.Cos(Angles.DegToRad(az - hold.course));
+                    double cross = dist * Math.Sin(Angles.DegToRad(az - hold.course));
+                    // A right-hand hold keeps to the right of the inbound track, d2 wide.
+                    Assert.IsTrue(cross > -5 && cross < hold.d2 + 5, "cross-track {0} in lap {1}", cross, lap.Key);
+                    minAlong = Math.Min(minAlong, along);
+                    maxAlong = Math.Max(maxAlong, along);
+                    maxCross = Math.Max(maxCross, cross);
+                }
+                Assert.AreEqual(hold.d2, maxCross, 10, "outbound side at d2");
+                Assert.AreEqual(hold.length, maxAlong - minAlong, 20, "length d1 + d2 end to end");
+                Assert.AreEqual(hold.radius, maxAlong, 10, "the turn after the fix has radius d2 / 2");
+                double endAz, endDist;
+                From(fix.latitude.AsDouble(), fix.longitude.AsDouble(), lap.Last().Waypoint, out endAz, out endDist);
+                Assert.AreEqual(0, endDist, 1, "each lap ends on the fix");
+            }
+        }
+    }
+}
