@@ -371,6 +371,7 @@ namespace FPManager
             // The consumer sees Done only at the top of its loop, so a consumer blocked in Paused
             // or Standby keeps waiting until Resume().
             CurrentState = State.Done;
+            wp_generator.Stop();
         }
 
         // Returns the current but not dequeues it. 

@@ -118,7 +118,10 @@ namespace FlightPlanManager
 		public bool Stop(IServiceContainer container)
 		{
 			container.UnregisterService(this);
-			
+			// The consumer takes waypoints from the generator every Controller shares: it must end
+			// with the service.
+			gen_controller.Stop();
+
             log.Info("Flight Plan Manager service stopped");
 
 			return true;
