@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Net.Sockets;
 using System.Net;
-using MareaInterface;
 using System.Diagnostics;
 using System.IO.Ports;
 using log4net;
@@ -278,7 +277,7 @@ namespace AP04_Gateway
         /// </summary>
         public void Create_GWtoVAS()
         {
-            this.AP04_sp = new SerialPort("COM20", 115200, Parity.None, 8);
+            this.AP04_sp = new SerialPort(conf.GetSerialPort(), 115200, Parity.None, 8);
             this.AP04_sp.Open();
             this.IsGWtoVASConnection = true;
             this.IsVAStoGWConnection = true;
@@ -868,6 +867,7 @@ namespace AP04_Gateway
         private static readonly ILog log =
           LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private String fgExePath = String.Empty;
+        private String serialPort = "COM20";
 
         /// <summary>
         /// Reads FlightGear.config when the instance is first needed. A missing file throws here
@@ -987,7 +987,7 @@ namespace AP04_Gateway
             {
                 string[] split = actual.Split(' ');
                 // Only keys already present can be overridden. Remove then Add replaces the
-                // default. exe-path is the one extra key accepted.
+                // default. exe-path and serial-port are the extra keys accepted.
                 if (settings.Remove(split[0]))
                 {
                     settings.Add(split[0], split[1]);
@@ -995,6 +995,7 @@ namespace AP04_Gateway
                 else
                 {
                     if (split[0] == "exe-path") fgExePath = split[1];
+                    else if (split[0] == "serial-port") serialPort = split[1];
                     else log.Warn(split[0] + " config parameter no recognized. IGNORED");
                 }
 
@@ -1035,6 +1036,14 @@ namespace AP04_Gateway
         public String GetExePath()
         {
             return fgExePath;
+        }
+
+        /// <summary>
+        /// The serial line to the ground station, COM20 unless the file sets serial-port.
+        /// </summary>
+        public String GetSerialPort()
+        {
+            return serialPort;
         }
         public String GetConfig()
         {

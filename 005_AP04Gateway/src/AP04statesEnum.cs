@@ -44,6 +44,11 @@ namespace AP04_Gateway
         /// <summary>
         /// 7 = HOLD autopilot mode.
         /// </summary>
-        HOLD
+        HOLD,
+
+        /// <summary>
+        /// 8 = ON_GROUND, the aircraft stands on the ground.
+        /// </summary>
+        ON_GROUND
         }
   }

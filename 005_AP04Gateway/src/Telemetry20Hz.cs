@@ -29,9 +29,9 @@ namespace AP04_Gateway
             this.uavAngles.Roll = convert.From_Degree_to_Radian(All_Chunks.Roll);
             this.uavAngles.Pitch = convert.From_Degree_to_Radian(All_Chunks.Pitch);
             this.uavAngles.Yaw = convert.From_Degree_to_Radian(All_Chunks.Yaw);
-            this.uavAcceleration.X = convert.From_Radian_to_Degree(All_Chunks.AccelerationX);
-            this.uavAcceleration.Y = convert.From_Radian_to_Degree(All_Chunks.AccelerationY);
-            this.uavAcceleration.Z = convert.From_Radian_to_Degree(All_Chunks.AccelerationZ);
+            this.uavAcceleration.X = All_Chunks.AccelerationX;
+            this.uavAcceleration.Y = All_Chunks.AccelerationY;
+            this.uavAcceleration.Z = All_Chunks.AccelerationZ;
             this.uavRateTurn.X = convert.From_Degree_to_Radian(All_Chunks.RateofTurnRoll);
             this.uavRateTurn.Y = convert.From_Degree_to_Radian(All_Chunks.RateofTurnPitch);
             this.uavRateTurn.Z = convert.From_Degree_to_Radian(All_Chunks.RateofTurnYaw);

@@ -12,13 +12,7 @@ namespace AP04_Gateway
         public float From_Degree_to_Radian(float DegreeValue)
         {
             float ReturnValue = 0;
-            // Negative angles are shifted by one full turn so the result lies in 0..2π, e.g. -90°
-            // becomes 270° and then 4.712. Only one turn is added, so values below -360 stay
-            // negative.
-            if (DegreeValue < 0)
-            {
-                DegreeValue += 360.0f;
-            }
+            // Signed angles and rates keep their sign: -10 gives -0.1745.
             ReturnValue = (float)(((DegreeValue) * 2.0f * Math.PI) / 360.0);
             return ReturnValue;
         }

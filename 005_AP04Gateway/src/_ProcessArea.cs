@@ -158,6 +158,12 @@ namespace AP04_Gateway
                             break;
 
                         case GET_SERVO_CAL:
+                            SET_SERVO_CAL cal = structures.set_servo_cal;
+                            // Only the last calibration set is kept: other servos answer zeros.
+                            if (buffer[2] == cal.ServoIndex)
+                                Answer(new GET_SERVO_CAL().Create(cal.ServoIndex, cal.minPWM, cal.ctrPWM, cal.maxPWM, (int)cal.range, cal.cfg));
+                            else
+                                Answer(new GET_SERVO_CAL().Create(buffer[2], 0, 0, 0, 0, 0));
                             break;
                     }
                     break;
@@ -197,7 +203,14 @@ namespace AP04_Gateway
                                 GlobalArea.getInstance().FPqueue.RemovePreviousWayPoint(structures.waypoint.index);
                             break;
                         
-                        case GET_WP: 
+                        case GET_WP:
+                            // The queue holds degrees; the answer carries radians, as SET_WP does.
+                            Waypoint_Queue queue = GlobalArea.getInstance().FPqueue;
+                            Waypoint wp = buffer[2] < queue.FPQueue.Count ? (Waypoint)queue.FPQueue[buffer[2]] : null;
+                            if (wp == null)
+                                Answer(new GET_WP().Create(new Waypoint(), false, buffer[2]));
+                            else
+                                Answer(new GET_WP().Create(new Waypoint(wp.target_lat * Global.DEG_TO_RAD, wp.target_lon * Global.DEG_TO_RAD, wp.target_alt), true, buffer[2]));
                             break;
 
                         case SET_RWY: 
@@ -205,7 +218,8 @@ namespace AP04_Gateway
                             GlobalArea.getInstance().runway.Actualize(structures.runway);
                             break;
 
-                        case GET_RWY: 
+                        case GET_RWY:
+                            Answer(new GET_RWY().Create(GlobalArea.getInstance().runway));
                             break;
 
                         case GOTO_WP: break;
@@ -227,13 +241,17 @@ namespace AP04_Gateway
                             structures.bearing.Actualize();
                             break;
 
-                        case GET_DIRECTION: break;
+                        case GET_DIRECTION:
+                            CurrentApParameters fix = GlobalArea.getInstance().CurrentAP04Parameters;
+                            Answer(new GET_DIRECTION().Create((float)fix.GetFixSpeed(), (float)fix.GetFixAltitude(), (float)fix.GetFixCourse()));
+                            break;
 
                         case SET_MODE:
                             structures.set_mode.Check_States(buffer);
                             break;
 
-                        case GET_MODE: 
+                        case GET_MODE:
+                            Answer(new GET_MODE().Create(GlobalArea.getInstance().ap04States.get_AP04bytemode()));
                             break;
 
                         case CLEAR_FP:
@@ -287,6 +305,17 @@ namespace AP04_Gateway
                     }
                     break;
             }
+        }
+
+        /// <summary>
+        /// Sends an answer frame (CRC + DLE/ETX) to the VAS on the serial line.
+        /// </summary>
+        private void Answer(byte[] packet)
+        {
+            byte[] frame = new _FullProcess().Create_FullPacket(packet);
+            System.IO.Ports.SerialPort port = GlobalArea.getInstance().connections.stream_GWtoVAS();
+            port.Write(frame, 0, frame.Length);
+            port.BaseStream.Flush();
         }
     }
 }

@@ -102,7 +102,10 @@ namespace AP04_Gateway
                 globalAP04GWArea.connections.OpenFlightGear();
                 globalAP04GWArea.connections.Create_GWtoVAS();
                 //RUNUP SOFTWARE function to read data from VAS object variable
-                globalAP04GWArea.connections.SerialPort_VAStoGW().DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(Run_DataReceived); //aggiungo listener alla porta VAS
+                // Mono never raises SerialPort.DataReceived, so a reader thread waits on the port instead.
+                Thread readerVAS = new Thread(() => { while (true) Run_DataReceived(null, null); });
+                readerVAS.IsBackground = true;
+                readerVAS.Start();
                 //---Time----
                 System.Timers.Timer t20hz = new System.Timers.Timer(50);
                 t20hz.Elapsed += new ElapsedEventHandler(OnT20Event);
