@@ -33,12 +33,13 @@ namespace AsterixTranscoder
             ushort cat = Convert.ToUInt16(this.data[0]);
             Array.Reverse(this.data, 1, 2);
             ushort msgLength = BitConverter.ToUInt16(this.data, 1);
-            if (msgLength > this.data.Length - 3)
+            // LEN counts the three header octets too.
+            if (msgLength < 3 || msgLength > this.data.Length)
             {
                 m = null;
                 return;
             }
-            Array.Copy(this.data, 3, this.data, 0, msgLength);
+            Array.Copy(this.data, 3, this.data, 0, msgLength - 3);
             switch (cat)
             {
                 case 21:

@@ -69,7 +69,7 @@ namespace AsterixTranscoder
 
             // Each enum ordinal is shifted into its 2-bit slot and the results are OR-ed into one
             // octet. For example, AC=2, MN=1, DC=0 gives 0x80|0x10 = 0x90.
-            byte aux1 = (byte)(Tools.GetBytes((int)ac.Value, 2, 6, 1, false)[0] | Tools.GetBytes((int)mn.Value, 2, 4, 1, false)[0] | Tools.GetBytes((int)dc.Value, 2, 2, 1, false)[0]);
+            byte aux1 = (byte)(Tools.GetBytes((int)ac.Value, 2, 6, 1, false)[1] | Tools.GetBytes((int)mn.Value, 2, 4, 1, false)[1] | Tools.GetBytes((int)dc.Value, 2, 2, 1, false)[1]);
             byte aux2 = Tools.GetBytes(positionAccuracy.Value, 4, 0, 1)[0];
 
             // Encoding produces 2 bytes, while decoding reads only the first one.

@@ -57,7 +57,7 @@ namespace AsterixTranscoder
             byte[] altitudeA = Tools.GetBytes(altitude.Value, 13, 0, IntermediateStateSelectedAltitude.ALTITUDE_RES, true);
             // This packs the SAS flag (bit 7), the source (bits 6 and 5) and the high altitude
             // bits into the first octet.
-            byte aux1 = (byte)(Tools.GetBytes(SAS.Value, 7) | Tools.GetBytes((int)source.Value, 2, 5, 1, false)[0] | altitudeA[0]);
+            byte aux1 = (byte)(Tools.GetBytes(SAS.Value, 7) | Tools.GetBytes((int)source.Value, 2, 5, 1, false)[1] | altitudeA[0]);
             data = new byte[] { aux1, altitudeA[0] };
         }
 

@@ -79,7 +79,7 @@ namespace AsterixTranscoder
             FX = (bool)p[1];
             if (FX.GetValueOrDefault())
                 secondaries.Add((DataFields)(TrajectoryIntentStatus)p[2]);
-            data = new byte[1] { (byte)(Tools.GetBytes((int)TI, 2, 6, 1, false)[0] | Tools.GetBytes(FX.Value, 0)) };
+            data = new byte[1] { (byte)(Tools.GetBytes((int)TI, 2, 6, 1, false)[1] | Tools.GetBytes(FX.Value, 0)) };
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace AsterixTranscoder
         {
             rateOfTurn = (double)p[0];
             FX = (bool)p[1];
-            data = new byte[1] { (byte)(Tools.GetBytes((double)rateOfTurn, 7, 1, RATE_TURN_RES, true)[0] | Tools.GetBytes((bool)FX, 0)) };
+            data = new byte[1] { (byte)(Tools.GetBytes((double)rateOfTurn, 7, 1, RATE_TURN_RES, true)[1] | Tools.GetBytes((bool)FX, 0)) };
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace AsterixTranscoder
             else
                 this.SPI = false;
 
-            switch ((UInt16)Tools.ProcessOctet(new Byte[1] { b[0] }, 1, 224, false))
+            switch ((UInt16)Tools.ProcessOctet(new Byte[1] { b[1] }, 1, 224, false))
             {
                 case 0x00:
                     this.atp = eATP.NO_UNIQUE_ADDRESS;
@@ -83,7 +83,7 @@ namespace AsterixTranscoder
                     break;
             }
 
-            switch ((UInt16)Tools.ProcessOctet(new Byte[1] { b[0] }, 1, 0x18, false))
+            switch ((UInt16)Tools.ProcessOctet(new Byte[1] { b[1] }, 1, 0x18, false))
             {
                 case 0x00:
                     this.arc = eARC.UNKNOWN;
@@ -116,8 +116,8 @@ namespace AsterixTranscoder
                                      Tools.GetBytes((Boolean)this.RAB, 3) |
                                      Tools.GetBytes((Boolean)this.SAA, 2) |
                                      Tools.GetBytes((Boolean)this.SPI, 1));
-            Byte secondOctet = (Byte)(Tools.GetBytes((UInt32)this.atp, 3, 5, 1)[0] |
-                                      Tools.GetBytes((UInt32)this.arc, 2, 3, 1)[0] );
+            Byte secondOctet = (Byte)(Tools.GetBytes((UInt32)this.atp, 3, 5, 1)[1] |
+                                      Tools.GetBytes((UInt32)this.arc, 2, 3, 1)[1] );
             
             this.data = new Byte[2] { firstOctet, secondOctet};
         }

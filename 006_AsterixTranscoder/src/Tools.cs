@@ -47,15 +47,12 @@ namespace AsterixTranscoder
 
             if(isTwosComplement)
             {
-                bool isNegative = (m > 127 && (octet[0] & 0x80) == 0x80)
-                    || (m > 63 && (octet[0] & 0x40) == 0x40)
-                    || (m > 31 && (octet[0] & 0x20) == 0x20)
-                    || (m > 15 && (octet[0] & 0x10) == 0x10)
-                    || (m > 7 && (octet[0] & 0x08) == 0x08)
-                    || (m > 3 && (octet[0] & 0x04) == 0x04)
-                    || (m > 1 && (octet[0] & 0x02) == 0x02);
-                if (isNegative)
-                    result = -1 * (Math.Pow(2, octet.Length) - result);
+                // The sign is the highest bit of the mask (of the whole first octet when m is 0).
+                int signBit = 0x80;
+                while (m != 0 && (m & signBit) == 0)
+                    signBit >>= 1;
+                if ((octet[0] & signBit) == signBit)
+                    result -= 2 * signBit * Math.Pow(2, 8 * (octet.Length - 1)) * resolution;
             }
 
             return result;

@@ -177,8 +177,8 @@ namespace AsterixTranscoder
 
                 l.AddRange(Tools.GetBytes((Double)trajectoryIntentAttributes[j].longitude, 24, 0, LONGITUDE_RES, true));
 
-                Byte fifthOctet = (Byte)(Tools.GetBytes((UInt32)this.trajectoryIntentAttributes[j].pointType, 4, 4, 1)[0] |
-                                         Tools.GetBytes((UInt32)this.trajectoryIntentAttributes[j].turnDirection, 2, 2, 1)[0] |
+                Byte fifthOctet = (Byte)(Tools.GetBytes((UInt32)this.trajectoryIntentAttributes[j].pointType, 4, 4, 1)[1] |
+                                         Tools.GetBytes((UInt32)this.trajectoryIntentAttributes[j].turnDirection, 2, 2, 1)[1] |
                                          Tools.GetBytes((Boolean)this.trajectoryIntentAttributes[j].TRA, 1) |
                                          Tools.GetBytes((Boolean)this.trajectoryIntentAttributes[j].TOA, 0));
                 l.Add(fifthOctet);
