@@ -107,20 +107,20 @@ namespace ADSBReceiver
                 double Heading = 0.0;
 
                 // Get message fields
-                ADSB_msg.GetTargetIdentification().GetTargetIdentification(ref Callsign);             
-                ADSB_msg.GetPositionCoordinates().GetLatitude(ref Latitude);
+                ADSB_msg.GetTargetIdentification().GetTargetIdentification(out Callsign);             
+                ADSB_msg.GetPositionCoordinates().GetLatitude(out Latitude);
                 // Published positions are in radians; the CAT21 fields are read in degrees, so
                 // 40.0 degrees becomes about 0.698 rad.
                 Latitude = Latitude * (Math.PI / 180.0);
-                ADSB_msg.GetPositionCoordinates().GetLongitude(ref Longitude);
+                ADSB_msg.GetPositionCoordinates().GetLongitude(out Longitude);
                 Longitude = Longitude * (Math.PI / 180.0);
-                ADSB_msg.GetGeometricAltitude().GetGeometricAltitude(ref Altitude);
+                ADSB_msg.GetGeometricAltitude().GetGeometricAltitude(out Altitude);
                 // Geometric altitude arrives in feet; 0.3048 converts it to metres, so 10000 ft
                 // becomes 3048 m.
                 Altitude = Altitude * 0.3048;
                 // Heading is passed on unconverted, so it stays in the units the CAT21 field
                 // gives, unlike latitude and longitude.
-                ADSB_msg.GetMagneticHeading().GetMagneticHeading(ref Heading);
+                ADSB_msg.GetMagneticHeading().GetMagneticHeading(out Heading);
 
                 // Fields left unread by a getter keep their defaults of empty and 0.0.
                 IADSB.IADSB toSend = new IADSB.IADSB(Callsign, Latitude, Longitude, Altitude, Heading);

@@ -217,8 +217,8 @@ namespace ADSBTransmitter
                     // the airspeed and heading above.
                     ADSB_msg.SetGroundVector(GlobalArea.Speed.Ind_speed / 1852, GlobalArea.Angles.Yaw * 180 / Math.PI);
                     ADSB_msg.SetTargetIdentification(UAVPlate);
-                    ADSB_msg.SetTargetStatus(TargetStatus.eTargetStatus.NORMAL_OPERATING);
-                    ADSB_msg.SetEmitterCategory(EmitterCategory.eEmitterCategory.UNMANNED_AERIAL_VEHICLE);
+                    ADSB_msg.SetTargetStatus(TargetStatus.eTargetStatus.NO_EMERGENCY_NOT_REPORTED);
+                    ADSB_msg.SetEmitterCategory(EmitterCategory.eEmitterCategory.UAV);
 
                     eDEPManager.UdpManager.GetInstance().SendTo(ADSB_msg.CreateMessage());
                 }

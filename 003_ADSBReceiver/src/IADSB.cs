@@ -1,0 +1,30 @@
+using System;
+
+namespace IADSB
+{
+    /// <summary>
+    /// An ADS-B report as ADSBReceiverService publishes it in the variable "ADSBMessage":
+    /// latitude and longitude in radians, altitude in metres, heading as the CAT21 magnetic heading.
+    /// Public fields and a parameterless constructor, so the container's coder can carry it.
+    /// </summary>
+    [Serializable]
+    public class IADSB
+    {
+        public string Callsign;
+        public double Latitude;
+        public double Longitude;
+        public double Altitude;
+        public double Heading;
+
+        public IADSB() { }
+
+        public IADSB(string callsign, double latitude, double longitude, double altitude, double heading)
+        {
+            this.Callsign = callsign;
+            this.Latitude = latitude;
+            this.Longitude = longitude;
+            this.Altitude = altitude;
+            this.Heading = heading;
+        }
+    }
+}
