@@ -57,11 +57,7 @@ namespace FlightPlanMonitor
                 if (this.leg.destination.latitude.AsDouble().ToString() != this.txtDestLatitude.Text ||
                         this.leg.destination.longitude.AsDouble().ToString() != this.txtDestLongitude.Text ||
                         this.leg.destination.speed.ToString() != this.txtDestSpeed.Text ||
-                        this.leg.destination.altitude.ToString() != this.txtDestAltitude.Text || 
-                        this.leg.destination.latitude.AsDouble().ToString() != String.Empty||
-                        this.leg.destination.longitude.AsDouble().ToString() != String.Empty||
-                        this.leg.destination.speed.ToString() != String.Empty ||
-                        this.leg.destination.altitude.ToString() != String.Empty)
+                        this.leg.destination.altitude.ToString() != this.txtDestAltitude.Text)
                 {
                     try
                     {
@@ -197,6 +193,8 @@ namespace FlightPlanMonitor
                     {
                         lat = fix.Lat.AsDouble();
                         lon = fix.Lon.AsDouble();
+                        this.txtDestLatitude.Text = lat.ToString();
+                        this.txtDestLongitude.Text = lon.ToString();
                     }
                 }
             }
@@ -236,8 +234,8 @@ namespace FlightPlanMonitor
             // Unsubscribing first keeps later map clicks from overwriting these fields.
             ExchangeArea.getInstance().FPMoMapScreen.uCmapControl.MapMouseDown-=new EventHandler(uCmapControl_MapMouseDown);
             
-            this.txtDestLatitude.Text = ((MapControl.MapMouseDownEventArgs)e).latitude.ToString();
-            this.txtDestLongitude.Text = ((MapControl.MapMouseDownEventArgs)e).longitude.ToString();
+            this.txtDestLatitude.Text = ((IcarusControls.WPF.MapControl.MapMouseDownEventArgs)e).latitude.ToString();
+            this.txtDestLongitude.Text = ((IcarusControls.WPF.MapControl.MapMouseDownEventArgs)e).longitude.ToString();
 
             // Setting the text boxes already raises Content_Change through TextChanged; this call
             // adds one more notification after both coordinates are set.

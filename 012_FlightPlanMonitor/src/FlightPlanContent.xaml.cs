@@ -43,6 +43,25 @@ namespace FlightPlanMonitor
 				this.Send_Goto();
 			}
 		}
+		private void btmSendUpdate_Click(object sender, RoutedEventArgs e)
+		{
+			if(this.flightPlan!=null && MessageBox.Show("Send current Update","Confirm FlightPlan Update",MessageBoxButton.YesNo)==MessageBoxResult.Yes)
+				ExchangeArea.getInstance().container.EventFired(UAV_PLATE + ".UpdateXML", this.Generate_StringUpdate());
+		}
+		private void btmSkip_Click(object sender, RoutedEventArgs e)
+		{
+			if(this.flightPlan!=null && MessageBox.Show("Skip current leg?","Confirm Skip Current Leg",MessageBoxButton.YesNo)==MessageBoxResult.Yes)
+				ExchangeArea.getInstance().container.EventFired(UAV_PLATE + ".Skip", this.flightPlan);
+		}
+		private void cmbGoto_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+		    try
+		    {
+		    Leg leg=this.flightPlan.FindLeg(this.cmbGoto.SelectedItem as string);
+		    this.Update_LegPreview(leg);
+		    this.Select_LegInMap(leg.id);
+		    }catch{}
+		}
 		#region Flight plan Map
 		/// <summary>
 		/// The sender carries the clicked leg id as a string; any lookup failure is swallowed so a

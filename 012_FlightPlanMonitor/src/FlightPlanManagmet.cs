@@ -186,9 +186,10 @@ namespace FlightPlanMonitor {
         private void FlightPlanXMLStatus(int code) {
             // ACK codes are read by their last two digits: 00 means success, 99 means pending,
             // anything else means failure. For example, 100 marks the plan as sent, 199 and 101 do
-            // not. The update-layer click handler is attached on every success code received.
+            // not. The update-layer click handler is attached once, however many success codes come.
             if (code%100==0) {
                 isFlightPLanSended=true;
+                area.Up_updateLayer.Leg_MouseClick-=new EventHandler(Up_updateLayer_Leg_MouseClick);
                 area.Up_updateLayer.Leg_MouseClick+=new EventHandler(Up_updateLayer_Leg_MouseClick);
             } else if (code%100==99) {
                 isFlightPLanSended=false;

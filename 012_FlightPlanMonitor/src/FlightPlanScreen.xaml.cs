@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Marea.Eventing.Messages;
-using Marea.Eventing.Publishing;
-using Marea.Eventing.Serialization;
 using Marea;
 using FlightPlan;
 using log4net;

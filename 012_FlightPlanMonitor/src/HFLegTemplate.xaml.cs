@@ -32,8 +32,8 @@ namespace FlightPlanMonitor
 			if(leg.prev!=null)
 			this.lblPrev.Content=leg.prev.id;
 
-			cmbDirection.Items.Add(FlightPlan.Leg.TurnDir.CounterClockwise);
-			cmbDirection.Items.Add(FlightPlan.Leg.TurnDir.Clockwise);
+			cmbDirection.Items.Add(FlightPlan.Leg.TurnDir.Left);
+			cmbDirection.Items.Add(FlightPlan.Leg.TurnDir.Right);
 			// Selecting the current direction here means cmbDirection.SelectedItem is not null
 			// later, unless the leg's direction is neither of the two items.
 			cmbDirection.SelectedItem=leg.direction;

@@ -233,15 +233,14 @@ namespace FlightPlanMonitor
 
         private void mIZoomToFP_Click(object sender, RoutedEventArgs e)
         {
-            // The box comes back in degrees and is converted to map points before zooming. It is
-            // passed as [1], [0] into ZoomToBoundiBox, so keep that order when changing either
-            // call.
+            // The box comes back in degrees and is converted to map points before zooming; the
+            // corners go in as [0], [1], as when a plan is loaded.
             Point[] boundibox = FlightPlanHelper.GetFlightPlanBoundiBox(ExchangeArea.getInstance().FP_CurrentFlightPlan);
             // This goes through ExchangeArea's FPMoMapScreen rather than this window, so it acts
             // on whichever MapScreen is registered there.
             boundibox[0] = ExchangeArea.getInstance().FPMoMapScreen.uCmapControl.Coordinates.GePointFromDegrees(boundibox[0]);
             boundibox[1] = ExchangeArea.getInstance().FPMoMapScreen.uCmapControl.Coordinates.GePointFromDegrees(boundibox[1]);
-            ExchangeArea.getInstance().FPMoMapScreen.uCmapControl.ZoomToBoundiBox(boundibox[1], boundibox[0]);
+            ExchangeArea.getInstance().FPMoMapScreen.uCmapControl.ZoomToBoundiBox(boundibox[0], boundibox[1]);
             // The graph is redrawn from the same current flight plan after the zoom.
             ExchangeArea.getInstance().FPMoMapScreen.graphFP.PrintGraph(ExchangeArea.getInstance().FP_CurrentFlightPlan);
         }
