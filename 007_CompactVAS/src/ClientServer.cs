@@ -3,6 +3,7 @@ using System.Text;
 using System.Threading;
 using System.Net;
 using System.Net.Sockets;
+using System.Xml;
 
 
 
@@ -100,6 +101,22 @@ namespace CompactVAS
             else return null;
         }
 
+        /// <summary>
+        /// Stops the telemetry listener and closes both directions, so that a later Run can open
+        /// them again.
+        /// </summary>
+        public void Close()
+        {
+            if (ListentoFG != null) ListentoFG.Stop();
+            if (ClientTelem != null) ClientTelem.Close();
+            clientAutopilotFG1.Close();
+            clientAutopilotFG2.Close();
+            clientAutopilotFG1 = new UdpClient();
+            clientAutopilotFG2 = new UdpClient();
+            IsFGtoGWConnection = false;
+            IsGWtoFGConnection = false;
+        }
+
         public void OpenFlightGear()
         {
            
@@ -109,7 +126,11 @@ namespace CompactVAS
             // name. Telemetry goes out at 5 Hz, autopilot input arrives at 20 Hz and control input
             // at 50 Hz.
             openfg.StartInfo.Arguments = "--fg-root=c:\\PROGRA~1\\FlightGear\\data --fg-scenery=c:\\PROGRA~1\\FlightGear\\data\\Scenery;c:\\PROGRA~1\\FlightGear\\scenery --aircraft=j3cub --control=keyboard --disable-intro-music --disable-random-objects --disable-sound --enable-hud --enable-anti-alias-hud --disable-ai-models --lon=2.0634406 --lat=41.837307 --altitude=5000 --heading=60 --vc=100 --enable-clouds3d --geometry=800x600 --timeofday=noon --httpd=5500 --generic=socket,out,5,localhost,5582,tcp,telemetryGPS --generic=socket,in,20,localhost,5554,udp,autopilot --generic=socket,in,50,localhost,5555,udp,control";
-            openfg.StartInfo.FileName = "C:\\Program Files\\FlightGear\\bin\\win32\\fgfs.exe";
+            // The simulator's program is the fgfs setting in CompactVASSettings.xml, read from the
+            // working directory.
+            XmlDocument settings = new XmlDocument();
+            settings.Load("CompactVASSettings.xml");
+            openfg.StartInfo.FileName = settings.SelectSingleNode("/CompactVASSettings/fgfs").InnerText;
             openfg.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Maximized;
 
             // Start returns without waiting for the simulator to load. Create_FGtoGW then waits
@@ -199,7 +220,10 @@ namespace CompactVAS
 
             navigationPeriod.Enabled = true;
 
-            // Polls DataAvailable without blocking. This loop never exits.
+            // Polls DataAvailable without blocking. This loop never exits: Stop aborts the thread,
+            // and the timer stops with it.
+            try
+            {
             while (true)  
             {    
                 
@@ -209,6 +233,8 @@ namespace CompactVAS
                    
                    } 
             }
+            }
+            finally { navigationPeriod.Stop(); }
             
 
 

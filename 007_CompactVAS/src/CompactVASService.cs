@@ -57,7 +57,13 @@ namespace CompactVAS
              // created in Start.
              th.Abort();
 
-          
+            // Frees what the chosen mode opened: the simulator links, then, once the thread has
+            // ended, the recording and the replayed file.
+            GlobalArea GA = GlobalArea.getInstance();
+            GA.connections.Close();
+            th.Join();
+            if (GA.telemetrywriter != null) GA.telemetrywriter.Close();
+            if (GA.telemetryreader != null) GA.telemetryreader.Close();
 
             log.Info("Virtual Autopilot Service stopped");
             return true;
@@ -211,17 +217,19 @@ namespace CompactVAS
             service provide*/
         public ServiceDescription GetDescription()
         {
-            // Declares the two variables this service publishes, so other services can discover
+            // Declares the three variables this service publishes, so other services can discover
             // them.
             ServiceDescription desc = new ServiceDescription();
             desc.Name = "CompactVAS Service";
             desc.Description = "This service provides position information.";
             // Variables
-            desc.Variables = new VariableDescription[2];
+            desc.Variables = new VariableDescription[3];
             desc.Variables[0] = new VariableDescription();
             desc.Variables[0].Name = "ECEPL.uavposition";
             desc.Variables[1] = new VariableDescription();
             desc.Variables[1].Name = "ECEPL.uavangles";
+            desc.Variables[2] = new VariableDescription();
+            desc.Variables[2].Name = "ECEPL.vasstate";
        
             return desc;
         }

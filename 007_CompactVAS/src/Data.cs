@@ -71,6 +71,7 @@ namespace CompactVAS
                     //---TESTING CLOCKS---//
                     telemetrywriter.WriteLine(Environment.TickCount + "/uavposition/" + GA.latitude.ToString() + " " + GA.longitude.ToString() + " " + ((float)GA.altitude).ToString() + " " + "0");
                     telemetrywriter.WriteLine(Environment.TickCount + "/uavangles/" + GA.roll.ToString() + " " + GA.pitch.ToString() + " " + GA.yaw.ToString());
+                    telemetrywriter.Flush();
                     break;
             
             }

@@ -48,7 +48,8 @@ namespace CompactVAS
             {
                 case 2:
 
-                    FCSGMaths.SGCourseAndDistance(GlobalArea.getInstance().latitude, GlobalArea.getInstance().longitude, GlobalArea.getInstance().altitude, nextWP.latitude, nextWP.longitude, out course, out Distance);
+                    // The position is kept in radians and the queued waypoints in degrees.
+                    FCSGMaths.SGCourseAndDistance(GlobalArea.getInstance().latitude * 180 / Math.PI, GlobalArea.getInstance().longitude * 180 / Math.PI, GlobalArea.getInstance().altitude, nextWP.latitude, nextWP.longitude, out course, out Distance);
 
                     // Inside the fly-by distance the waypoint counts as reached. Its id_ref is its
                     // queue slot, so the next tick searches past it, and this tick's targets stay

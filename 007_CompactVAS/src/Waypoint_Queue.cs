@@ -196,8 +196,8 @@ namespace CompactVAS
             double deltachange= 0;
 
             //angulo entre la recta WP1->aircraft y wp1->wp2
-            double v11 = (wp1.latitude - GlobalArea.getInstance().latitude);
-            double v12 = (wp1.longitude - GlobalArea.getInstance().longitude);
+            double v11 = (wp1.latitude - GlobalArea.getInstance().latitude * 180 / Math.PI);
+            double v12 = (wp1.longitude - GlobalArea.getInstance().longitude * 180 / Math.PI);
             double  v21= (wp2.latitude - wp1.latitude);
             double  v22= (wp2.longitude - wp1.longitude);
             deltachange = Math.Acos((v11 * v21 + v12 * v22) / 
@@ -269,7 +269,7 @@ namespace CompactVAS
 
                     double Course;
                     double Distance;
-                    FCSGMaths.SGCourseAndDistance(GlobalArea.getInstance().latitude, GlobalArea.getInstance().longitude, GlobalArea.getInstance().altitude, wpNext.latitude, wpNext.longitude, out Course, out Distance);
+                    FCSGMaths.SGCourseAndDistance(GlobalArea.getInstance().latitude * 180 / Math.PI, GlobalArea.getInstance().longitude * 180 / Math.PI, GlobalArea.getInstance().altitude, wpNext.latitude, wpNext.longitude, out Course, out Distance);
 
                     // A follower closer than 300 m is treated as absent.
                     if (Distance <300)
