@@ -559,7 +559,7 @@ namespace Marea.FileProtocol
         public bool PublisherEquals(TransportAddress control) 
         {
             // Comparing through the producer means the producer type decides what counts as equal.
-            return master.Equals((object)control);  //convoluted but this way equality comes from the producer class
+            return master.Equals(links.IsLocalNetwork(control) ? new RemoteFileProducer(control) : new GatewayFileProducer(control));
         }
 
 
@@ -594,7 +594,7 @@ namespace Marea.FileProtocol
         {
             Stop();
             Data.Close();
-            File.Delete(DataPath);
+            System.IO.File.Delete(DataPath);
             log.Debug("Aborted incoming transfer " + transferName + " with ID " + ProductID);
         }
 
