@@ -129,6 +129,7 @@ namespace FlightGear
             double speedUp = num("speed-up", 1);
 
             Socket input = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            input.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
             try { input.Bind(new IPEndPoint(IPAddress.Loopback, apPort)); }
             catch (SocketException) { Console.Error.WriteLine("FlightGear stand-in: port " + apPort + " taken, another simulator runs"); return 1; }
             Socket output = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
