@@ -60,9 +60,9 @@ namespace VirtualAutopilot.FlightGear
         //Sends the message containing the desired autopilot lock mode and test values.
         public void SendAutopilot()
         {
-            // Field order matters: three lock mode strings come first, then eight hold values and
-            // a trailing zero, the four control inputs, then the line separator. The receiving side reads fields by
-            // position, so reordering these calls shifts every value.
+            // Field order matters: three lock mode strings come first, then eight hold values, a
+            // trailing zero and the four control inputs, then the line separator. The receiving
+            // side reads fields by position, so reordering these calls shifts every value.
             FGMessage msg = new FGMessage();
             msg.AddString(this.headLock);
             msg.AddString(this.spLock);

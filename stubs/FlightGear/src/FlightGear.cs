@@ -69,6 +69,12 @@ namespace FlightGear
                             : AltLock == "" ? 0 : Math.Max(-20, Math.Min(20, (AltitudeHold - Alt) * 0.2));
                 targetIas = SpeedLock == "" ? Ias : SpeedHold;
             }
+            if (Alt <= 0)
+            {
+                // On the ground it rolls straight and leaves the ground at 60 kt.
+                targetRoll = 0;
+                if (Ias < 60) targetClimb = Math.Min(0, targetClimb);
+            }
             double oldRoll = Roll, oldPitch = Pitch, oldHeading = Heading;
             Roll += Math.Max(-15 * dt, Math.Min(15 * dt, targetRoll - Roll));
             Accel = Math.Max(-3, Math.Min(3, (targetIas - Ias) * 0.5));
