@@ -22,10 +22,10 @@ namespace Tests.FPManagerTests
         [ClassInitialize]
         public static void Generate(TestContext context)
         {
-            using (Stream s = File.OpenRead("FlightPlanManagerConfiguration.xml"))
+            using (Stream s = File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FlightPlanManagerConfiguration.xml")))
                 FlightPlanManager.FlightPlanManagerService.ReadConfigurationFromFile(s);
             XMLFPParser parser = new XMLFPParser();
-            parser.SetContent(File.ReadAllText(Path.Combine("FlightPlanManager", "MultiStagePlan.xml")));
+            parser.SetContent(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FlightPlanManager", "MultiStagePlan.xml")));
             plan = parser.Parse();
             // Condition C1 = 0 takes the intersection into the loop around the hold.
             Updater.UpdateCondition("C1", 0, plan);

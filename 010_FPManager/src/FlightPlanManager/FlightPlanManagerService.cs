@@ -228,22 +228,20 @@ namespace FlightPlanManager
             description.Name = "Flight Plan Manager Service";
 			description.Description = "This service logs in console the GPS position of the aircraft (implemented with events).";
 
-			description.Events = new EventDescription[4];
+			// ClearVAS is the VAS's function, which this service calls: the container publishes
+			// what is listed here, and a ClearVAS listed here would be served by this service.
+			description.Events = new EventDescription[3];
 			description.Events[0] = new EventDescription();
             description.Events[0].Name = PLATE_NUM + "newWp";
 			description.Events[0].Description = "Contains the waypoint information";
 
 			description.Events[1] = new EventDescription();
-            description.Events[1].Name = PLATE_NUM + "ClearVAS";
-			description.Events[1].Description = "Clear VAS queue";
+            description.Events[1].Name = PLATE_NUM + "FlightPlanManagerACK";
+			description.Events[1].Description = "Flight Plan Manager error messages.";
 
 			description.Events[2] = new EventDescription();
-            description.Events[2].Name = PLATE_NUM + "FlightPlanManagerACK";
-			description.Events[2].Description = "Flight Plan Manager error messages.";
-
-			description.Events[3] = new EventDescription();
-            description.Events[3].Name = PLATE_NUM + "CurrentLeg";
-			description.Events[3].Description = "Execution of a new leg/stage has started.";
+            description.Events[2].Name = PLATE_NUM + "CurrentLeg";
+			description.Events[2].Description = "Execution of a new leg/stage has started.";
 
             description.Functions = new FunctionDescription[1];
             description.Functions[0] = new FunctionDescription();
