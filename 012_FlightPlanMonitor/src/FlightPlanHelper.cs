@@ -10,9 +10,10 @@ namespace FlightPlanMonitor
     public static class FlightPlanHelper
     {
         /// <summary>
-        /// The legs flown from the first initial leg, following Next across stages. It stops at the
-        /// end of the plan, at an intersection still waiting for its condition, or where a loop comes
-        /// back to a leg already listed.
+        /// The legs flown from the first initial leg, following Next across stages; an intersection
+        /// whose condition has a result goes on by the leg that result picks, as the manager's
+        /// generator does. It stops at the end of the plan or where a loop comes back to a leg
+        /// already listed.
         /// </summary>
         public static List<Leg> GetPath(FlightPlan.FlightPlan fp)
         {
@@ -21,7 +22,11 @@ namespace FlightPlanMonitor
             while (leg != null && !path.Contains(leg))
             {
                 path.Add(leg);
-                leg = leg.Next;
+                IntersectionLeg il = leg as IntersectionLeg;
+                if (il != null && il.nextCond != null && il.nextCond.HasResult() && leg.stage.GetIndexOfFinal(leg) < 0)
+                    leg = il.nextList[il.nextCond.GetResult()];
+                else
+                    leg = leg.Next;
             }
             return path;
         }
