@@ -1,5 +1,4 @@
 using System.Windows;
-using MareaInterface;
 
 namespace FlightMonitor
 {

@@ -7,8 +7,6 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using System.Windows.Controls.Primitives;
-using MareaInterface;
-using USAL.LogInterface;
 using IcarusControls.WPF;
 using VirtualAutopilotInterface;
 

@@ -1,6 +1,5 @@
 using IcarusControls.WPF;
 using VirtualAutopilotInterface;
-using USAL.ExchangeInformation;
 
 namespace FlightMonitor
 {

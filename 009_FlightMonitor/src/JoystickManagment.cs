@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Threading;
 using System.Collections.Generic;
 using IcarusControls.WPF;
-using MareaInterface;
 using VirtualAutopilotInterface;
 using JoystickInterface;
 using System.Windows;
@@ -103,7 +102,6 @@ namespace FlightMonitor
             {
                 if (this.isAvailable)
                     this.timer = new Timer(new TimerCallback(Tick), null, 1000, 250);
-                this.timer.Dispose();
                 this.area.UpdateComponentStatus(Alarms.Joystick, 100);
                 return true;
             }

@@ -1,5 +1,4 @@
 using IcarusControls.WPF;
-using USAL.ExchangeInformation;
 using System.Windows.Controls;
 
 namespace FlightMonitor

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows;
 
 using IcarusControls.WPF;
-using IcarusControls.WPF.Gauges;
 using BruTile.Web;
 using IcarusControls.WPF.MapControl;
 using FlightMonitor.ControlsManagment;

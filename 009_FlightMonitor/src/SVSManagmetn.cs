@@ -1,6 +1,4 @@
 using System;
-using USAL.ExchangeInformation;
-using MareaInterface;
 using IcarusControls.WPF.SVS;
 using System.Windows;
 using System.Windows.Threading;

@@ -1,7 +1,5 @@
 using System;
-using USAL.ExchangeInformation;
 using IcarusControls.WPF;
-using MareaInterface;
 using System.Windows.Controls;
 using VirtualAutopilotInterface;
 

@@ -17,11 +17,14 @@ namespace Tests
             if (System.Type.GetType("System.Windows.Window, PresentationFramework") != null)
                 Assert.Inconclusive("WPF is installed here: the service would open its window.");
             string folder = ContainerTests.NewFolder("<startup><service name=\"FlightPlanMonitorService\" start=\"true\"/>" +
-                "<service name=\"StartProbe\" start=\"true\"/></startup>");
+                "<service name=\"FlightMonitorService\" start=\"true\"/><service name=\"StartProbe\" start=\"true\"/></startup>");
             string output = ContainerTests.Finish(ContainerTests.StartMarea(folder), "1\nq\n");
             StringAssert.Contains(output, "StartProbe [started]");
             string log = File.ReadAllText(Path.Combine(folder, "marea.log"));
             StringAssert.Contains(log, "Cannot found service: FlightPlanMonitorService");
+            // The flight monitor's service loads; its Start logs that the windows cannot open.
+            StringAssert.Contains(output, "FlightMonitor Service [stopped]");
+            StringAssert.Contains(log, "FlightMonitor cannot start");
         }
     }
 }
