@@ -10,6 +10,13 @@ namespace Tests.AP04Gateway
     [TestClass]
     public class FrameCodecTest
     {
+        /// <summary>
+        /// The simulator's telemetry line, fields 0-27: roll -10, pitch 5, yaw 90 deg; accelerations
+        /// 0.1 0.2 9.8; rates -10 0 1 deg/s; controls; time 12.5 s; lat 41.6, lon -0.9, alt 300; velocity
+        /// 10 0 0; IAS 50, TAS 52; wind 1 2 0; autopilot mode 0; altitude above ground 0.
+        /// </summary>
+        const string Telemetry = "-10\t5\t90\t0.1\t0.2\t9.8\t-10\t0\t1\t0\t0\t0\t0\t0\t12.5\t41.6\t-0.9\t300\t10\t0\t0\t50\t52\t1\t2\t0\t0\t0\n";
+
         [TestMethod]
         public void FrameCarriesStandardCrcAndEscapesDle()
         {
@@ -22,12 +29,23 @@ namespace Tests.AP04Gateway
             CollectionAssert.AreEqual(expected, new _FullProcess().Create_FullPacket(payload));
         }
 
-        /// <summary>The 5 Hz frame at the offsets the VAS decoder reads (020 Telemetry5Hz).</summary>
+        /// <summary>
+        /// The 20 Hz and 5 Hz frames at the offsets the VAS decoders read (020 Telemetry20Hz, Telemetry5Hz):
+        /// angles and rates in radians with their sign, accelerations as the simulator gives them.
+        /// </summary>
         [TestMethod]
-        public void Telemetry5HzEncodesPositionSpeedsAndTime()
+        public void TelemetryEncodesAtTheDecodersOffsets()
         {
             Parameters p = new Parameters();
-            p.Create(GatewayTest.Telemetry.Split('\t'));
+            p.Create(Telemetry.Split('\t'));
+            byte[] t20 = new Telemetry20Hz().Create(p);
+            Assert.AreEqual(82, t20.Length);
+            float[] values = Enumerable.Range(0, 9).Select(i => BitConverter.ToSingle(t20, 2 + 4 * i)).ToArray();
+            float rad = (float)(Math.PI / 180);
+            float[] expected = { -10 * rad, 5 * rad, 90 * rad, 0.1f, 0.2f, 9.8f, -10 * rad, 0f, 1 * rad };
+            for (int i = 0; i < 9; i++) Assert.AreEqual(expected[i], values[i], 1e-6f, "field " + i);
+            Assert.AreEqual(12500, BitConverter.ToInt32(t20, 78));
+
             byte[] f = new Telemetry5aHz().Create(p);
             Assert.AreEqual(50, f.Length);
             CollectionAssert.AreEqual(new byte[] { 0xA5, 0x09 }, f.Take(2).ToArray());

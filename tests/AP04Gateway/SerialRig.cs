@@ -13,16 +13,13 @@ namespace Tests.AP04Gateway
     /// <summary>
     /// Runs a program of bin/ as a user would: in its own working folder, on an X server (Xvfb), with a
     /// socat pty pair as the serial cable (the other end is socat's stdin/stdout here) and the modem-line
-    /// stand-in (stubs/SerialLines) preloaded. The test plays the simulator on two UDP ports of 127.0.0.1.
+    /// stand-in (stubs/SerialLines) preloaded. FlightGear.config there starts the simulator stand-in
+    /// (bin/FlightGear.exe) on two free UDP ports of 127.0.0.1.
     /// </summary>
     sealed class SerialRig : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "ap04rig-" + Guid.NewGuid().ToString("N"));
         public readonly string SerialLink;
-        public readonly int TelemetryPort;
-        public readonly UdpClient Simulator = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-        public int AutopilotPort { get { return ((IPEndPoint)Simulator.Client.LocalEndPoint).Port; } }
-        public string Telemetry;
         public string Output { get { lock (output) return output.ToString(); } }
 
         readonly List<Process> processes = new List<Process>();
@@ -30,16 +27,11 @@ namespace Tests.AP04Gateway
         readonly StringBuilder output = new StringBuilder();
         readonly string display, preload;
         readonly Process socat;
-        volatile bool stop;
 
         public SerialRig()
         {
             Directory.CreateDirectory(Folder);
             SerialLink = Path.Combine(Folder, "serial");
-            UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-            TelemetryPort = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-            probe.Close();
-            Simulator.Client.ReceiveTimeout = 500;
 
             preload = Path.Combine(Folder, "serial_lines.so");
             Run("gcc", "-shared -fPIC -o " + preload + " " + Path.Combine(Root, "stubs", "SerialLines", "serial_lines.c") + " -ldl").WaitForExit();
@@ -52,21 +44,20 @@ namespace Tests.AP04Gateway
             new Thread(() => ReadSerial(socat.StandardOutput.BaseStream)) { IsBackground = true }.Start();
             for (int i = 0; i < 100 && !File.Exists(SerialLink); i++) Thread.Sleep(100);
 
-            new Thread(SendTelemetry) { IsBackground = true }.Start();
+            File.WriteAllText(Path.Combine(Folder, "FlightGear.config"), "origin AIR\nexe-path " + Path.Combine(Root, "bin", "FlightGear.exe") +
+                "\ntelemetry-port " + FreePort() + "\nautopilot-port " + FreePort() + "\nfg-ip 127.0.0.1\nlat 41.66\nlon -1.0\naltitude 3000\nvc 100\nserial-port " + SerialLink + "\n");
+        }
+
+        static int FreePort()
+        {
+            using (UdpClient probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                return ((IPEndPoint)probe.Client.LocalEndPoint).Port;
         }
 
         /// <summary>The worktree root: tests/bin/ is two levels below it.</summary>
         public static string Root
         {
             get { return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..")); }
-        }
-
-        /// <summary>Writes the gateway's FlightGear.config for this rig; exe-path starts the simulator.</summary>
-        public void WriteConfig(string exePath)
-        {
-            File.WriteAllText(Path.Combine(Folder, "FlightGear.config"),
-                "origin ONGROUND\ntelemetry-port " + TelemetryPort + "\nautopilot-port " + AutopilotPort +
-                "\nfg-ip 127.0.0.1\nexe-path " + exePath + "\nserial-port " + SerialLink + "\n");
         }
 
         /// <summary>Starts bin/&lt;program&gt; under mono in the rig's folder.</summary>
@@ -92,17 +83,6 @@ namespace Tests.AP04Gateway
             Process p = Process.Start(info);
             processes.Add(p);
             return p;
-        }
-
-        void SendTelemetry()
-        {
-            while (!stop)
-            {
-                string line = Telemetry;
-                if (line != null)
-                    Simulator.Send(Encoding.ASCII.GetBytes(line), line.Length, new IPEndPoint(IPAddress.Loopback, TelemetryPort));
-                Thread.Sleep(50);
-            }
         }
 
         void ReadSerial(Stream stream)
@@ -171,23 +151,6 @@ namespace Tests.AP04Gateway
             throw new TimeoutException("no " + what + " frame on the serial line\n" + Output);
         }
 
-        /// <summary>Receives the simulator's autopilot lines until one matches, for at most a minute.</summary>
-        public string[] WaitAutopilot(Func<string[], bool> match, string what)
-        {
-            IPEndPoint from = null;
-            DateTime end = DateTime.UtcNow.AddMinutes(1);
-            while (DateTime.UtcNow < end)
-            {
-                try
-                {
-                    string[] fields = Encoding.ASCII.GetString(Simulator.Receive(ref from)).TrimEnd('\n').Split('\t');
-                    if (match(fields)) return fields;
-                }
-                catch (SocketException) { }
-            }
-            throw new TimeoutException("no autopilot line " + what + "\n" + Output);
-        }
-
         static void Assert(bool condition, string message)
         {
             if (!condition) throw new InvalidOperationException(message);
@@ -195,12 +158,10 @@ namespace Tests.AP04Gateway
 
         public void Dispose()
         {
-            stop = true;
             for (int i = processes.Count - 1; i >= 0; i--)
             {
                 try { if (!processes[i].HasExited) processes[i].Kill(); processes[i].WaitForExit(5000); } catch (InvalidOperationException) { }
             }
-            Simulator.Close();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }

@@ -8,6 +8,8 @@
 // Telemetry line (tab separated, '.' decimals, ends in '\n'): 0-2 roll, pitch, heading deg; 3-5 accelerations
 // ft/s2; 6-8 roll, pitch, yaw rates deg/s; 9-13 unused; 14 simulated time s; 15 lat deg; 16 lon deg; 17 altitude ft;
 // 18-20 speed north, east, down ft/s; 21 IAS kt; 22 TAS kt; 23-25 wind north, east, down (calm).
+// The AP04 gateway's protocol (005) adds 26 autopilot mode (1 while a lock is on, else 0) and 27 altitude above
+// ground ft (flat ground at 0).
 // Autopilot line: heading lock, speed lock, altitude lock (empty = off), then heading bug, AGL hold, altitude hold,
 // AoA hold, pitch hold, speed hold, true heading, vertical speed, 0, and optionally aileron, elevator, rudder,
 // throttle (-1..1, throttle 0..1) that fly it by hand while all three locks are off.
@@ -152,7 +154,14 @@ namespace FlightGear
             {
                 Thread.Sleep(1000 / hz);
                 string line;
-                lock (gate) { ac.Step(speedUp / hz); line = Aircraft.Line(ac.Telemetry()); }
+                lock (gate)
+                {
+                    ac.Step(speedUp / hz);
+                    List<double> fields = ac.Telemetry();
+                    fields.Add(ac.HeadLock == "" && ac.SpeedLock == "" && ac.AltLock == "" ? 0 : 1);
+                    fields.Add(ac.Alt);
+                    line = Aircraft.Line(fields);
+                }
                 try { output.Send(Encoding.ASCII.GetBytes(line)); }
                 catch (SocketException) { refused++; }
             }
