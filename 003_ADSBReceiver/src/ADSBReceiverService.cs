@@ -38,7 +38,8 @@ namespace ADSBReceiver
             // Start main thread
             th = new System.Threading.Thread(new System.Threading.ThreadStart(Run));
             // Run blocks on each receive, so it runs on its own thread to let Start return to the
-            // container.
+            // container. It never leaves its loop, so it must not keep the process alive on quit.
+            th.IsBackground = true;
             th.Start();
 
             return true;
