@@ -34,12 +34,12 @@ namespace AsterixTranscoder
             Array.Reverse(this.data, 1, 2);
             ushort msgLength = BitConverter.ToUInt16(this.data, 1);
             // LEN counts the three header octets too.
-            if (msgLength < 3 || msgLength > this.data.Length)
+            if (msgLength > this.data.Length)
             {
                 m = null;
                 return;
             }
-            Array.Copy(this.data, 3, this.data, 0, msgLength - 3);
+            Array.Copy(this.data, 3, this.data, 0, this.data.Length - 3);
             switch (cat)
             {
                 case 21:
