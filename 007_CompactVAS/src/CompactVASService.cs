@@ -88,6 +88,10 @@ namespace CompactVAS
            
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // A fault in a menu handler, such as a recording name with no file, is reported in the log
+            // and the menu stays open for another choice (without a handler Mono ends the menu).
+            Application.ThreadException -= ReportMenuFault;
+            Application.ThreadException += ReportMenuFault;
             Menu menu = new Menu();
             // Application.Run blocks until the form closes. OK closes it after the mode is chosen
             // and, for modes 2 and 3, after a file is opened.
@@ -159,6 +163,11 @@ namespace CompactVAS
        
            
 
+        }
+
+        static void ReportMenuFault(object sender, ThreadExceptionEventArgs e)
+        {
+            log.Error(e.Exception.Message);
         }
 
         /// <summary>
