@@ -106,6 +106,7 @@ namespace FlightGear
     {
         public static int Main(string[] args)
         {
+            if (TelemetryGps.Wanted(args)) return TelemetryGps.Run(args);   // 007's protocols: src/TelemetryGps.cs
             Dictionary<string, string> opt = new Dictionary<string, string>();
             int telPort = 5506, apPort = 5500, hz = 20;
             foreach (string a in args)
