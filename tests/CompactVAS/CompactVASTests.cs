@@ -54,7 +54,9 @@ namespace Tests
             foreach (string name in new[] { "ECEPL.uavposition", "ECEPL.uavangles", "ECEPL.vasstate" })
                 container.UnsubscribeVariable(name, probe);
             svc.Stop(container);
+            string folder = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(previous);
+            Directory.Delete(folder, true);
             // The simulator ends once the service has closed its link: wait until its autopilot port is free.
             Assert.IsTrue(Probe.WaitFor(() =>
             {
