@@ -102,8 +102,10 @@ namespace Tests.FPManagerTests
         public void ReachedWaypointsAdvanceGenerationAndReportTheLeg()
         {
             LoadAndStart();
+            // L1 flown: one more waypoint goes out. The leg last reported is kept across services,
+            // so the change checked is the one from L2 to R1.
             Reach("L2", 0);
-            Assert.IsTrue(Probe.WaitFor(() => probe.Legs.Any(l => l.legId == "L2" && l.stageId == "dep")));
+            Assert.IsTrue(Probe.WaitFor(() => probe.Waypoints.Count == 21));
             Reach("R1", 5);
             Assert.IsTrue(Probe.WaitFor(() => probe.Legs.Any(l => l.legId == "R1" && l.stageId == "route")));
             // The window refills with the rest of the arc; the intersection then waits for C1.
@@ -136,7 +138,7 @@ namespace Tests.FPManagerTests
         {
             LoadAndStart();
             Reach("L2", 0);
-            Assert.IsTrue(Probe.WaitFor(() => probe.Legs.Any(l => l.legId == "L2")));
+            Assert.IsTrue(Probe.WaitFor(() => probe.Waypoints.Count == 21), "flying L2");
             Assert.AreEqual(600, probe.Command(container, "Skip", null, 6));
             // The sent waypoints are dropped and D1 is sent again, after a direct-to.
             Assert.IsTrue(Probe.WaitFor(() => probe.Sent("D1").Any(w => w.id.id_ref > 20)), "skipping L2 flies D1");
