@@ -222,8 +222,8 @@ namespace FPManager
                         CurrentState = State.Paused;
                         pause_pet_wh.Set();
                     }
-                    else
-                        //We only go to Auto when there are no petitions to process
+                    else if (state != State.Done)
+                        //We only go to Auto when there are no petitions to process, and Stop() has not come since the loop test
                         CurrentState =  State.Auto;
                 }
                 
