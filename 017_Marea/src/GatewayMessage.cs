@@ -1,5 +1,6 @@
 namespace Marea
 {
+[System.Serializable]
 public class GatewayMessage : Message
 {
     /// <summary>
@@ -20,6 +21,7 @@ public class GatewayMessage : Message
     }
 }
 
+[System.Serializable]
 public class GatewayDiscover:Message
 {
     public TransportAddress control;
@@ -37,6 +39,7 @@ public class GatewayDiscover:Message
 }
 
 
+[System.Serializable]
 public class GatewayPublish:Message
 {
     public TransportAddress control;

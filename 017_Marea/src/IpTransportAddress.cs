@@ -12,8 +12,20 @@ namespace Marea {
 		/// <summary>
 		///  The ip address/port address of the transport.
 		/// </summary>
+		[XmlIgnore]
 		public IPEndPoint ipEndPoint;
 		public IpTransportAddress() { }
+
+		/// <summary>
+		/// The endpoint as "address:port", the form XmlSerializationCoder sends it in.
+		/// </summary>
+		public string EndPoint {
+			get { return GetAddress(); }
+			set {
+				int colon = value.LastIndexOf(':');
+				ipEndPoint = new IPEndPoint(IPAddress.Parse(value.Substring(0, colon)), int.Parse(value.Substring(colon + 1)));
+			}
+		}
 
 		public IpTransportAddress(IPAddress a, int port, TransportMode mode) {
 			ipEndPoint = new IPEndPoint(a, port);

@@ -25,8 +25,13 @@ namespace Marea
 
             try
             {
-                // The extra-types list is empty, so only Message and types it declares itself can
-                // be serialized; if creation fails this is only logged and formatter stays null.
+                // Every message and address class loaded, so that fields of type Message and
+                // TransportAddress may hold any of them; if creation fails this is only logged
+                // and formatter stays null.
+                foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                    foreach (Type t in a.GetExportedTypes())
+                        if (!t.IsAbstract && (t.IsSubclassOf(typeof(Message)) || t.IsSubclassOf(typeof(TransportAddress))))
+                            types.Add(t);
                 formatter = new XmlSerializer(typeof(Message), types.ToArray());
             }
             catch (Exception e)

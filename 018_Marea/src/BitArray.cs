@@ -3,6 +3,7 @@ using System.Collections;
 
 namespace Marea
 {
+	[Serializable]
 	public class BitArray : ICloneable
 	{
 	    /// <summary>
@@ -14,6 +15,17 @@ namespace Marea
         /// The length of the array
         /// </summary>
         public int Count;
+
+        /// <summary>
+        /// An empty array, and the bytes behind it, for XmlSerializationCoder.
+        /// </summary>
+        public BitArray() : this(0) { }
+
+        public byte[] Bytes
+        {
+            get { return data; }
+            set { data = value; }
+        }
 
 		/// <summary>
         /// Constructor
