@@ -51,7 +51,8 @@ namespace Marea
             {
                 if (!closed) log.Debug("Connection closed: " + e.Message);
             }
-            manager.Remove(this);
+            // Closed by the manager, which then empties its list itself.
+            if (!closed) manager.Remove(this);
             Close();
         }
 

@@ -129,8 +129,8 @@ namespace Marea
                     if (!outSockets.ContainsKey(t))
                     {
                         Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                        socket.Connect(ip.ipEndPoint);
                         outSockets.Add(t, socket);
-                        outSockets[t].Connect(ip.ipEndPoint);
                     }
                 }
 
@@ -152,6 +152,13 @@ namespace Marea
             }
             catch (SocketException e)
             {
+                // A failed socket is dropped, so the next send connects again.
+                lock (outSockets)
+                {
+                    Socket failed;
+                    if (outSockets.TryGetValue(t, out failed)) failed.Close();
+                    outSockets.Remove(t);
+                }
 
                 if (end == true)
                     return;
@@ -193,7 +200,15 @@ namespace Marea
                 lock (monitorOutBuffer)
                     data = outBuffer.Dequeue();
 
-                Send(add, data);
+                try
+                {
+                    Send(add, data);
+                }
+                catch (TransportException e)
+                {
+                    // On this thread nobody else would catch it: the peer is gone, the data too.
+                    log.Warn("Dropped queued data for " + add, e);
+                }
             }
 
             thTry = null;

@@ -199,20 +199,18 @@ namespace Marea
         }
 
         /// <summary>
-        /// Removes the service from every variable, event and function, as publisher and consumer.
+        /// Removes the service from every variable and event, as publisher and consumer, and from
+        /// the functions it declares. Other functions are left alone: one of them may be running
+        /// this very call (NodeManager's StopService from another node), holding its publishers.
         /// </summary>
         public void UnregisterService(IService service)
         {
             lock (registered) registered.Remove(service);
             variables.RemoveService(service);
             events.RemoveService(service);
-            lock (functions)
-                foreach (Function f in new List<Function>(functions.names.Values))
-                    if (f.ContainsPublisher(service))
-                    {
-                        f.RemovePublisher(service);
-                        if (f.IsEmpty()) functions.Remove(f.name);
-                    }
+            ServiceDescription d = service.GetDescription();
+            if (d.Functions != null)
+                foreach (FunctionDescription f in d.Functions) UnpublishFunction(f.Name, service);
         }
 
         public string[] ListServices()

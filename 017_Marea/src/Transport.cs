@@ -18,8 +18,10 @@ namespace Marea
 
         /// <summary>
         /// Just above 1024: multicast ports are handed out from 1025 upwards, skipping this one.
+        /// MAREA_BROADCAST_PORT in the environment sets another: nodes hear only the nodes on their
+        /// port (tests on a shared machine).
         /// </summary>
-        public static int broadcastPort = 1025;
+        public static int broadcastPort = int.Parse(Environment.GetEnvironmentVariable("MAREA_BROADCAST_PORT") ?? "1025");
         public static int controlPort = 1026;
 
         /// <summary>

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using File = System.IO.File;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Marea;
@@ -31,15 +33,29 @@ namespace Tests
         }
 
         /// <summary>
-        /// Starts Marea.exe in the folder with its console input and output redirected.
+        /// A UDP port free on this machine, for containers to broadcast on by themselves.
         /// </summary>
-        internal static Process StartMarea(string folder)
+        internal static int FreePort()
+        {
+            using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                s.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                return ((IPEndPoint)s.LocalEndPoint).Port;
+            }
+        }
+
+        /// <summary>
+        /// Starts Marea.exe in the folder with its console input and output redirected, broadcasting
+        /// on the given port.
+        /// </summary>
+        internal static Process StartMarea(string folder, int port)
         {
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + typeof(ServiceContainer).Assembly.Location + "\"");
             psi.WorkingDirectory = folder;
             psi.UseShellExecute = false;
             psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
+            psi.EnvironmentVariables["MAREA_BROADCAST_PORT"] = port.ToString();
             return Process.Start(psi);
         }
 
@@ -53,7 +69,11 @@ namespace Tests
                 Task<string> output = p.StandardOutput.ReadToEndAsync();
                 p.StandardInput.Write(input);
                 p.StandardInput.Close();
-                Assert.IsTrue(p.WaitForExit(120000), "Marea.exe did not quit");
+                if (!p.WaitForExit(120000))
+                {
+                    p.Kill();
+                    Assert.Fail("Marea.exe did not quit");
+                }
                 return output.Result;
             }
         }
@@ -65,7 +85,7 @@ namespace Tests
         private static string RunMarea(string startup, string input)
         {
             string folder = NewFolder(startup);
-            File.WriteAllText(Path.Combine(folder, "out.txt"), Finish(StartMarea(folder), input));
+            File.WriteAllText(Path.Combine(folder, "out.txt"), Finish(StartMarea(folder, FreePort()), input));
             return folder;
         }
 

@@ -110,3 +110,44 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>
+    /// A service that does nothing, named "Idle-" + run.txt, for another node to start and stop.
+    /// </summary>
+    public class Idle : Probe
+    {
+        public Idle() : base("Idle-" + File.ReadAllText("run.txt").Trim()) { }
+    }
+
+    /// <summary>
+    /// Manages the node that runs Idle through its NodeManager: stops the NodeManager of its own
+    /// node (so that the calls go to the other node), then lists, starts, asks about, describes and
+    /// stops Idle there, noting each answer in managed.log.
+    /// </summary>
+    public class Manager : Probe
+    {
+        public Manager() : base("Manager") { }
+
+        public override bool Start(IServiceContainer container)
+        {
+            base.Start(container);
+            string idle = "Idle-" + File.ReadAllText("run.txt").Trim();
+            new Thread(() =>
+            {
+                container.StopService("NodeManager");
+                while (!(container.CallFunctionT("ListServices", this) is string[] list && Array.IndexOf(list, idle) >= 0))
+                    Thread.Sleep(300);
+                File.AppendAllText("managed.log", "listed\n");
+                File.AppendAllText("managed.log", "start " + container.CallFunctionT("StartService", this, idle) + "\n");
+                File.AppendAllText("managed.log", "started " + container.CallFunctionT("IsStarted", this, idle) + "\n");
+                ServiceDescription d = container.CallFunctionT("GetServiceDescription", this, idle) as ServiceDescription;
+                File.AppendAllText("managed.log", "described " + (d == null ? null : d.Name) + "\n");
+                File.AppendAllText("managed.log", "stop " + container.CallFunctionT("StopService", this, idle) + "\n");
+                File.AppendAllText("managed.log", "started " + container.CallFunctionT("IsStarted", this, idle) + "\n");
+            }) { IsBackground = true }.Start();
+            return true;
+        }
+    }
+}

@@ -24,7 +24,8 @@ namespace Tests
             File.WriteAllBytes(Path.Combine(talker, "map.bin"), map);
             File.WriteAllText(Path.Combine(talker, "run.txt"), run);
             File.WriteAllText(Path.Combine(listener, "run.txt"), run);
-            Process a = ContainerTests.StartMarea(talker), b = ContainerTests.StartMarea(listener);
+            int port = ContainerTests.FreePort();
+            Process a = ContainerTests.StartMarea(talker, port), b = ContainerTests.StartMarea(listener, port);
             string heard = Path.Combine(listener, "heard.log");
             try
             {
@@ -33,8 +34,8 @@ namespace Tests
             }
             finally
             {
-                ContainerTests.Finish(b, "q\n");
-                ContainerTests.Finish(a, "q\n");
+                try { ContainerTests.Finish(b, "q\n"); }
+                finally { ContainerTests.Finish(a, "q\n"); }
             }
             string log = File.ReadAllText(heard);
             StringAssert.Contains(log, "level ");
@@ -42,6 +43,30 @@ namespace Tests
             StringAssert.Contains(log, "next 42");
             StringAssert.Contains(log, "map");
             CollectionAssert.AreEqual(map, File.ReadAllBytes(Path.Combine(listener, "received.bin")));
+        }
+
+        [TestMethod]
+        public void NodeManagerOfTheOtherContainerListsStartsStopsAndDescribes()
+        {
+            string run = "N" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string managed = ContainerTests.NewFolder("<startup><service name=\"Idle\" start=\"false\"/></startup>");
+            string manager = ContainerTests.NewFolder("<startup><service name=\"Manager\" start=\"true\"/></startup>");
+            File.WriteAllText(Path.Combine(managed, "run.txt"), run);
+            File.WriteAllText(Path.Combine(manager, "run.txt"), run);
+            int port = ContainerTests.FreePort();
+            Process a = ContainerTests.StartMarea(managed, port), b = ContainerTests.StartMarea(manager, port);
+            string log = Path.Combine(manager, "managed.log");
+            try
+            {
+                Assert.IsTrue(Probe.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Length == 6), "managed: " +
+                    (File.Exists(log) ? File.ReadAllText(log) : "nothing"));
+            }
+            finally
+            {
+                try { ContainerTests.Finish(b, "q\n"); }
+                finally { ContainerTests.Finish(a, "q\n"); }
+            }
+            Assert.AreEqual("listed\nstart True\nstarted True\ndescribed Idle-" + run + "\nstop True\nstarted False\n", File.ReadAllText(log));
         }
     }
 }

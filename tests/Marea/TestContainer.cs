@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using File = System.IO.File;
-using System.Net;
-using System.Net.Sockets;
 using Marea;
 
 namespace Tests
@@ -33,11 +31,7 @@ namespace Tests
                 File.WriteAllText(Path.Combine(Folder, "startup.xml"), "<startup/>");
                 File.WriteAllText(Path.Combine(Folder, "network.xml"),
                     "<configuration><local type=\"ip\" address=\"127.0.0.1\" multicast=\"yes\"/></configuration>");
-                using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
-                {
-                    s.Bind(new IPEndPoint(IPAddress.Loopback, 0));
-                    Transport.broadcastPort = ((IPEndPoint)s.LocalEndPoint).Port;
-                }
+                Transport.broadcastPort = ContainerTests.FreePort();
                 string previous = Directory.GetCurrentDirectory();
                 Directory.SetCurrentDirectory(Folder);
                 try

@@ -12,7 +12,9 @@ namespace Marea.Gateway
 
         public RemoteGateway(LinkManager links, TransportAddress control, TransportAddress Id)
         {
-            Interfaces = new SortedList<Link, TransportAddress>();
+            // Links are ordered by metric; links of equal metric stay apart by identity.
+            Interfaces = new SortedList<Link, TransportAddress>(Comparer<Link>.Create((a, b) => a.metric != b.metric
+                ? a.metric.CompareTo(b.metric) : System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(a).CompareTo(System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(b))));
             Link l = links.GetLink(control);
             Interfaces.Add(l, control);
             this.Id = Id;
@@ -28,7 +30,8 @@ namespace Marea.Gateway
                     l = pair.Key;
                 else
                 {
-                    if (pair.Key.metric > l.metric)
+                    // The metric is a cost: the cheapest link is the best.
+                    if (pair.Key.metric < l.metric)
                         l = pair.Key;
                 }
             }
