@@ -29,9 +29,14 @@ namespace Marea
                 // TransportAddress may hold any of them; if creation fails this is only logged
                 // and formatter stays null.
                 foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-                    foreach (Type t in a.GetExportedTypes())
+                {
+                    Type[] exported;
+                    try { exported = a.GetExportedTypes(); }
+                    catch (Exception) { continue; } // an assembly whose references cannot load here
+                    foreach (Type t in exported)
                         if (!t.IsAbstract && (t.IsSubclassOf(typeof(Message)) || t.IsSubclassOf(typeof(TransportAddress))))
                             types.Add(t);
+                }
                 formatter = new XmlSerializer(typeof(Message), types.ToArray());
             }
             catch (Exception e)

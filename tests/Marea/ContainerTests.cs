@@ -46,7 +46,15 @@ namespace Tests
 
         /// <summary>
         /// Starts Marea.exe in the folder with its console input and output redirected, broadcasting
-        /// on the given port.
+        /// on a port of its own.
+        /// </summary>
+        internal static Process StartMarea(string folder)
+        {
+            return StartMarea(folder, FreePort());
+        }
+
+        /// <summary>
+        /// The same, broadcasting on the given port (nodes on one port hear each other).
         /// </summary>
         internal static Process StartMarea(string folder, int port)
         {
@@ -85,7 +93,7 @@ namespace Tests
         private static string RunMarea(string startup, string input)
         {
             string folder = NewFolder(startup);
-            File.WriteAllText(Path.Combine(folder, "out.txt"), Finish(StartMarea(folder, FreePort()), input));
+            File.WriteAllText(Path.Combine(folder, "out.txt"), Finish(StartMarea(folder), input));
             return folder;
         }
 
