@@ -27,17 +27,25 @@ namespace Marea
         /// <summary>
         /// The IPv4 addresses of this host, other interfaces before the loopback one.
         /// </summary>
-        public static IPAddress[] localIPs = FindLocalIPs();
+        public static IPAddress[] localIPs;
 
-        private static IPAddress[] FindLocalIPs()
+        /// <summary>
+        /// The IPv4 addresses of the interfaces with their masks.
+        /// </summary>
+        private static List<UnicastIPAddressInformation> interfaces = new List<UnicastIPAddressInformation>();
+
+        static Transport()
         {
             List<IPAddress> ips = new List<IPAddress>();
             foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
                 foreach (UnicastIPAddressInformation u in ni.GetIPProperties().UnicastAddresses)
                     if (u.Address.AddressFamily == AddressFamily.InterNetwork)
+                    {
                         ips.Insert(IPAddress.IsLoopback(u.Address) ? ips.Count : 0, u.Address);
+                        interfaces.Add(u);
+                    }
             if (ips.Count == 0) ips.Add(IPAddress.Loopback);
-            return ips.ToArray();
+            localIPs = ips.ToArray();
         }
 
         /// <summary>
@@ -65,17 +73,12 @@ namespace Marea
         private static byte[] GetMask(IPAddress ip)
         {
             byte[] a = ip.GetAddressBytes();
-            try
+            foreach (UnicastIPAddressInformation u in interfaces)
             {
-                foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
-                    foreach (UnicastIPAddressInformation u in ni.GetIPProperties().UnicastAddresses)
-                    {
-                        if (u.Address.AddressFamily != AddressFamily.InterNetwork || u.IPv4Mask == null) continue;
-                        byte[] m = u.IPv4Mask.GetAddressBytes(), b = u.Address.GetAddressBytes();
-                        if (m[0] != 0 && Masked(a, m).Equals(Masked(b, m))) return m;
-                    }
+                if (u.IPv4Mask == null) continue;
+                byte[] m = u.IPv4Mask.GetAddressBytes(), b = u.Address.GetAddressBytes();
+                if (m[0] != 0 && Masked(a, m).Equals(Masked(b, m))) return m;
             }
-            catch (NetworkInformationException) { }
             if (a[0] < 128) return new byte[] { 255, 0, 0, 0 };
             if (a[0] < 192) return new byte[] { 255, 255, 0, 0 };
             return new byte[] { 255, 255, 255, 0 };
