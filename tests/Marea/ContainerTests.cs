@@ -28,7 +28,7 @@ namespace Tests
             string folder = Path.Combine(Path.GetTempPath(), "marea-run-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "startup.xml"), startup);
-            File.WriteAllText(Path.Combine(folder, "network.xml"), "<configuration><local type=\"ip\" address=\"127.0.0.1\"/></configuration>");
+            File.WriteAllText(Path.Combine(folder, "network.xml"), "<configuration><local type=\"ip\" address=\"127.0.0.1\" multicast=\"yes\"/></configuration>");
             return folder;
         }
 

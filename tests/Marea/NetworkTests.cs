@@ -17,8 +17,27 @@ namespace Tests
         [TestMethod]
         public void TwoContainersShareVariablesEventsFunctionsAndFiles()
         {
+            TalkAndListen("<startup><service name=\"Talker\" start=\"true\"/></startup>");
+        }
+
+        /// <summary>
+        /// With the gateway on (LinkManager and LocalGateway instead of BasicLinkManager), the
+        /// container still serves the other nodes of its local link.
+        /// </summary>
+        [TestMethod]
+        public void GatewayContainerServesItsLocalLink()
+        {
+            TalkAndListen("<startup><gateway set=\"yes\"/><service name=\"Talker\" start=\"true\"/></startup>");
+        }
+
+        /// <summary>
+        /// Talker in one Marea.exe (with this startup.xml), Listener in another: the listener hears
+        /// the variable and the event, gets the function's value and the file.
+        /// </summary>
+        private static void TalkAndListen(string talkerStartup)
+        {
             string run = "N" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string talker = ContainerTests.NewFolder("<startup><service name=\"Talker\" start=\"true\"/></startup>");
+            string talker = ContainerTests.NewFolder(talkerStartup);
             string listener = ContainerTests.NewFolder("<startup><service name=\"Listener\" start=\"true\"/></startup>");
             byte[] map = Enumerable.Range(0, 30000).Select(i => (byte)(i * 13)).ToArray();
             File.WriteAllBytes(Path.Combine(talker, "map.bin"), map);
