@@ -280,6 +280,9 @@ namespace Tests
             Assert.IsTrue(Probe.WaitFor(() => completed == 1));
             CollectionAssert.AreEqual(content, waiting.ToArray());
             container.UnpublishFile(published);
+
+            // A subscription nobody publishes for can be cancelled.
+            container.CancelFile(container.GetFile(Unique("never"), new MemoryStream()));
         }
 
         [TestMethod]

@@ -593,6 +593,7 @@ namespace Marea.FileProtocol
         public void Abort() 
         {
             Stop();
+            if (Data == null) return; // never configured: no data file
             Data.Close();
             System.IO.File.Delete(DataPath);
             log.Debug("Aborted incoming transfer " + transferName + " with ID " + ProductID);
