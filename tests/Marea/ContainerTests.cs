@@ -114,12 +114,14 @@ namespace Tests
         public void MenuStopsAndStartsByNameAndShowsPrimitivesAndVersion()
         {
             string folder = RunMarea("<startup><service name=\"StartProbe\" start=\"false\"/></startup>",
-                "2\nStartProbe\n1\n4\n6\n3\nStartProbe\n1\n3\nNoSuchService\nv\nq\n");
+                "2\nStartProbe\n1\n4\n5\n6\n7\n3\nStartProbe\n1\n3\nNoSuchService\nv\nq\n");
             string output = File.ReadAllText(Path.Combine(folder, "out.txt"));
             StringAssert.Contains(output, "Started");
             StringAssert.Contains(output, "StartProbe [started]");
             StringAssert.Contains(output, "StartProbe.level");
+            StringAssert.Contains(output, "No events known");
             StringAssert.Contains(output, "NodeManager -> ListServices");
+            StringAssert.Contains(output, "No files known");
             StringAssert.Contains(output, "Stopped");
             StringAssert.Contains(output, "StartProbe [stopped]");
             StringAssert.Contains(output, "Could not stop the service");
