@@ -76,19 +76,28 @@ namespace Marea
             else
                 p.SetType(MareaMessagePacket.FAST);
 
-            p.data = buffer;          
+            p.data = new byte[count];
+            Buffer.BlockCopy(buffer, offset, p.data, 0, count);
+            // Receive checks the header CRC over the two type bytes, the header (CRC field
+            // zeroed) and the payload: it is computed again over those here.
+            byte[] check = new byte[count + 2];
+            check[0] = (byte)PacketFamily.MareaMessage;
+            check[1] = (byte)((MareaMessage)p).type;
+            Buffer.BlockCopy(p.data, 0, check, 2, count);
+            Array.Clear(check, 4, 4);
+            BitConverter.GetBytes(SerialCRC.Calculate(check, (uint)check.Length)).CopyTo(p.data, 2);
             byte[] b = RawData.GetBytes(p);
 
             // Shares the port lock with the relay sender thread so writes from the two never
             // interleave.
             lock (port)
             {
-                port.Write(buffer, 0, buffer.Length);
+                port.Write(b, 0, b.Length);
             }
 
             if (log.IsDebugEnabled)
             {
-                log.Debug("Sent " + buffer.Length + " bytes to AP04_GCS02 RF");
+                log.Debug("Sent " + b.Length + " bytes to AP04_GCS02 RF");
             }
         }
 

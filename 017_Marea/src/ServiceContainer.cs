@@ -549,6 +549,15 @@ namespace Marea
             return links == null || links.IsLocalNetwork(control);
         }
 
+        /// <summary>
+        /// Own broadcasts come back over IP; a serial link carries only the peer's messages,
+        /// whose port may have the same name as this end's.
+        /// </summary>
+        private static bool IsOwn(TransportAddress control, TransportAddress ta)
+        {
+            return control.Equals(Transport.Control) && !(ta is SerialTransportAddress);
+        }
+
         private RemotePublisher NewPublisher(TransportAddress control)
         {
             return IsLocal(control) ? new RemotePublisher(control) : new GatewayPublisher(control);
@@ -564,7 +573,7 @@ namespace Marea
                 if (m is Publish)
                 {
                     Publish p = (Publish)m;
-                    if (p.control == null || p.control.Equals(Transport.Control)) return;
+                    if (p.control == null || IsOwn(p.control, ta)) return;
                     switch (p.primitive)
                     {
                         case Primitive.Variable: variables.AddNewPublisherForVariable(p.name, NewPublisher(p.control)); break;
@@ -578,7 +587,7 @@ namespace Marea
                 else if (m is Unpublish)
                 {
                     Unpublish u = (Unpublish)m;
-                    if (u.control == null || u.control.Equals(Transport.Control)) return;
+                    if (u.control == null || IsOwn(u.control, ta)) return;
                     switch (u.primitive)
                     {
                         case Primitive.Variable:
@@ -604,7 +613,7 @@ namespace Marea
                 else if (m is Subscribe)
                 {
                     Subscribe s = (Subscribe)m;
-                    if (s.control == null || s.control.Equals(Transport.Control)) return;
+                    if (s.control == null || IsOwn(s.control, ta)) return;
                     TransportAddress data = s.data != null && s.data.Length > 0 ? s.data[0] : s.control;
                     RemoteConsumer rc = IsLocal(s.control) ? new RemoteConsumer(data, s.control) : new GatewayConsumer(data, s.control);
                     switch (s.primitive)

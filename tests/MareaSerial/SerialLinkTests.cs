@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using File = System.IO.File;
+
+namespace Tests
+{
+    /// <summary>
+    /// Marea.exe on the serial links of network.xml, as a user starts it: a socat pty pair stands in
+    /// for the cable, each end linked as "serial" into a container's working folder (the same device
+    /// name at both ends, as COM1 on two machines), with the modem-line stand-in (stubs/SerialLines)
+    /// preloaded.
+    /// </summary>
+    [TestClass]
+    public class SerialLinkTests
+    {
+        private static string preload;
+        private static readonly List<string> folders = new List<string>();
+
+        [ClassCleanup]
+        public static void RemoveFolders()
+        {
+            foreach (string f in folders) Directory.Delete(f, true);
+            if (preload != null) File.Delete(preload);
+        }
+
+        private static string Preload()
+        {
+            if (preload != null) return preload;
+            string so = Path.Combine(Path.GetTempPath(), "serial-lines-" + Guid.NewGuid().ToString("N") + ".so");
+            string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "stubs", "SerialLines", "serial_lines.c");
+            Process.Start(new ProcessStartInfo("gcc", "-shared -fPIC -o " + so + " " + source + " -ldl") { UseShellExecute = false }).WaitForExit();
+            Assert.IsTrue(File.Exists(so), "gcc could not build the serial-lines stand-in");
+            return preload = so;
+        }
+
+        /// <summary>
+        /// A working folder whose startup.xml starts the service and whose network.xml names the
+        /// serial link "serial" with these options (none: plain SerialTransport).
+        /// </summary>
+        private static string SerialFolder(string service, string options)
+        {
+            string folder = ContainerTests.NewFolder("<startup><service name=\"" + service + "\" start=\"true\"/></startup>");
+            File.WriteAllText(Path.Combine(folder, "network.xml"), "<configuration><local type=\"serial\" address=\"serial\" baudRate=\"57600\"" +
+                (options == null ? "" : " options=\"" + options + "\"") + "/></configuration>");
+            File.WriteAllText(Path.Combine(folder, "run.txt"), "S" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            folders.Add(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// Starts socat and waits for its pty links in the folders; its log (-x: the bytes of each
+        /// direction in hex) goes to dump.
+        /// </summary>
+        private static Process Socat(string arguments, StringBuilder dump, params string[] folders)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("socat", arguments);
+            psi.UseShellExecute = false;
+            psi.RedirectStandardInput = psi.RedirectStandardOutput = psi.RedirectStandardError = true;
+            Process socat = Process.Start(psi);
+            socat.ErrorDataReceived += (o, e) => { lock (dump) dump.AppendLine(e.Data); };
+            socat.BeginErrorReadLine();
+            Assert.IsTrue(Probe.WaitFor(() => folders.All(f => File.Exists(Path.Combine(f, "serial")))), "socat made no pty");
+            return socat;
+        }
+
+        private static Process StartMarea(string folder)
+        {
+            Environment.SetEnvironmentVariable("LD_PRELOAD", Preload());
+            try { return ContainerTests.StartMarea(folder); }
+            finally { Environment.SetEnvironmentVariable("LD_PRELOAD", null); }
+        }
+
+        /// <summary>
+        /// The DLE/ETX frames in the bytes, unescaped; bad counts those whose CRC does not match.
+        /// </summary>
+        private static List<byte[]> Frames(IEnumerable<byte> data, out int bad)
+        {
+            List<byte[]> frames = new List<byte[]>();
+            List<byte> current = null;
+            bool dle = false;
+            bad = 0;
+            foreach (byte b in data)
+            {
+                if (current == null) { if (b == 0x10) current = new List<byte>(); continue; }
+                if (dle)
+                {
+                    dle = false;
+                    if (b == 0x10) current.Add(b);
+                    else if (b != 0x03) current = null;
+                    else
+                    {
+                        byte[] f = current.ToArray();
+                        current = null;
+                        if (f.Length >= 6 && Marea.SerialCRC.Calculate(f, (uint)f.Length - 4) == BitConverter.ToUInt32(f, f.Length - 4)) frames.Add(f);
+                        else bad++;
+                    }
+                }
+                else if (b == 0x10) dle = true;
+                else current.Add(b);
+            }
+            return frames;
+        }
+
+        private static byte[] Frame(byte[] payload, uint crcFlip)
+        {
+            byte[] crc = BitConverter.GetBytes(Marea.SerialCRC.Calculate(payload, (uint)payload.Length) ^ crcFlip);
+            List<byte> frame = new List<byte> { 0x10 };
+            foreach (byte b in payload.Concat(crc)) { frame.Add(b); if (b == 0x10) frame.Add(0x10); }
+            frame.Add(0x10);
+            frame.Add(0x03);
+            return frame.ToArray();
+        }
+
+        /// <summary>
+        /// Runs Talker and Listener (tests/Marea/NetworkProbes.cs) in two containers joined only by
+        /// serial links with these options; returns what Listener heard, and socat's log in dump.
+        /// </summary>
+        private static string TalkOverSerial(string talkerOptions, string listenerOptions, StringBuilder dump)
+        {
+            string talker = SerialFolder("Talker", talkerOptions), listener = SerialFolder("Listener", listenerOptions);
+            File.Copy(Path.Combine(talker, "run.txt"), Path.Combine(listener, "run.txt"), true);
+            File.WriteAllBytes(Path.Combine(talker, "map.bin"), new byte[10]);
+            Process socat = Socat("-x pty,raw,echo=0,link=" + Path.Combine(talker, "serial") + " pty,raw,echo=0,link=" + Path.Combine(listener, "serial"), dump, talker, listener);
+            Process a = StartMarea(talker), b = StartMarea(listener);
+            string heard = Path.Combine(listener, "heard.log");
+            try
+            {
+                Assert.IsTrue(Probe.WaitFor(() => File.Exists(heard) && File.ReadAllText(heard).Contains("level ") && File.ReadAllText(heard).Contains("alarm tick")),
+                    "heard: " + (File.Exists(heard) ? File.ReadAllText(heard) : "nothing"));
+            }
+            finally
+            {
+                ContainerTests.Finish(b, "q\n");
+                ContainerTests.Finish(a, "q\n");
+                socat.Kill();
+            }
+            return File.ReadAllText(heard);
+        }
+
+        [TestMethod]
+        public void TwoContainersOnASerialLinkShareAVariableAndAnEvent()
+        {
+            string heard = TalkOverSerial(null, null, new StringBuilder());
+            StringAssert.Contains(heard, "level ");
+            StringAssert.Contains(heard, "alarm tick");
+        }
+
+        [TestMethod]
+        public void Ap04CpuLinkCarriesFramedPacketsToAndFromTheRelay()
+        {
+            string folder = SerialFolder("CpuProbe", "ap04cpu");
+            Process socat = Socat("-b 4096 pty,raw,echo=0,link=" + Path.Combine(folder, "serial") + " stdio", new StringBuilder(), folder);
+            List<byte> wire = new List<byte>();
+            new Thread(() =>
+            {
+                int b;
+                while ((b = socat.StandardOutput.BaseStream.ReadByte()) >= 0) lock (wire) wire.Add((byte)b);
+            }) { IsBackground = true }.Start();
+            Process marea = StartMarea(folder);
+            string cpu = Path.Combine(folder, "cpu.log");
+            int bad = 0;
+            List<byte[]> frames = null;
+            try
+            {
+                // CpuProbe's Guidance SET_IAS 10 20 10, escaped and with its CRC.
+                Assert.IsTrue(Probe.WaitFor(() => { lock (wire) frames = Frames(wire, out bad); return frames.Count > 0; }), "no frame from the container");
+                Stream input = socat.StandardInput.BaseStream;
+                foreach (byte[] f in new[] { Frame(new byte[] { 0xA0, 0x05, 0x10, 0x41 }, 0), Frame(new byte[] { 0xA0, 0x02, 0x55 }, 1), Frame(new byte[] { 0xA0, 0x01, 0x66 }, 0) })
+                    input.Write(f, 0, f.Length);
+                input.Flush();
+                Assert.IsTrue(Probe.WaitFor(() => File.Exists(cpu) && File.ReadAllLines(cpu).Length >= 2), "cpu.log: " + (File.Exists(cpu) ? File.ReadAllText(cpu) : "nothing"));
+            }
+            finally
+            {
+                ContainerTests.Finish(marea, "q\n");
+                socat.Kill();
+            }
+            Assert.AreEqual(0, bad);
+            CollectionAssert.AreEqual(new byte[] { 0xAA, 0x07, 0x10, 0x20, 0x10 }, frames[0].Take(frames[0].Length - 4).ToArray());
+            Assert.AreEqual("LowLevelTMCTC SYSTEM 10-41\nLowLevelTMCTC ACK 66\n", File.ReadAllText(cpu));
+            StringAssert.Contains(File.ReadAllText(Path.Combine(folder, "marea.log")), "Wrong CRC");
+        }
+
+        [TestMethod]
+        public void RadioLinkCarriesContainerMessagesInMareaMessageFrames()
+        {
+            StringBuilder dump = new StringBuilder();
+            string heard = TalkOverSerial("ap04rf", "gcs02rf", dump);
+            StringAssert.Contains(heard, "alarm tick");
+            // The hex lines of socat's log; a "> date length=..." line comes before each.
+            string hex;
+            lock (dump) hex = string.Concat(dump.ToString().Split('\n').Where(l => l.StartsWith(" ")));
+            byte[] wire = hex.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(h => Convert.ToByte(h, 16)).ToArray();
+            int bad;
+            List<byte[]> frames = Frames(wire, out bad);
+            Assert.IsTrue(frames.Count > 0);
+            Assert.IsTrue(frames.All(f => f[0] == 0xC9 && f[1] == 0xD2), "a frame that is not a fast MareaMessage");
+        }
+    }
+}
