@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Marea;
+using Marea.Coder;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using File = System.IO.File;
 
@@ -69,6 +71,27 @@ namespace Tests
             return socat;
         }
 
+        /// <summary>
+        /// The bytes that come out of the other end of the pty (socat's stdout), as they come.
+        /// </summary>
+        private static List<byte> Wire(Process socat)
+        {
+            List<byte> wire = new List<byte>();
+            new Thread(() =>
+            {
+                int b;
+                while ((b = socat.StandardOutput.BaseStream.ReadByte()) >= 0) lock (wire) wire.Add((byte)b);
+            }) { IsBackground = true }.Start();
+            return wire;
+        }
+
+        private static void Write(Process socat, params byte[][] frames)
+        {
+            Stream input = socat.StandardInput.BaseStream;
+            foreach (byte[] f in frames) input.Write(f, 0, f.Length);
+            input.Flush();
+        }
+
         private static Process StartMarea(string folder)
         {
             Environment.SetEnvironmentVariable("LD_PRELOAD", Preload());
@@ -97,7 +120,7 @@ namespace Tests
                     {
                         byte[] f = current.ToArray();
                         current = null;
-                        if (f.Length >= 6 && Marea.SerialCRC.Calculate(f, (uint)f.Length - 4) == BitConverter.ToUInt32(f, f.Length - 4)) frames.Add(f);
+                        if (f.Length >= 6 && SerialCRC.Calculate(f, (uint)f.Length - 4) == BitConverter.ToUInt32(f, f.Length - 4)) frames.Add(f);
                         else bad++;
                     }
                 }
@@ -109,7 +132,7 @@ namespace Tests
 
         private static byte[] Frame(byte[] payload, uint crcFlip)
         {
-            byte[] crc = BitConverter.GetBytes(Marea.SerialCRC.Calculate(payload, (uint)payload.Length) ^ crcFlip);
+            byte[] crc = BitConverter.GetBytes(SerialCRC.Calculate(payload, (uint)payload.Length) ^ crcFlip);
             List<byte> frame = new List<byte> { 0x10 };
             foreach (byte b in payload.Concat(crc)) { frame.Add(b); if (b == 0x10) frame.Add(0x10); }
             frame.Add(0x10);
@@ -156,12 +179,7 @@ namespace Tests
         {
             string folder = SerialFolder("CpuProbe", "ap04cpu");
             Process socat = Socat("-b 4096 pty,raw,echo=0,link=" + Path.Combine(folder, "serial") + " stdio", new StringBuilder(), folder);
-            List<byte> wire = new List<byte>();
-            new Thread(() =>
-            {
-                int b;
-                while ((b = socat.StandardOutput.BaseStream.ReadByte()) >= 0) lock (wire) wire.Add((byte)b);
-            }) { IsBackground = true }.Start();
+            List<byte> wire = Wire(socat);
             Process marea = StartMarea(folder);
             string cpu = Path.Combine(folder, "cpu.log");
             int bad = 0;
@@ -170,10 +188,7 @@ namespace Tests
             {
                 // CpuProbe's Guidance SET_IAS 10 20 10, escaped and with its CRC.
                 Assert.IsTrue(Probe.WaitFor(() => { lock (wire) frames = Frames(wire, out bad); return frames.Count > 0; }), "no frame from the container");
-                Stream input = socat.StandardInput.BaseStream;
-                foreach (byte[] f in new[] { Frame(new byte[] { 0xA0, 0x05, 0x10, 0x41 }, 0), Frame(new byte[] { 0xA0, 0x02, 0x55 }, 1), Frame(new byte[] { 0xA0, 0x01, 0x66 }, 0) })
-                    input.Write(f, 0, f.Length);
-                input.Flush();
+                Write(socat, Frame(new byte[] { 0xA0, 0x05, 0x10, 0x41 }, 0), Frame(new byte[] { 0xA0, 0x02, 0x55 }, 1), Frame(new byte[] { 0xA0, 0x01, 0x66 }, 0));
                 Assert.IsTrue(Probe.WaitFor(() => File.Exists(cpu) && File.ReadAllLines(cpu).Length >= 2), "cpu.log: " + (File.Exists(cpu) ? File.ReadAllText(cpu) : "nothing"));
             }
             finally
@@ -201,6 +216,77 @@ namespace Tests
             List<byte[]> frames = Frames(wire, out bad);
             Assert.IsTrue(frames.Count > 0);
             Assert.IsTrue(frames.All(f => f[0] == 0xC9 && f[1] == 0xD2), "a frame that is not a fast MareaMessage");
+        }
+
+        /// <summary>
+        /// A plain serial link's frame: magic 0xab (0x12 and a sequence byte for a safe one), length,
+        /// CRC of what follows the magic with the CRC field zero, message (none: an acknowledgement).
+        /// </summary>
+        private static byte[] SerialFrame(object message, int sequence)
+        {
+            byte[] payload = message == null ? new byte[0] : MareaCoder.Serialize(message);
+            int header = sequence < 0 ? 7 : 8;
+            byte[] f = new byte[header + payload.Length];
+            f[0] = (byte)(sequence < 0 ? 0xab : 0x12);
+            BitConverter.GetBytes((ushort)payload.Length).CopyTo(f, 1);
+            if (sequence >= 0) f[7] = (byte)sequence;
+            payload.CopyTo(f, header);
+            BitConverter.GetBytes(SerialCRC.Calculate(f.Skip(1).ToArray(), (uint)f.Length - 1)).CopyTo(f, 3);
+            return f;
+        }
+
+        /// <summary>
+        /// The safe frames among the plain serial link's frames: (sequence, message or null).
+        /// </summary>
+        private static List<KeyValuePair<int, object>> SafeFrames(List<byte> data)
+        {
+            byte[] wire;
+            lock (data) wire = data.ToArray();
+            List<KeyValuePair<int, object>> frames = new List<KeyValuePair<int, object>>();
+            for (int i = 0; i + 8 <= wire.Length; )
+            {
+                int size = wire[i] == 0x12 ? 8 : 7, length = BitConverter.ToUInt16(wire, i + 1);
+                if (i + size + length > wire.Length) break;
+                if (size == 8)
+                    frames.Add(new KeyValuePair<int, object>(wire[i + 7], length == 0 ? null : MareaCoder.Deserialize(wire.Skip(i + 8).Take(length).ToArray())));
+                i += size + length;
+            }
+            return frames;
+        }
+
+        [TestMethod]
+        public void SafeFramesAreAcknowledgedAndRepeatedUntilAcknowledged()
+        {
+            string folder = SerialFolder("Listener", null);
+            string prefix = File.ReadAllText(Path.Combine(folder, "run.txt")), heard = Path.Combine(folder, "heard.log");
+            Process socat = Socat("-b 4096 pty,raw,echo=0,link=" + Path.Combine(folder, "serial") + " stdio", new StringBuilder(), folder);
+            List<byte> wire = Wire(socat);
+            Process marea = StartMarea(folder);
+            try
+            {
+                Assert.IsTrue(Probe.WaitFor(() => { lock (wire) return wire.Count > 0; }), "no frame from the container");
+                // A publisher on the peer: Listener's Subscribe goes to its control address as a
+                // safe frame, and comes again with the same sequence while it is not acknowledged.
+                Write(socat, SerialFrame(new Publish(prefix + ".level", Primitive.Variable, new SerialTransportAddress("serial", true)), -1));
+                int sequence = -1;
+                Assert.IsTrue(Probe.WaitFor(() =>
+                {
+                    IGrouping<int, KeyValuePair<int, object>> repeated = SafeFrames(wire).Where(f => f.Value is Subscribe).GroupBy(f => f.Key).FirstOrDefault(g => g.Count() > 1);
+                    if (repeated != null) sequence = repeated.Key;
+                    return repeated != null;
+                }), "no repeated Subscribe");
+                Write(socat, SerialFrame(null, sequence));
+                // A safe frame of the peer is acknowledged each time it comes, and handed on.
+                byte[] data = SerialFrame(new SlowData(prefix + ".level", 7, Primitive.Variable), 200);
+                Write(socat, data, data);
+                Assert.IsTrue(Probe.WaitFor(() => SafeFrames(wire).Count(f => f.Key == 200 && f.Value == null) == 2), "no acknowledgements");
+                Assert.IsTrue(Probe.WaitFor(() => File.Exists(heard) && File.ReadAllText(heard).Contains("level 7")), "the variable did not reach Listener");
+            }
+            finally
+            {
+                ContainerTests.Finish(marea, "q\n");
+                socat.Kill();
+            }
         }
     }
 }
