@@ -107,7 +107,7 @@ namespace VirtualAutopilot
             
             Marea.Proprietary.AP04GCS02.AP04Relay simulator = Marea.Proprietary.AP04GCS02.AP04Relay.GetInstance();
             Marea.Proprietary.AP04GCS02.Guidance s1 = new Marea.Proprietary.AP04GCS02.Guidance();
-            s1.type = Marea.Proprietary.AP04GCS02.GuidancePacket.setmode;
+            s1.type = Marea.Proprietary.AP04GCS02.GuidancePacket.SET_MODE;
             s1.data = setmode_packet;
             simulator.SendPacketToCPU(s1);
         

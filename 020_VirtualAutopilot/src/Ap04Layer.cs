@@ -70,7 +70,7 @@ namespace VirtualAutopilot
 
                 Guidance send = new Guidance();
                 send.data = SET_WP.Create(wp, true, id_AP04); //create a package
-                send.type = GuidancePacket.LOAD_WP;
+                send.type = GuidancePacket.SET_WP;
                 ap04Relay.SendPacketToCPU(send); //send to the CPU
                 return 1;
                
@@ -96,7 +96,7 @@ namespace VirtualAutopilot
                     // A delete only needs the slot index, so an empty waypoint fills the packet
                     // body.
                     send.data = SET_WP.Create(new Waypoint(), false, id_AP04);
-                    send.type = GuidancePacket.DEL_WP;
+                    send.type = GuidancePacket.SET_WP;
                     ap04Relay.SendPacketToCPU(send); 
 
                     // delete in list
@@ -114,7 +114,7 @@ namespace VirtualAutopilot
         {
             Guidance send = new Guidance();
             send.data = SET_RWY.Create(rwy);
-            send.type = GuidancePacket.LOAD_RWY;
+            send.type = GuidancePacket.SET_RWY;
             ap04Relay.SendPacketToCPU(send);
         }
 
@@ -124,7 +124,7 @@ namespace VirtualAutopilot
             // Sent as the four raw bytes of the float in machine byte order; the same applies to
             // altitude and bearing.
             servoControlAP04.data = BitConverter.GetBytes(ias);
-            servoControlAP04.type = GuidancePacket.GDV_IAS;
+            servoControlAP04.type = GuidancePacket.SET_IAS;
             ap04Relay.SendPacketToCPU(servoControlAP04);
         }
 
@@ -132,7 +132,7 @@ namespace VirtualAutopilot
         {
             Guidance servoControlAP04 = new Guidance();
             servoControlAP04.data = BitConverter.GetBytes(alt);
-            servoControlAP04.type = GuidancePacket.GDV_ALT;
+            servoControlAP04.type = GuidancePacket.SET_ALT;
             ap04Relay.SendPacketToCPU(servoControlAP04);
         }
 
@@ -141,7 +141,7 @@ namespace VirtualAutopilot
         {
             Guidance servoControlAP04 = new Guidance();
             servoControlAP04.data = BitConverter.GetBytes(brg);
-            servoControlAP04.type = GuidancePacket.GDV_BRG;
+            servoControlAP04.type = GuidancePacket.SET_BRG;
             ap04Relay.SendPacketToCPU(servoControlAP04);
         }
 
@@ -150,16 +150,17 @@ namespace VirtualAutopilot
         public void ClearAllWP()
         {
             Guidance send = new Guidance();
-            send.type = GuidancePacket.CLEAR_WP;
+            send.type = GuidancePacket.CLEAR_FP;
             send.data = new byte[0];
             ap04Relay.SendPacketToCPU(send);
         }
 
         public void ManualNavigation(SetDeflecSurfCont deflecSurfCont)
         {
-            ServoControl servoControlAP04 = new ServoControl();
+            // The servo commands are the high-level CONTROL packet (0xA5 0x12), as the AP04 reads them.
+            HighLevelTMTC servoControlAP04 = new HighLevelTMTC();
             servoControlAP04.data = CONTROL.Create(deflecSurfCont.AileronServoDeflec, deflecSurfCont.ElevatorServoDeflec, deflecSurfCont.RuderServoDeflec, deflecSurfCont.ThrottleServoDeflec);
-            servoControlAP04.type = Marea.Proprietary.AP04GCS02.ServoControlPacket.SC_CMD;
+            servoControlAP04.type = Marea.Proprietary.AP04GCS02.HighLevelTMTCPacket.CONTROL;
             ap04Relay.SendPacketToCPU(servoControlAP04);
         }
 
@@ -416,9 +417,7 @@ namespace VirtualAutopilot
                     {
                         ap04states.SAFE();
                     }
-                    // SAFE is always sent here, so it is sent twice when the responsibility flag
-                    // is clear, and SAFE_RETURN is never published.
-                    ap04states.SAFE();
+                    VAS.publisher.CurrentState(new VasStates(VasStateType.SAFE_RETURN, null));
                     break;
 
                 case VasStateType.STOP:

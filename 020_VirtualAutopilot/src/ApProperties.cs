@@ -11,6 +11,12 @@ namespace VirtualAutopilot
     {
          public string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
          public int model, queue_length, states;
+         /// <summary>
+         /// Where the Paparazzi and Rover autopilots are reached, the program the Rover's BOOT
+         /// starts, and the origin (degrees) of the Rover's north/east frame.
+         /// </summary>
+         public string address, script;
+         public double origin_lat, origin_lon;
 
          public ApProperties()
          { }
@@ -37,6 +43,10 @@ namespace VirtualAutopilot
                      {
                          aux = "states";
                      }
+                     else if (reader.Value == "address" || reader.Value == "script" || reader.Value == "origin_lat" || reader.Value == "origin_lon")
+                     {
+                         aux = reader.Value;
+                     }
                      else
                      {
 
@@ -54,11 +64,29 @@ namespace VirtualAutopilot
                                  this.states = Convert.ToInt32(reader.Value);
                                  break;
 
+                             case ("address"):
+                                 this.address = reader.Value;
+                                 break;
+
+                             case ("script"):
+                                 this.script = reader.Value;
+                                 break;
+
+                             case ("origin_lat"):
+                                 this.origin_lat = Convert.ToDouble(reader.Value, System.Globalization.CultureInfo.InvariantCulture);
+                                 break;
+
+                             case ("origin_lon"):
+                                 this.origin_lon = Convert.ToDouble(reader.Value, System.Globalization.CultureInfo.InvariantCulture);
+                                 break;
+
                          }
                      }
                  }
 
              }
+             // Closed, so that the file can be edited between reads (the service reads it at each start).
+             reader.Close();
          }
     }
 }

@@ -135,10 +135,9 @@ namespace VirtualAutopilot
         }
         public void RemoveByID(id_wp id)
         {
-            // searchByID returns -1 when the id is not found, and that -1 is passed straight to
-            // DeleteAt.
+            // An id that is not in the plan (-1) removes nothing.
             int index = searchByID(id);
-            DeleteAt(index);
+            if (index != -1) DeleteAt(index);
         }
         public int searchByID(id_wp wp_id)
         {
@@ -151,9 +150,8 @@ namespace VirtualAutopilot
                     i++;
                     continue;
                 }
-                // This compares by reference, so only the same id_wp object matches, not an equal
-                // copy.
-                if ((object)wp_id == (object)((Waypoint)FPQueue[i]).id) find = true;
+                // Compared by value, so an equal copy of the id (as one received from the network) matches.
+                if (wp_id == ((Waypoint)FPQueue[i]).id) find = true;
                 else i++;
             }
             if (find) return i;

@@ -1,6 +1,6 @@
 using VirtualAutopilot;
 using VirtualAutopilot.VASStatesImplementation;
-using IAutopilot= VirtualAutopilot.Paparazzi.IAutopilot;
+using IAutopilot= VirtualAutopilot.IAutopilot;
 using USAL;
 
 namespace VirtualAutopilot
@@ -36,7 +36,7 @@ namespace VirtualAutopilot
         public string T1_word;
         public Parameters parameters;
 		/// <summary>
-		/// autopilot is not set in the constructor, so it stays null until assigned elsewhere.
+		/// The back end that ApProperties' model names; VirtualAutopilotService.Run creates it.
 		/// </summary>
 		public IAutopilot autopilot;
 

@@ -36,6 +36,8 @@ namespace VirtualAutopilot
         void SendALT(float alt);
 
         void SendBRG(float brg);
+
+        void Stop();
         
 
     }

@@ -13,8 +13,8 @@ namespace VirtualAutopilot
     {
 
         /// <summary>
-        /// Layout: one index byte, three 8-byte doubles for latitude, longitude and altitude, then
-        /// a 4-byte int flag, 29 bytes in all. The index is cast to a byte, so values above 255
+        /// Layout: one index byte, 8-byte doubles for latitude and longitude, a 4-byte float for
+        /// altitude, then a 4-byte int flag, 25 bytes in all. The index is cast to a byte, so values above 255
         /// wrap.
         /// </summary>
         public static byte[] Create(Waypoint wp, bool activated, int index)

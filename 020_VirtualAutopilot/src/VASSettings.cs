@@ -8,7 +8,7 @@ namespace VirtualAutopilot
     /// <summary>
     /// Loads the ident and the per-state responsibility flags from VASSettings.xml.
     /// </summary>
-    internal class VASSettings
+    public class VASSettings
     {
         public string ident;
         /// <summary>

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Net.Sockets;
 
 using USAL;
-using MareaInterface;
 
 using Microsoft.Win32;
 
@@ -190,7 +189,7 @@ namespace VirtualAutopilot
 
     }
     /// <summary>
-    /// Two-byte runway request, 0xAA 0x02. It has the same header as GET_WP but no index byte.
+    /// Two-byte runway request, 0xAA 0x04.
     /// </summary>
     class GET_RWY
     {
@@ -219,7 +218,7 @@ namespace VirtualAutopilot
         }
         private byte[] create_Id2()
         {
-            byte[] byte5; byte[] tempByte5 = new byte[] { 0x02 }; byte5 = tempByte5;
+            byte[] byte5; byte[] tempByte5 = new byte[] { 0x04 }; byte5 = tempByte5;
             this.id2 = byte5;
             return byte5;
         }

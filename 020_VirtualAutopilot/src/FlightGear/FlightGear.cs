@@ -199,9 +199,11 @@ namespace VirtualAutopilot.FlightGear
         /// <returns></returns>
         public void ChangeState(VasStates states)
         {
-            
-            // Only publishes the new state. VasCurrentState and the simulator are untouched, and
-            // other state types do nothing.
+            // A new state gives the holds back to the simulator's autopilot; ManualNavigation takes them off.
+            globalAreaFG.toFGparameters.AutopilotHeadingLock(HeadingLocks.TRUE_HEADING);
+            globalAreaFG.toFGparameters.AutopilotSpeedLock(SpeedLocks.SP_THROTTLE);
+            globalAreaFG.toFGparameters.AutopilotAltitudeLock(AltitudeLocks.ALTITUDE);
+            // Publishes the new state; VasCurrentState is untouched, and other state types publish nothing.
             switch (states.GetVasStateType())
             {
                 case VasStateType.CONFIGURE_CHECK:
@@ -238,9 +240,54 @@ namespace VirtualAutopilot.FlightGear
         /// <param name="idWp"></param>
         public void RemoveWP(id_wp idWp)
         {
-            // Converts the VAS id to the autopilot-side index before removing.
-            this.listAP.Remove(listAP.get_id_AP(idWp));
-          
+            // Converts the VAS id to the autopilot-side index before removing; an id it does not hold is skipped.
+            int idAP = listAP.get_id_AP(idWp);
+            if (idAP != -1)
+                this.listAP.Remove(idAP);
+        }
+
+        public void SendRWY(Runway rwy)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ASKState()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Flies by hand: the autopilot locks go off and the deflections (scaled by 1/10000) go to the simulator.
+        /// </summary>
+        public void ManualNavigation(SetDeflecSurfCont x)
+        {
+            ToFGParameters to = globalAreaFG.toFGparameters;
+            to.AutopilotHeadingLock(HeadingLocks.NONE);
+            to.AutopilotSpeedLock(SpeedLocks.NONE);
+            to.AutopilotAltitudeLock(AltitudeLocks.NONE);
+            to.ActualizeControlData(x.AileronServoDeflec, x.ElevatorServoDeflec, x.ThrottleServoDeflec, x.RuderServoDeflec);
+            to.SendAutopilot();
+        }
+
+        /// <summary>
+        /// The speed, bearing (radians, sent in degrees) and altitude holds; each send keeps the other holds.
+        /// </summary>
+        public void SendIAS(float ias)
+        {
+            globalAreaFG.toFGparameters.speedWithThrottleValue = ias;
+            globalAreaFG.toFGparameters.SendAutopilot();
+        }
+
+        public void SendBRG(float brg)
+        {
+            globalAreaFG.toFGparameters.trueHeadingValue = brg * 180.0 / Math.PI;
+            globalAreaFG.toFGparameters.SendAutopilot();
+        }
+
+        public void SendALT(float alt)
+        {
+            globalAreaFG.toFGparameters.altitudeHoldValue = alt;
+            globalAreaFG.toFGparameters.SendAutopilot();
         }
         #endregion
 

@@ -11,7 +11,7 @@ namespace VirtualAutopilot.Paparazzi
     {
         public NetworkStream streamIN;
         private int port = 5508;
-        private IPAddress host = IPAddress.Parse("192.168.0.5");
+        private IPAddress host = IPAddress.Parse(GlobalArea_VAS.getInstance().appoperties.address);
         private TcpClient clientPpz = new TcpClient();
 
     protected static Connections instance = null;
@@ -26,6 +26,11 @@ namespace VirtualAutopilot.Paparazzi
         clientPpz.Connect(host, port);
         streamIN = clientPpz.GetStream();
         return streamIN;
+    }
+
+    public void Close()
+    {
+        clientPpz.Close();
     }
 
     public void sendPaparazzi(string msg)

@@ -76,6 +76,11 @@ namespace VirtualAutopilot.Paparazzi
 		}
 		
 		
+		public void Stop()
+		{
+			con.Close();
+		}
+
 		public void ClearAllWP()
 		{
 		}

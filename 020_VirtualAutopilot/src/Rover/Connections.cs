@@ -14,7 +14,7 @@ namespace VirtualAutopilot.Rover
         private int TCPport = 27015;
         private int UDPOutPort = 27015;
         private IPEndPoint IP_UDP_Input = new IPEndPoint(IPAddress.Any, 27016);
-        private IPAddress remoteAddr = System.Net.IPAddress.Parse("192.168.1.2");
+        private IPAddress remoteAddr = System.Net.IPAddress.Parse(GlobalArea_VAS.getInstance().appoperties.address);
         public NetworkStream TCPstream;
         private TcpClient TCPconnection = new TcpClient();
         private UdpClient UDPOutConnecction = new UdpClient();
@@ -72,6 +72,16 @@ namespace VirtualAutopilot.Rover
             // already taken.
             UDPInConnecction = new UdpClient(IP_UDP_Input);
             IsUDPInConnection = true;
+        }
+
+        /// <summary>
+        /// Closes the links, which ends a read blocked on them.
+        /// </summary>
+        public void Close()
+        {
+            TCPconnection.Close();
+            UDPOutConnecction.Close();
+            if (UDPInConnecction != null) UDPInConnecction.Close();
         }
 
         public NetworkStream Get_TCP_Stream()

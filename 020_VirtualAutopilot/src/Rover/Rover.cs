@@ -120,6 +120,11 @@ namespace VirtualAutopilot.Rover
             }
         }
 
+        public void Stop()
+        {
+            conn.Close();
+        }
+
         public void ClearAllWP()
         {
         }
@@ -153,8 +158,7 @@ namespace VirtualAutopilot.Rover
                     {
                         Process Ap04_Process;
                         Ap04_Process = new Process();
-						Ap04_Process.StartInfo.FileName =
-                        "C:\\Documents and Settings\\operator\\Desktop\\Code\\dev\\reflection\\bin\\resources\\scripts\\pcs\\experiment1\\USAL_max5a_sim.rfs";
+						Ap04_Process.StartInfo.FileName = globalArea_VAS.appoperties.script;
                         Ap04_Process.StartInfo.WindowStyle = ProcessWindowStyle.Maximized;
                         Ap04_Process.Start();
                         // The fixed wait gives the launched script time to open its TCP port

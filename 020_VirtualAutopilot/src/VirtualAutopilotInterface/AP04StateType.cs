@@ -20,7 +20,9 @@ namespace VirtualAutopilotInterface
 
             SAFE,
 
-            Reserved
+            Reserved,
+
+            AUTO_CLASSIC_AP
         
     }
 }
