@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using File = System.IO.File;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Marea;
@@ -26,20 +28,42 @@ namespace Tests
             string folder = Path.Combine(Path.GetTempPath(), "marea-run-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "startup.xml"), startup);
-            File.WriteAllText(Path.Combine(folder, "network.xml"), "<configuration><local type=\"ip\" address=\"127.0.0.1\"/></configuration>");
+            File.WriteAllText(Path.Combine(folder, "network.xml"), "<configuration><local type=\"ip\" address=\"127.0.0.1\" multicast=\"yes\"/></configuration>");
             return folder;
         }
 
         /// <summary>
-        /// Starts Marea.exe in the folder with its console input and output redirected.
+        /// A UDP port free on this machine, for containers to broadcast on by themselves.
+        /// </summary>
+        internal static int FreePort()
+        {
+            using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                s.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                return ((IPEndPoint)s.LocalEndPoint).Port;
+            }
+        }
+
+        /// <summary>
+        /// Starts Marea.exe in the folder with its console input and output redirected, broadcasting
+        /// on a port of its own.
         /// </summary>
         internal static Process StartMarea(string folder)
+        {
+            return StartMarea(folder, FreePort());
+        }
+
+        /// <summary>
+        /// The same, broadcasting on the given port (nodes on one port hear each other).
+        /// </summary>
+        internal static Process StartMarea(string folder, int port)
         {
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + typeof(ServiceContainer).Assembly.Location + "\"");
             psi.WorkingDirectory = folder;
             psi.UseShellExecute = false;
             psi.RedirectStandardInput = true;
             psi.RedirectStandardOutput = true;
+            psi.EnvironmentVariables["MAREA_BROADCAST_PORT"] = port.ToString();
             return Process.Start(psi);
         }
 
@@ -53,7 +77,11 @@ namespace Tests
                 Task<string> output = p.StandardOutput.ReadToEndAsync();
                 p.StandardInput.Write(input);
                 p.StandardInput.Close();
-                Assert.IsTrue(p.WaitForExit(120000), "Marea.exe did not quit");
+                if (!p.WaitForExit(120000))
+                {
+                    p.Kill();
+                    Assert.Fail("Marea.exe did not quit");
+                }
                 return output.Result;
             }
         }
@@ -86,12 +114,14 @@ namespace Tests
         public void MenuStopsAndStartsByNameAndShowsPrimitivesAndVersion()
         {
             string folder = RunMarea("<startup><service name=\"StartProbe\" start=\"false\"/></startup>",
-                "2\nStartProbe\n1\n4\n6\n3\nStartProbe\n1\n3\nNoSuchService\nv\nq\n");
+                "2\nStartProbe\n1\n4\n5\n6\n7\n3\nStartProbe\n1\n3\nNoSuchService\nv\nq\n");
             string output = File.ReadAllText(Path.Combine(folder, "out.txt"));
             StringAssert.Contains(output, "Started");
             StringAssert.Contains(output, "StartProbe [started]");
             StringAssert.Contains(output, "StartProbe.level");
+            StringAssert.Contains(output, "No events known");
             StringAssert.Contains(output, "NodeManager -> ListServices");
+            StringAssert.Contains(output, "No files known");
             StringAssert.Contains(output, "Stopped");
             StringAssert.Contains(output, "StartProbe [stopped]");
             StringAssert.Contains(output, "Could not stop the service");
@@ -252,6 +282,9 @@ namespace Tests
             Assert.IsTrue(Probe.WaitFor(() => completed == 1));
             CollectionAssert.AreEqual(content, waiting.ToArray());
             container.UnpublishFile(published);
+
+            // A subscription nobody publishes for can be cancelled.
+            container.CancelFile(container.GetFile(Unique("never"), new MemoryStream()));
         }
 
         [TestMethod]
