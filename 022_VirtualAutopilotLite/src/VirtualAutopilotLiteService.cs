@@ -132,6 +132,9 @@ namespace VirtualAutopilotLite
             container.UnsubscribeVariable(GlobalVasStructure.vassettings.ident + ".newUavBearing", this);
             container.UnsubscribeVariable(GlobalVasStructure.vassettings.ident + ".ChangeNavigationQueue", this);
             #endregion
+            // Start registered the service; leaving the container also ends the newWp subscription and the
+            // ClearVAS function, so a stopped VAS answers neither.
+            container.UnregisterService(this);
 
             return true;
         }

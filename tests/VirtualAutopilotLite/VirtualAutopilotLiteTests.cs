@@ -131,7 +131,7 @@ namespace Tests
             Assert.IsTrue(Until(() => probe.Values<Position>("uavposition").Count > 0), "no telemetry");
         }
 
-        [ClassCleanup]
+        [ClassCleanup(ClassCleanupBehavior.EndOfClass)]
         public static void StopService()
         {
             vas.Stop(container);
