@@ -1,3 +1,5 @@
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace VirtualAutopilot
 {
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using AP04_Gateway;
+using Vas = VirtualAutopilot;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace Tests.AP04Gateway
@@ -30,45 +31,53 @@ namespace Tests.AP04Gateway
         }
 
         /// <summary>
-        /// The 20 Hz and 5 Hz frames at the offsets the VAS decoders read (020 Telemetry20Hz, Telemetry5Hz):
-        /// angles and rates in radians with their sign, accelerations as the simulator gives them.
+        /// The 20 Hz and 5 Hz frames read by the VAS's own decoders (020 Telemetry20Hz, Telemetry5Hz, handed
+        /// the data after the two ids as AP04Relay hands it on): angles, rates and position in radians with
+        /// their sign, accelerations as the simulator gives them.
         /// </summary>
         [TestMethod]
-        public void TelemetryEncodesAtTheDecodersOffsets()
+        public void TelemetryDecodesWithTheVasDecoders()
         {
             Parameters p = new Parameters();
             p.Create(Telemetry.Split('\t'));
+            Vas.Packet_Structures decoders = Vas.Packet_Structures.getInstance();
+            Vas.Parameters v = Vas.GlobalArea_VAS.getInstance().parameters;
+
             byte[] t20 = new Telemetry20Hz().Create(p);
             Assert.AreEqual(82, t20.Length);
-            float[] values = Enumerable.Range(0, 9).Select(i => BitConverter.ToSingle(t20, 2 + 4 * i)).ToArray();
+            decoders.telemetry_20hz.Create(t20.Skip(2).ToArray());
             float rad = (float)(Math.PI / 180);
             float[] expected = { -10 * rad, 5 * rad, 90 * rad, 0.1f, 0.2f, 9.8f, -10 * rad, 0f, 1 * rad };
+            float[] values = { v.uavAngles.Roll, v.uavAngles.Pitch, v.uavAngles.Yaw, v.uavAcceleration.X, v.uavAcceleration.Y, v.uavAcceleration.Z,
+                v.uavRateTurn.X, v.uavRateTurn.Y, v.uavRateTurn.Z };
             for (int i = 0; i < 9; i++) Assert.AreEqual(expected[i], values[i], 1e-6f, "field " + i);
-            Assert.AreEqual(12500, BitConverter.ToInt32(t20, 78));
+            Assert.AreEqual(12500f, v.missionTime.Timef);
 
             byte[] f = new Telemetry5aHz().Create(p);
             Assert.AreEqual(50, f.Length);
             CollectionAssert.AreEqual(new byte[] { 0xA5, 0x09 }, f.Take(2).ToArray());
-            byte[] d = f.Skip(2).ToArray();
-            Assert.AreEqual(41.6, BitConverter.ToDouble(d, 0));
-            Assert.AreEqual(-0.9, BitConverter.ToDouble(d, 8));
-            CollectionAssert.AreEqual(new[] { 300f, 10f, 0f, 0f, 50f, 52f }, Enumerable.Range(0, 6).Select(i => BitConverter.ToSingle(d, 16 + 4 * i)).ToArray());
-            Assert.AreEqual(12500, BitConverter.ToInt32(d, 44));
+            v.missionTime.Timef = 0;
+            decoders.telemetry_5hz.Create(f.Skip(2).ToArray());
+            Assert.AreEqual(41.6 * Math.PI / 180, v.uavPosition.Latitude, 1e-12);
+            Assert.AreEqual(-0.9 * Math.PI / 180, v.uavPosition.Longitude, 1e-12);
+            CollectionAssert.AreEqual(new[] { 300f, 10f, 0f, 0f, 50f, 52f },
+                new[] { v.uavPosition.Altitude, v.uavSpeed.North, v.uavSpeed.East, v.uavSpeed.Down, v.airSpeed.Ind_speed, v.airSpeed.True_speed });
+            Assert.AreEqual(12500f, v.missionTime.Timef);
         }
 
-        /// <summary>SET_WP as the VAS writes it (int flag) and SET_RWY decode by position after the ids.</summary>
+        /// <summary>SET_WP (a removal: flag 0) and SET_RWY as the VAS's own encoders write them, after the two ids.</summary>
         [TestMethod]
         public void CommandsDecodeWaypointAndRunway()
         {
             Waypoint wp = new Waypoint();
-            wp.Create(GatewayTest.Bytes((byte)0xAA, (byte)0x01, (byte)7, 0.7, -0.02, 500f, 0));
+            wp.Create(new byte[] { 0xAA, 0x01 }.Concat(Vas.SET_WP.Create(new USAL.Waypoint(new USAL.id_wp(), 0.7, -0.02, 500f, 0), false, 7)).ToArray());
             Assert.AreEqual(7, wp.index);
             Assert.AreEqual(-0.02, wp.target_lon);
             Assert.AreEqual(500f, wp.target_alt);
             Assert.IsFalse(wp.activated);
 
             Runway rwy = new Runway();
-            rwy.Create(GatewayTest.Bytes((byte)0xAA, (byte)0x03, 0.72, -0.015, 300f, 170f));
+            rwy.Create(new byte[] { 0xAA, 0x03 }.Concat(Vas.SET_RWY.Create(new USAL.Runway { Latitude = 0.72, Longitude = -0.015, Altitude = 300, Heading = 170 })).ToArray());
             Assert.AreEqual(0.72, rwy.Latitude);
             Assert.AreEqual(-0.015, rwy.Longitude);
             Assert.AreEqual(300f, rwy.Altitude);

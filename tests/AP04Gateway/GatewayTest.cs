@@ -38,7 +38,7 @@ namespace Tests.AP04Gateway
             Assert.AreEqual(0, badCrc);
             int n20 = frames.Count(f => f[1] == 0x0D), n5 = frames.Count(f => f[1] == 0x09), n1 = frames.Count(f => f[1] == 0x05);
             Assert.IsTrue(n20 > n5 && n5 > n1, "20 Hz " + n20 + ", 5 Hz " + n5 + ", 1 Hz " + n1);
-            Assert.AreEqual(41.66, BitConverter.ToDouble(t5, 2), 0.05);
+            Assert.AreEqual(41.66 * Math.PI / 180, BitConverter.ToDouble(t5, 2), 0.001);
 
             // Mode DIRECTED, then a higher altitude: the simulator climbs.
             rig.SendFrame(Bytes((byte)0xAA, (byte)0x0B, (byte)2));

@@ -12,7 +12,8 @@ namespace Tests.AP04Gateway
 {
     /// <summary>
     /// Runs a program of bin/ as a user would: in its own working folder, on an X server (Xvfb), with a
-    /// socat pty pair as the serial cable (the other end is socat's stdin/stdout here) and the modem-line
+    /// socat pty pair as the serial cable (the other end is socat's stdin/stdout here, or a second pty
+    /// linked as the peer name in the folder) and the modem-line
     /// stand-in (stubs/SerialLines) preloaded. FlightGear.config there starts the simulator stand-in
     /// (bin/FlightGear.exe) on two free UDP ports of 127.0.0.1.
     /// </summary>
@@ -28,7 +29,7 @@ namespace Tests.AP04Gateway
         readonly string display, preload;
         readonly Process socat;
 
-        public SerialRig()
+        public SerialRig(string peer = null)
         {
             Directory.CreateDirectory(Folder);
             SerialLink = Path.Combine(Folder, "serial");
@@ -40,7 +41,7 @@ namespace Tests.AP04Gateway
             Process xvfb = Run("Xvfb", "-displayfd 1 -nolisten tcp");
             display = ":" + xvfb.StandardOutput.ReadLine();
 
-            socat = Run("socat", "-b 4096 pty,raw,echo=0,link=" + SerialLink + " stdio");
+            socat = Run("socat", "-b 4096 pty,raw,echo=0,link=" + SerialLink + (peer == null ? " stdio" : " pty,raw,echo=0,link=" + Path.Combine(Folder, peer)));
             new Thread(() => ReadSerial(socat.StandardOutput.BaseStream)) { IsBackground = true }.Start();
             for (int i = 0; i < 100 && !File.Exists(SerialLink); i++) Thread.Sleep(100);
 
@@ -60,7 +61,7 @@ namespace Tests.AP04Gateway
             get { return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..")); }
         }
 
-        /// <summary>Starts bin/&lt;program&gt; under mono in the rig's folder.</summary>
+        /// <summary>Starts bin/&lt;program&gt; (or the program at this full path) under mono in the rig's folder.</summary>
         public void Start(string program)
         {
             Process p = Run("mono", Path.Combine(Root, "bin", program), Folder);
