@@ -169,9 +169,13 @@ namespace VirtualAutopilotLite
                         // and the waypoint is then not added.
                         Waypoint newWp = (Waypoint)value;           //cast to waypoint variable
                         // The waypoint is added first and only then checked for repetition, so the
-                        // check runs against a list that already contains it.
-                        wpadmin.AddWP(newWp);                   //Adds waypoint to VAS
-                        wpadmin.CheckifRepeated(newWp);        //Checks if waypoint is repeated with those alredy created
+                        // check runs against a list that already contains it. The container hands each
+                        // event on from a pool thread: one waypoint queue operation at a time.
+                        lock (GlobalVasStructure.fpmqueue)
+                        {
+                            wpadmin.AddWP(newWp);                   //Adds waypoint to VAS
+                            wpadmin.CheckifRepeated(newWp);        //Checks if waypoint is repeated with those alredy created
+                        }
                         break;
 
                 }
@@ -746,7 +750,7 @@ namespace VirtualAutopilotLite
                         // The payload must be an int; its meaning is decided by
                         // WPAdministrator.ClearWPs. The ClearVAS function calls the same method
                         // with 1.
-                        wpadmin.ClearWPs((int)value);
+                        lock (GlobalVasStructure.fpmqueue) wpadmin.ClearWPs((int)value);
 
                         break;
                     #endregion
@@ -755,7 +759,7 @@ namespace VirtualAutopilotLite
                     case "DiscardWP":
 
                         // The payload must be an id_wp identifying the waypoint to drop.
-                        wpadmin.DiscardWp((id_wp)value);
+                        lock (GlobalVasStructure.fpmqueue) wpadmin.DiscardWp((id_wp)value);
 
                         break;
                     #endregion
@@ -808,7 +812,7 @@ namespace VirtualAutopilotLite
                     case "ClearVAS":
 
                         // ClearVAS has the same effect as setting clearWps to 1.
-                        wpadmin.ClearWPs(1);
+                        lock (GlobalVasStructure.fpmqueue) wpadmin.ClearWPs(1);
 
                         break;
                 }

@@ -63,9 +63,12 @@ namespace VirtualAutopilotLite.FlightGear
 
                 Waypoint currentWP = null;
                 Waypoint currentDest = null;
+                // The waypoint queues change here and on the container's threads (newWp, ClearVAS): one at a time.
+                lock (GlobalArea_VAS.getInstance().fpmqueue)
+                {
                 // While in waypoint navigation, every telemetry cycle re-sends the heading,
-                // altitude and speed for slot i % 3. If that slot is still null, this throws.
-                if (GlobalArea_VAS.getInstance().vas_States_Manager.VasCurrentState.vasStateType == VasStateType.WAYPOINT_NAVIGATION)
+                // altitude and speed for slot i % 3, once a waypoint has been sent there.
+                if (GlobalArea_VAS.getInstance().vas_States_Manager.VasCurrentState.vasStateType == VasStateType.WAYPOINT_NAVIGATION && wpQueue[i % 3] != null)
                 {
                     currentWP = new Waypoint(new id_wp(-1, "", ""), GlobalArea_VAS.getInstance().parameters.uavPosition.Latitude,
                         GlobalArea_VAS.getInstance().parameters.uavPosition.Longitude, GlobalArea_VAS.getInstance().parameters.uavPosition.Altitude,
@@ -118,6 +121,7 @@ namespace VirtualAutopilotLite.FlightGear
                     GlobalArea_VAS.getInstance().vasArray.Remove_wp(listAP.get_id_VAS(i % listAP.Length()));
                     log.Debug("WP Removed From vasArray");
                     log.Debug("WP Removed From listAP");
+                }
                 }
 
                 // Waits 50 ms between telemetry frames while data keeps arriving.
