@@ -25,10 +25,22 @@ namespace Tests.VirtualAutopilot
         public readonly Probe Ground = new Probe("VasGround");
 
         /// <summary>
-        /// Writes ApProperties.xml where the service reads it (..\VAS\VirtualAutopilotLayer\XMLConfig\ beside
-        /// the assembly's folder), then starts the probe and the service.
+        /// Writes ApProperties.xml naming the model, then starts the probe and the service.
         /// </summary>
         public VasRig(int model, string script = "")
+        {
+            WriteSettings(model, script);
+            Ground.Start(Container);
+            foreach (string n in new[] { "vasstate", "uavposition", "uavangles", "airspeed", "windestimated", "CurrentWaypoint", "MainRwy" })
+                Container.SubscribeVariable(Ident + "." + n, Ground);
+            Service.Start(Container);
+        }
+
+        /// <summary>
+        /// Writes ApProperties.xml where the service reads it: ..\VAS\VirtualAutopilotLayer\XMLConfig\ beside
+        /// the assembly's folder (the same file for Marea.exe run from this folder).
+        /// </summary>
+        public static void WriteSettings(int model, string script)
         {
             string dir = Path.Combine(Path.GetDirectoryName(typeof(VirtualAutopilotService).Assembly.Location), "..", "VAS", "VirtualAutopilotLayer", "XMLConfig");
             Directory.CreateDirectory(dir);
@@ -39,10 +51,6 @@ namespace Tests.VirtualAutopilot
                 "<property><key>script</key><value>" + script + "</value></property>" +
                 "<property><key>origin_lat</key><value>41.5</value></property>" +
                 "<property><key>origin_lon</key><value>1.9</value></property></ApProperties>");
-            Ground.Start(Container);
-            foreach (string n in new[] { "vasstate", "uavposition", "uavangles", "airspeed", "windestimated", "CurrentWaypoint", "MainRwy" })
-                Container.SubscribeVariable(Ident + "." + n, Ground);
-            Service.Start(Container);
         }
 
         public void Set(string name, object value)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using File = System.IO.File;
@@ -129,6 +130,43 @@ namespace Tests.VirtualAutopilot
             finally
             {
                 server.Stop();
+            }
+        }
+
+        [TestMethod]
+        public void MareaExeStartsTheVasAndAGroundStationFliesItThroughThePaparazziStandIn()
+        {
+            VasRig.WriteSettings(2, "");
+            string folder = ContainerTests.NewFolder("<startup><service name=\"VirtualAutopilotService\" start=\"true\"/>" +
+                "<service name=\"VasGround\" start=\"true\"/></startup>");
+            File.WriteAllText(Path.Combine(folder, "ground.txt"), "41.662 -1.0\n41.664 -1.0\n");
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Paparazzi.exe") +
+                "\" --lat=41.66 --lon=-1.0 --ias=40");
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = true;
+            Process paparazzi = Process.Start(psi);
+            string heard = Path.Combine(folder, "heard.log");
+            try
+            {
+                StringAssert.Contains(paparazzi.StandardOutput.ReadLine(), "waiting for the VAS");
+                Process marea = ContainerTests.StartMarea(folder);
+                try
+                {
+                    Assert.IsTrue(Probe.WaitFor(() => File.Exists(heard) && File.ReadAllText(heard).Contains("current 2")),
+                        File.Exists(heard) ? File.ReadAllText(heard) : "nothing heard");
+                }
+                finally
+                {
+                    ContainerTests.Finish(marea, "q\n");
+                }
+                string log = File.ReadAllText(heard);
+                StringAssert.Contains(log, "configured");
+                StringAssert.Contains(log, "position 41.66");
+                Assert.IsTrue(paparazzi.WaitForExit(20000), "the stand-in ends with the VAS's link");
+            }
+            finally
+            {
+                if (!paparazzi.HasExited) paparazzi.Kill();
             }
         }
 

@@ -5,7 +5,7 @@ using System.Net;
 namespace VirtualAutopilot.Paparazzi
 {
     /// <summary>
-    /// Process-wide TCP link to the external autopilot, at a fixed host and port.
+    /// Process-wide TCP link to the external autopilot, at port 5508 of the host ApProperties.xml names (address).
     /// </summary>
     class Connections
     {

@@ -116,6 +116,12 @@ namespace Marea.Proprietary.AP04GCS02
                 bytes.Add((byte)PacketFamily.Guidance);
                 bytes.Add((byte)((Guidance)p).type);
             }
+            else if (p is HighLevelTMTC)
+            {
+                // The ground's servo commands to the CPU (CONTROL) travel in this family too.
+                bytes.Add((byte)PacketFamily.HighLevelTMTC);
+                bytes.Add((byte)((HighLevelTMTC)p).type);
+            }
             else if (p is Payload)
             {
                 bytes.Add((byte)PacketFamily.Payload);
