@@ -199,20 +199,18 @@ namespace Marea
         }
 
         /// <summary>
-        /// Removes the service from every variable, event and function, as publisher and consumer.
+        /// Removes the service from every variable and event, as publisher and consumer, and from
+        /// the functions it declares. Other functions are left alone: one of them may be running
+        /// this very call (NodeManager's StopService from another node), holding its publishers.
         /// </summary>
         public void UnregisterService(IService service)
         {
             lock (registered) registered.Remove(service);
             variables.RemoveService(service);
             events.RemoveService(service);
-            lock (functions)
-                foreach (Function f in new List<Function>(functions.names.Values))
-                    if (f.ContainsPublisher(service))
-                    {
-                        f.RemovePublisher(service);
-                        if (f.IsEmpty()) functions.Remove(f.name);
-                    }
+            ServiceDescription d = service.GetDescription();
+            if (d.Functions != null)
+                foreach (FunctionDescription f in d.Functions) UnpublishFunction(f.Name, service);
         }
 
         public string[] ListServices()
@@ -549,6 +547,15 @@ namespace Marea
             return links == null || links.IsLocalNetwork(control);
         }
 
+        /// <summary>
+        /// Own broadcasts come back over IP; a serial link carries only the peer's messages,
+        /// whose port may have the same name as this end's.
+        /// </summary>
+        private static bool IsOwn(TransportAddress control, TransportAddress ta)
+        {
+            return control.Equals(Transport.Control) && !(ta is SerialTransportAddress);
+        }
+
         private RemotePublisher NewPublisher(TransportAddress control)
         {
             return IsLocal(control) ? new RemotePublisher(control) : new GatewayPublisher(control);
@@ -564,7 +571,7 @@ namespace Marea
                 if (m is Publish)
                 {
                     Publish p = (Publish)m;
-                    if (p.control == null || p.control.Equals(Transport.Control)) return;
+                    if (p.control == null || IsOwn(p.control, ta)) return;
                     switch (p.primitive)
                     {
                         case Primitive.Variable: variables.AddNewPublisherForVariable(p.name, NewPublisher(p.control)); break;
@@ -578,7 +585,7 @@ namespace Marea
                 else if (m is Unpublish)
                 {
                     Unpublish u = (Unpublish)m;
-                    if (u.control == null || u.control.Equals(Transport.Control)) return;
+                    if (u.control == null || IsOwn(u.control, ta)) return;
                     switch (u.primitive)
                     {
                         case Primitive.Variable:
@@ -604,7 +611,7 @@ namespace Marea
                 else if (m is Subscribe)
                 {
                     Subscribe s = (Subscribe)m;
-                    if (s.control == null || s.control.Equals(Transport.Control)) return;
+                    if (s.control == null || IsOwn(s.control, ta)) return;
                     TransportAddress data = s.data != null && s.data.Length > 0 ? s.data[0] : s.control;
                     RemoteConsumer rc = IsLocal(s.control) ? new RemoteConsumer(data, s.control) : new GatewayConsumer(data, s.control);
                     switch (s.primitive)
