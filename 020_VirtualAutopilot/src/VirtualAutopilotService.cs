@@ -117,7 +117,7 @@ namespace VirtualAutopilot
 
                     if (type == VasStateType.CONFIGURE_AND_CHECK)
                     {
-                        ThTelemetry = new Thread(new ThreadStart(ap.ListenAP));
+                        ThTelemetry = new Thread(Listen);
                         ThTelemetry.IsBackground = true;
                         ThTelemetry.Start();
                     }
@@ -175,6 +175,22 @@ namespace VirtualAutopilot
                     GlobalVasStructure.NavigationQueue = (bool)value;
                     publisher.NavigationQueue();
                     break;
+            }
+        }
+
+        /// <summary>
+        /// The back end's listener. Its read ends in an exception when the link closes or the thread is
+        /// aborted while it waits (OFFLINE, Stop): logged here, so that it does not end the process.
+        /// </summary>
+        private void Listen()
+        {
+            try
+            {
+                ap.ListenAP();
+            }
+            catch (Exception e)
+            {
+                if (!(e is ThreadAbortException)) log.Error("Virtual Autopilot Telemetry ended", e);
             }
         }
 

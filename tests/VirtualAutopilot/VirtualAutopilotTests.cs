@@ -100,8 +100,12 @@ namespace Tests.VirtualAutopilot
             server.Start();
             Heard heard = new Heard();
             NetworkStream link = null;
-            Thread accept = new Thread(() => { link = server.AcceptTcpClient().GetStream(); Read(link, heard); }) { IsBackground = true };
-            accept.Start();
+            new Thread(() =>
+            {
+                try { link = server.AcceptTcpClient().GetStream(); }
+                catch (SocketException) { return; }
+                Read(link, heard);
+            }) { IsBackground = true }.Start();
             try
             {
                 using (VasRig rig = new VasRig(2))
@@ -192,7 +196,11 @@ namespace Tests.VirtualAutopilot
             UdpClient telemetry = new UdpClient();
             Heard heard = new Heard();
             ConcurrentQueue<byte[]> packets = new ConcurrentQueue<byte[]>();
-            new Thread(() => Read(server.AcceptTcpClient().GetStream(), heard)) { IsBackground = true }.Start();
+            new Thread(() =>
+            {
+                try { Read(server.AcceptTcpClient().GetStream(), heard); }
+                catch (SocketException) { }
+            }) { IsBackground = true }.Start();
             new Thread(() =>
             {
                 IPEndPoint from = null;
