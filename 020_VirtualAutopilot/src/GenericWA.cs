@@ -202,9 +202,11 @@ namespace VirtualAutopilot
         public Waypoint GetNextWP()
         {
             Waypoint b = new Waypoint();
-            // Returns null for an empty slot; current_wp only moves forward.
+            // Returns null for an empty slot; the cursor wraps to 0 after the last slot, as FMWA's
+            // does, so the hold's waypoints come round again instead of running off the list.
             b = (Waypoint)Queue[current_wp];
             current_wp++;
+            if (current_wp == Queue.Count) current_wp = 0;
             return b;
         }
 

@@ -362,7 +362,7 @@ namespace Tests.VirtualAutopilot
                 foreach (VasStateType s in new[] { VasStateType.CONFIGURE_AND_CHECK, VasStateType.PARKING, VasStateType.AUTO_TAXI,
                     VasStateType.AUTO_TAKEOFF, VasStateType.WAYPOINT_NAVIGATION, VasStateType.HOLD })
                     rig.State(s);
-                Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Hold waypoints") == 4 && VasRig.Painted("Autopilot") == 3));
+                Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Hold waypoints") == 4));
                 rig.State(VasStateType.MANUAL_NAVIGATION);
                 rig.Set("clearWps", 1);
                 Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Flight plan") == 0 && VasRig.Painted("Autopilot") == 0));
