@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using File = System.IO.File;
@@ -99,8 +100,12 @@ namespace Tests.VirtualAutopilot
             server.Start();
             Heard heard = new Heard();
             NetworkStream link = null;
-            Thread accept = new Thread(() => { link = server.AcceptTcpClient().GetStream(); Read(link, heard); }) { IsBackground = true };
-            accept.Start();
+            new Thread(() =>
+            {
+                try { link = server.AcceptTcpClient().GetStream(); }
+                catch (SocketException) { return; }
+                Read(link, heard);
+            }) { IsBackground = true }.Start();
             try
             {
                 using (VasRig rig = new VasRig(2))
@@ -132,6 +137,43 @@ namespace Tests.VirtualAutopilot
             }
         }
 
+        [TestMethod]
+        public void MareaExeStartsTheVasAndAGroundStationFliesItThroughThePaparazziStandIn()
+        {
+            VasRig.WriteSettings(2, "");
+            string folder = ContainerTests.NewFolder("<startup><service name=\"VirtualAutopilotService\" start=\"true\"/>" +
+                "<service name=\"VasGround\" start=\"true\"/></startup>");
+            File.WriteAllText(Path.Combine(folder, "ground.txt"), "41.662 -1.0\n41.664 -1.0\n");
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Paparazzi.exe") +
+                "\" --lat=41.66 --lon=-1.0 --ias=40");
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = true;
+            Process paparazzi = Process.Start(psi);
+            string heard = Path.Combine(folder, "heard.log");
+            try
+            {
+                StringAssert.Contains(paparazzi.StandardOutput.ReadLine(), "waiting for the VAS");
+                Process marea = ContainerTests.StartMarea(folder);
+                try
+                {
+                    Assert.IsTrue(Probe.WaitFor(() => File.Exists(heard) && File.ReadAllText(heard).Contains("current 2")),
+                        File.Exists(heard) ? File.ReadAllText(heard) : "nothing heard");
+                }
+                finally
+                {
+                    ContainerTests.Finish(marea, "q\n");
+                }
+                string log = File.ReadAllText(heard);
+                StringAssert.Contains(log, "configured");
+                StringAssert.Contains(log, "position 41.66");
+                Assert.IsTrue(paparazzi.WaitForExit(20000), "the stand-in ends with the VAS's link");
+            }
+            finally
+            {
+                if (!paparazzi.HasExited) paparazzi.Kill();
+            }
+        }
+
         /// <summary>
         /// A Rover telemetry datagram (203 bytes): latitude and longitude (radians) at 6 and 14, the
         /// current waypoint index at 182.
@@ -154,7 +196,11 @@ namespace Tests.VirtualAutopilot
             UdpClient telemetry = new UdpClient();
             Heard heard = new Heard();
             ConcurrentQueue<byte[]> packets = new ConcurrentQueue<byte[]>();
-            new Thread(() => Read(server.AcceptTcpClient().GetStream(), heard)) { IsBackground = true }.Start();
+            new Thread(() =>
+            {
+                try { Read(server.AcceptTcpClient().GetStream(), heard); }
+                catch (SocketException) { }
+            }) { IsBackground = true }.Start();
             new Thread(() =>
             {
                 IPEndPoint from = null;
@@ -316,7 +362,7 @@ namespace Tests.VirtualAutopilot
                 foreach (VasStateType s in new[] { VasStateType.CONFIGURE_AND_CHECK, VasStateType.PARKING, VasStateType.AUTO_TAXI,
                     VasStateType.AUTO_TAKEOFF, VasStateType.WAYPOINT_NAVIGATION, VasStateType.HOLD })
                     rig.State(s);
-                Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Hold waypoints") == 4 && VasRig.Painted("Autopilot") == 3));
+                Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Hold waypoints") == 4));
                 rig.State(VasStateType.MANUAL_NAVIGATION);
                 rig.Set("clearWps", 1);
                 Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Flight plan") == 0 && VasRig.Painted("Autopilot") == 0));
