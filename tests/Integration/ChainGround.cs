@@ -14,8 +14,8 @@ namespace Tests
     /// <summary>
     /// The ground side of the whole chain, loaded by Marea.exe from startup.xml after FlightPlanManagerService and
     /// VirtualAutopilotLiteService: brings the VAS to CONFIGURE_AND_CHECK, sends the flight plan of plan.xml (again
-    /// while the manager has no telemetry yet, 104) and StartWpGeneration, then leads the VAS through MANUAL, PARKING,
-    /// AUTO_TAXI and AUTO_TAKEOFF to WAYPOINT_NAVIGATION, each step once the VAS has published the one before.
+    /// while the manager has no telemetry yet, 104), leads the VAS through MANUAL, PARKING, AUTO_TAXI and AUTO_TAKEOFF
+    /// to WAYPOINT_NAVIGATION, each step once the VAS has taken the one before, and then starts waypoint generation.
     /// Notes in ground.log each newWp (id_ref leg), CurrentWaypoint (id_ref leg), CurrentLeg (leg stage), ACK and vasstate.
     /// </summary>
     public class ChainGround : Probe
@@ -40,10 +40,10 @@ namespace Tests
             {
                 Change(container, VasStateType.CONFIGURE_AND_CHECK);
                 WaitFor(() => positions > 0);
-                do Command(container, "FlightPlanXML", plan); while (ack == 104 && Thread.Yield());
-                Command(container, "StartWpGeneration", null);
+                do Command(container, "FlightPlanXML", plan); while (ack == 104);
                 foreach (VasStateType s in new[] { VasStateType.MANUAL, VasStateType.PARKING, VasStateType.AUTO_TAXI, VasStateType.AUTO_TAKEOFF, VasStateType.WAYPOINT_NAVIGATION })
                     Change(container, s);
+                Command(container, "StartWpGeneration", null);
             }) { IsBackground = true }.Start();
             return true;
         }
