@@ -173,7 +173,10 @@ namespace Marea
         {
             if (name == "*")
             {
-                foreach (var variable in names.Values)
+                // A copy: variables are added on other threads meanwhile.
+                List<Variable> values;
+                lock (this) values = new List<Variable>(names.Values);
+                foreach (var variable in values)
                 {
                     variable.DiscoverPublisher();
                 }

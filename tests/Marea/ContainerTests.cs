@@ -377,5 +377,27 @@ namespace Tests
             Assert.AreEqual(false, container.CallFunctionT("StopService", caller, "NoSuchService"));
             Assert.AreEqual(false, container.CallFunctionT("IsStarted", caller, "NoSuchService"));
         }
+
+        /// <summary>
+        /// A Discover of every variable (other nodes send one when they start) while services of
+        /// this node publish new ones.
+        /// </summary>
+        [TestMethod]
+        public void DiscoverOfAllVariablesWhileOthersArePublished()
+        {
+            VariablesManager variables = new VariablesManager();
+            Probe probe = new Probe("Discovered");
+            variables.AddNewPublisherForVariable("D.0", probe);
+            Thread publisher = new Thread(() => { for (int i = 1; i < 2000; i++) variables.AddNewPublisherForVariable("D." + i, probe); });
+            publisher.Start();
+            try
+            {
+                while (publisher.IsAlive) variables.DiscoverPublisherForVariable("*");
+            }
+            finally
+            {
+                publisher.Join();
+            }
+        }
     }
 }
