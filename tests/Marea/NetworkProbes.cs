@@ -8,9 +8,9 @@ namespace Tests
 {
     /// <summary>
     /// Loaded by Marea.exe from startup.xml in a working folder whose run.txt holds a name
-    /// prefix: publishes "prefix.level" (changed every 300 ms), "prefix.alarm" (fired every 300 ms),
+    /// prefix (its first line): publishes "prefix.level" (changed every 300 ms), "prefix.alarm" (fired every 300 ms),
     /// the function "prefix.next" (returns its argument plus one) and the file "prefix.map"
-    /// (map.bin of the working folder).
+    /// (map.bin of the working folder, if there is one).
     /// </summary>
     public class Talker : Probe
     {
@@ -19,7 +19,7 @@ namespace Tests
 
         public Talker() : base("Talker")
         {
-            string prefix = File.ReadAllText("run.txt").Trim();
+            string prefix = File.ReadAllLines("run.txt")[0].Trim();
             Variables = new[] { prefix + ".level" };
             Events = new[] { prefix + ".alarm" };
             Functions = new[] { prefix + ".next" };
@@ -29,7 +29,7 @@ namespace Tests
         public override bool Start(IServiceContainer container)
         {
             base.Start(container);
-            container.PublishFile(Variables[0].Replace(".level", ".map"), Path.GetFullPath("map.bin"), this);
+            if (File.Exists("map.bin")) container.PublishFile(Variables[0].Replace(".level", ".map"), Path.GetFullPath("map.bin"), this);
             timer = new Timer(o =>
             {
                 container.VariableChange(Variables[0], ++count);
@@ -46,7 +46,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// The other end of Talker (same run.txt): subscribes its variable and event, calls its
+    /// The other end of Talker (the prefix in the last line of run.txt): subscribes its variable and event, calls its
     /// function until it answers and fetches its file into received.bin; notes in heard.log the
     /// first of each ("level", "alarm tick", "next 42", "map").
     /// </summary>
@@ -57,7 +57,8 @@ namespace Tests
 
         public Listener() : base("Listener")
         {
-            prefix = File.ReadAllText("run.txt").Trim();
+            string[] lines = File.ReadAllLines("run.txt");
+            prefix = lines[lines.Length - 1].Trim();
         }
 
         private void Note(string line)

@@ -31,7 +31,7 @@ namespace Tests
             if (preload != null) File.Delete(preload);
         }
 
-        private static string Preload()
+        internal static string Preload()
         {
             if (preload != null) return preload;
             string so = Path.Combine(Path.GetTempPath(), "serial-lines-" + Guid.NewGuid().ToString("N") + ".so");
@@ -286,6 +286,68 @@ namespace Tests
             {
                 ContainerTests.Finish(marea, "q\n");
                 socat.Kill();
+            }
+        }
+    
+        /// <summary>
+        /// Marea.exe in a private mount namespace (unshare; with "-n" also a network of its own,
+        /// whose loopback it brings up) in which the folder's pty end stands at the device name.
+        /// </summary>
+        private static Process StartUnshared(string folder, string device, string flags, int port)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("unshare", flags + " sh -c \"" + (flags.Contains("n") ? "ip link set lo up && " : "") +
+                "mount --bind serial " + device + " && exec env LD_PRELOAD=" + Preload() + " mono '" + typeof(ServiceContainer).Assembly.Location + "'\"");
+            psi.WorkingDirectory = folder;
+            psi.UseShellExecute = false;
+            psi.RedirectStandardInput = psi.RedirectStandardOutput = true;
+            psi.EnvironmentVariables["MAREA_BROADCAST_PORT"] = port.ToString();
+            return Process.Start(psi);
+        }
+
+        /// <summary>
+        /// Gateway mode: A is on the IP link only; B (in a network of its own) reaches the others only
+        /// through a serial link to G, the gateway between the IP link and that serial link (B runs
+        /// the gateway too, the other end of the serial link). Talker and Listener in A and in B: each
+        /// Listener hears the Talker of the other container and gets its function's value.
+        /// Both gateways name the serial device alike, a /dev/ttyUSB name, the kind of name a serial
+        /// link must have (SerialPort.GetPortNames) to be available.
+        /// </summary>
+        [TestMethod]
+        public void GatewayRelaysBetweenAnIpLinkAndASerialLink()
+        {
+            string run = Guid.NewGuid().ToString("N").Substring(0, 8), device;
+            do device = "/dev/ttyUSB" + new Random().Next(40000, 60000); while (File.Exists(device));
+            string both = "<service name=\"Talker\" start=\"true\"/><service name=\"Listener\" start=\"true\"/></startup>";
+            string a = ContainerTests.NewFolder("<startup>" + both), g = ContainerTests.NewFolder("<startup><gateway set=\"yes\"/></startup>"),
+                b = ContainerTests.NewFolder("<startup><gateway set=\"yes\"/>" + both);
+            folders.AddRange(new[] { a, g, b });
+            File.WriteAllText(Path.Combine(a, "run.txt"), "A" + run + "\nB" + run + "\n");
+            File.WriteAllText(Path.Combine(b, "run.txt"), "B" + run + "\nA" + run + "\n");
+            foreach (string f in new[] { g, b })
+                File.WriteAllText(Path.Combine(f, "network.xml"), "<configuration><local type=\"ip\" address=\"127.0.0.1\" multicast=\"yes\"/>" +
+                    "<remote type=\"serial\" address=\"" + device + "\" baudRate=\"57600\"/></configuration>");
+            Process socat = Socat("pty,raw,echo=0,link=" + Path.Combine(g, "serial") + " pty,raw,echo=0,link=" + Path.Combine(b, "serial"), new StringBuilder(), g, b);
+            File.WriteAllText(device, "");
+            List<Process> marea = new List<Process>();
+            Func<string, string> heard = f => File.Exists(Path.Combine(f, "heard.log")) ? File.ReadAllText(Path.Combine(f, "heard.log")) : "";
+            Func<bool> done = () => new[] { a, b }.All(f => heard(f).Contains("level ") && heard(f).Contains("alarm tick") && heard(f).Contains("next 42"));
+            try
+            {
+                int port = ContainerTests.FreePort();
+                marea.Add(StartUnshared(g, device, "-m", port));
+                marea.Add(StartUnshared(b, device, "-mn", ContainerTests.FreePort()));
+                marea.Add(ContainerTests.StartMarea(a, port));
+                for (int i = 0; i < 5 && !done(); i++) Probe.WaitFor(done);
+                Assert.IsTrue(done(), "A heard: " + heard(a) + "; B heard: " + heard(b));
+            }
+            finally
+            {
+                try { foreach (Process p in marea) ContainerTests.Finish(p, "q\n"); }
+                finally
+                {
+                    socat.Kill();
+                    File.Delete(device);
+                }
             }
         }
     }
