@@ -278,6 +278,7 @@ namespace AP04_Gateway
         public void Create_GWtoVAS()
         {
             this.AP04_sp = new SerialPort(conf.GetSerialPort(), 115200, Parity.None, 8);
+            this.AP04_sp.ReadTimeout = 500;
             this.AP04_sp.Open();
             this.IsGWtoVASConnection = true;
             this.IsVAStoGWConnection = true;

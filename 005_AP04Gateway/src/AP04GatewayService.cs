@@ -16,6 +16,8 @@ namespace AP04_Gateway
             GlobalArea instance = GlobalArea.getInstance();
             Run run = new Run();
             System.Threading.Thread threadRun = new System.Threading.Thread(new System.Threading.ThreadStart(run.run));
+            // Stop is not supported: the gateway runs until the container quits.
+            threadRun.IsBackground = true;
             threadRun.Start();
             return true;
         }

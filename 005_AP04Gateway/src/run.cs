@@ -102,8 +102,9 @@ namespace AP04_Gateway
                 globalAP04GWArea.connections.OpenFlightGear();
                 globalAP04GWArea.connections.Create_GWtoVAS();
                 //RUNUP SOFTWARE function to read data from VAS object variable
-                // Mono never raises SerialPort.DataReceived, so a reader thread waits on the port instead.
-                Thread readerVAS = new Thread(() => { while (true) Run_DataReceived(null, null); });
+                // Mono never raises SerialPort.DataReceived, so a reader thread waits on the port instead;
+                // its reads time out now and then, as Mono cannot end a thread blocked in one.
+                Thread readerVAS = new Thread(() => { while (true) try { Run_DataReceived(null, null); } catch (TimeoutException) { } });
                 readerVAS.IsBackground = true;
                 readerVAS.Start();
                 //---Time----

@@ -115,7 +115,9 @@ namespace Marea
             {
                 if (ss.started)
                 {
-                    ss.s.Stop(container);
+                    // A service that cannot stop (its Stop throws) must not keep the others running.
+                    try { ss.s.Stop(container); }
+                    catch (Exception e) { log.Warn("Error stopping " + ss.s.GetDescription().Name, e); }
                     ss.started = false;
                 }
             }

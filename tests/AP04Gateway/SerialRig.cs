@@ -62,13 +62,14 @@ namespace Tests.AP04Gateway
         }
 
         /// <summary>Starts bin/&lt;program&gt; (or the program at this full path) under mono in the rig's folder.</summary>
-        public void Start(string program)
+        public Process Start(string program)
         {
             Process p = Run("mono", Path.Combine(Root, "bin", program), Folder);
             p.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             p.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
+            return p;
         }
 
         Process Run(string file, string args, string folder = null)
