@@ -71,6 +71,12 @@ namespace FlightGear
                             : AltLock == "" ? 0 : Math.Max(-20, Math.Min(20, (AltitudeHold - Alt) * 0.2));
                 targetIas = SpeedLock == "" ? Ias : SpeedHold;
             }
+            if (Alt <= 0)
+            {
+                // On the ground it rolls straight and leaves the ground at 60 kt.
+                targetRoll = 0;
+                if (Ias < 60) targetClimb = Math.Min(0, targetClimb);
+            }
             double oldRoll = Roll, oldPitch = Pitch, oldHeading = Heading;
             Roll += Math.Max(-15 * dt, Math.Min(15 * dt, targetRoll - Roll));
             Accel = Math.Max(-3, Math.Min(3, (targetIas - Ias) * 0.5));
@@ -132,6 +138,7 @@ namespace FlightGear
             double speedUp = num("speed-up", 1);
 
             Socket input = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            input.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
             try { input.Bind(new IPEndPoint(IPAddress.Loopback, apPort)); }
             catch (SocketException) { Console.Error.WriteLine("FlightGear stand-in: port " + apPort + " taken, another simulator runs"); return 1; }
             Socket output = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
