@@ -519,8 +519,8 @@ namespace Marea
                                 if (TryGetLocalPublisher(out lfp))
                                 {
                                     TransportAddress ta = links.GetNextMulticast(s.control);
-                                    // TCP and serial destinations need no UDP transport on the default lane.
-                                    if (ta is IpTransportAddress && !(ta.transportMode == TransportMode.TCP)) lanes.GetLane("default").AddTransport(new UDPTransport((IpTransportAddress)ta));
+                                    // TCP destinations need no UDP transport on the default lane.
+                                    if (!(ta.transportMode == TransportMode.TCP)) lanes.GetLane("default").AddTransport(new UDPTransport((IpTransportAddress)ta));
                                     ot = new OutTransfer(id, lastId, lfp.file, name, ta, (FileIdPublisher_)lfp.fileId);
                                 }
                                 else
@@ -850,7 +850,7 @@ namespace Marea
                     it = downloads[i];
                     if (!it.Configured)
                     {
-                        if (td.Multicast is IpTransportAddress && !(td.Multicast.transportMode == TransportMode.TCP)) lanes.GetLane("default").AddTransport(new UDPTransport((IpTransportAddress)td.Multicast));
+                        if (!(td.Multicast.transportMode == TransportMode.TCP)) lanes.GetLane("default").AddTransport(new UDPTransport((IpTransportAddress)td.Multicast));
                         it.Configure(td, tmpPath);
                         if (td.Update)
                         {
