@@ -36,6 +36,8 @@ namespace Marea
         /// </summary>
         protected Timer discoverTimer;
 
+        private readonly DispatchQueue dispatchQueue;
+
         #endregion
 
         #region Constructores
@@ -60,6 +62,7 @@ namespace Marea
             monitorPublishers = new object();
 
             discoverTimer = null;
+            dispatchQueue = new DispatchQueue(Dispatch);
         }
 
         #endregion
@@ -444,8 +447,8 @@ namespace Marea
                     else
                     {
                         // Local consumers are notified on scheduler threads, so a slow handler
-                        // does not hold monitorConsumers.
-                        scheduler.AddTask(new WaitCallback(Dispatch), new DispatchIService(i, o));
+                        // does not hold monitorConsumers; each one in the order fired.
+                        dispatchQueue.Add(new DispatchIService(i, o));
                     }
                 }
             }

@@ -125,11 +125,11 @@ namespace Marea
                     break;
                 case "2":
                     Console.WriteLine("Service name:");
-                    Console.WriteLine(StartService(Console.ReadLine()) ? "Started" : "Could not start the service");
+                    Console.WriteLine(FromMenu(StartService, Console.ReadLine()) ? "Started" : "Could not start the service");
                     break;
                 case "3":
                     Console.WriteLine("Service name:");
-                    Console.WriteLine(StopService(Console.ReadLine()) ? "Stopped" : "Could not stop the service");
+                    Console.WriteLine(FromMenu(StopService, Console.ReadLine()) ? "Stopped" : "Could not stop the service");
                     break;
                 case "4":
                     variables.ShowVariablesInfo();
@@ -175,6 +175,19 @@ namespace Marea
                     return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// A start or stop chosen from the menu that throws is logged and counts as failed.
+        /// </summary>
+        private static bool FromMenu(Func<string, bool> action, string serviceName)
+        {
+            try { return action(serviceName); }
+            catch (Exception e)
+            {
+                log.Warn(action.Method.Name + " " + serviceName + " failed", e);
+                return false;
+            }
         }
 
         #endregion
@@ -538,8 +551,14 @@ namespace Marea
         public void MessageReceived(Message m, TransportAddress ta)
         {
             if (m == null) return;
-            if (localGateway != null) localGateway.MessageReceived(m, ta);
-            else ProcessMessage(m, ta);
+            if (localGateway == null)
+            {
+                ProcessMessage(m, ta);
+                return;
+            }
+            // The gateway relays what it receives; a relay that cannot be sent (the lanes stop on quitting) is logged.
+            try { localGateway.MessageReceived(m, ta); }
+            catch (Exception e) { log.Warn("Could not relay " + m.GetType().Name + " from " + ta, e); }
         }
 
         private bool IsLocal(TransportAddress control)

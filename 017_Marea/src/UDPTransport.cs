@@ -15,7 +15,6 @@ namespace Marea
     public class UDPTransport : ITransport
     {
         private static readonly ILog log = LogManager.GetLogger("Marea.Transport.UDP");
-        private static Scheduler scheduler = Scheduler.GetInstance();
         private static Socket sender;
 
         protected IpTransportAddress address;
@@ -100,9 +99,10 @@ namespace Marea
                     IPEndPoint from = (IPEndPoint)remote;
                     if (from.Port == ownPort && Array.IndexOf(Transport.localIPs, from.Address) >= 0)
                         continue;
-                    byte[] data = new byte[received];
-                    Buffer.BlockCopy(buffer, 0, data, 0, received);
-                    scheduler.AddTask(new WaitCallback(Dispatch), new DispatchCoder(coder, data, received));
+                    // Decoded here, as the other transports do, so that datagrams are handed on in the
+                    // order they came, as coming from this transport's address (the broadcast or
+                    // multicast group they were sent to).
+                    coder.DataReceived(buffer, 0, received, address);
                 }
                 catch (Exception e)
                 {
@@ -110,16 +110,6 @@ namespace Marea
                     if (e is ObjectDisposedException) return;
                 }
             }
-        }
-
-        /// <summary>
-        /// Datagrams are handed on as coming from this transport's address (the broadcast or
-        /// multicast group they were sent to).
-        /// </summary>
-        private void Dispatch(object o)
-        {
-            DispatchCoder dc = (DispatchCoder)o;
-            dc.coder.DataReceived(dc.buffer, 0, dc.received, address);
         }
 
         public TransportAddress GetTransportAddress()

@@ -25,6 +25,11 @@ namespace Marea
 
         protected Timer discoverTimer;
 
+        /// <summary>
+        /// Each local consumer gets the values one at a time, in the order published.
+        /// </summary>
+        private readonly DispatchQueue dispatchQueue;
+
         static Variable()
         {
         }
@@ -44,6 +49,7 @@ namespace Marea
 
             // Don't start discovering
             discoverTimer = null;
+            dispatchQueue = new DispatchQueue(Dispatch);
         }
 
         public void AddPublisher(IService s)
@@ -374,7 +380,7 @@ namespace Marea
                         s.VariableChanged(name.Remove(0, name.LastIndexOf('/') + 1), o);
                     }
                     else
-                        scheduler.AddTask(new WaitCallback(Dispatch), new DispatchIService(s, o));
+                        dispatchQueue.Add(new DispatchIService(s, o));
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using FlightPlanManager;
@@ -71,9 +72,9 @@ namespace Tests.FPManagerTests
         }
 
         // Calls GetAllWaypoints until its list satisfies the condition.
-        bool WaitForAll(Func<List<USAL.Waypoint>, bool> condition)
+        bool WaitForAll(Func<USAL.Waypoint[], bool> condition)
         {
-            return Probe.WaitFor(() => condition((List<USAL.Waypoint>)container.CallFunctionT("ECEPL.GetAllWaypoints", probe)));
+            return Probe.WaitFor(() => condition((USAL.Waypoint[])container.CallFunctionT("ECEPL.GetAllWaypoints", probe)));
         }
 
         static double Deg(double radians) { return radians * 180 / Math.PI; }
@@ -158,8 +159,8 @@ namespace Tests.FPManagerTests
         {
             LoadAndStart();
             // Generation waits at the intersection: the whole path up to it is known.
-            List<USAL.Waypoint> all = null;
-            Assert.IsTrue(WaitForAll(a => (all = a).Count == 28));
+            USAL.Waypoint[] all = null;
+            Assert.IsTrue(WaitForAll(a => (all = a).Length == 28));
             Assert.AreEqual(24, all.Count(w => w.id.id_leg == "R1"));
             Assert.AreEqual("L1", all[0].id.id_leg);
             Assert.AreEqual(20, all.Count(w => w.id.id_ref > 0), "the sent ones carry their VAS numbers");
@@ -190,6 +191,49 @@ namespace Tests.FPManagerTests
             Assert.AreEqual(402, probe.Command(container, "SetCondition", new SetCondition("C9", 0), 4));
             Assert.AreEqual(502, probe.Command(container, "GoToLeg", new LegId("R1", "route"), 5));
             Assert.AreEqual(601, probe.Command(container, "Skip", null, 6));
+        }
+    }
+
+    /// <summary>
+    /// FlightPlanManagerService in Marea.exe, the probe in this process's container on the same broadcast port.
+    /// </summary>
+    [TestClass]
+    public class FlightPlanManagerAcrossContainersTests
+    {
+        [TestMethod]
+        public void GetAllWaypointsAnswersAnotherContainer()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string folder = ContainerTests.NewFolder("<startup><service name=\"FlightPlanManagerService\" start=\"true\"/></startup>");
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            File.Copy(Path.Combine(bin, "FlightPlanManagerConfiguration.xml"), Path.Combine(folder, "FlightPlanManagerConfiguration.xml"));
+            Process marea = ContainerTests.StartMarea(folder, Transport.broadcastPort);
+            FpmProbe probe = new FpmProbe();
+            probe.Start(container);
+            try
+            {
+                Assert.IsTrue(Probe.WaitFor(() => container.GetVariableConsumers("ECEPL.uavangles").Any()
+                    && container.GetEventConsumers("ECEPL.FlightPlanXML").Any()), "the manager subscribes");
+                container.VariableChange("ECEPL.uavposition", new USAL.Position(41.39 * Math.PI / 180, 1.99 * Math.PI / 180, 100, 100));
+                container.VariableChange("ECEPL.airspeed", new USAL.Speed(30, 30));
+                container.VariableChange("ECEPL.uavangles", new USAL.Angles(0, 0, 0));
+                string plan = File.ReadAllText(Path.Combine(bin, "FlightPlanManager", "MultiStagePlan.xml"));
+                // Again while the telemetry is still on its way (104).
+                int code = 0;
+                Assert.IsTrue(Probe.WaitFor(() => (code = probe.Command(container, "FlightPlanXML", plan, 1)) != 104));
+                Assert.AreEqual(100, code);
+                Assert.AreEqual(200, probe.Command(container, "StartWpGeneration", null, 2));
+                USAL.Waypoint[] all = null;
+                Assert.IsTrue(Probe.WaitFor(() => (all = container.CallFunctionT("ECEPL.GetAllWaypoints", probe) as USAL.Waypoint[]) != null
+                    && all.Length == 28), "waypoints: " + (all == null ? "none" : all.Length.ToString()));
+                Assert.AreEqual("L1", all[0].id.id_leg);
+                Assert.AreEqual(41.40, all[0].latitude * 180 / Math.PI, 1e-6);
+            }
+            finally
+            {
+                probe.Stop(container);
+                ContainerTests.Finish(marea, "q\n");
+            }
         }
     }
 }

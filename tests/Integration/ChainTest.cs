@@ -16,8 +16,8 @@ namespace Tests.Integration
         /// (022) and the ground role (ChainGround), which sends the multi-stage plan and walks the VAS to
         /// WAYPOINT_NAVIGATION. The FlightGear stand-in, twenty times faster than real time, starts just south-west of
         /// the plan's first fix. 010's waypoints reach 022, which flies them and names each next one as CurrentWaypoint;
-        /// 010 then sends more than its first twenty and reports the leg flown. The container hands the events on from
-        /// pool threads, so the first waypoints may reach the VAS out of turn: no order is checked.
+        /// 010 then sends more than its first twenty and reports the leg flown. The waypoints reach the VAS in the order
+        /// sent, and CurrentWaypoint names them in turn.
         /// </summary>
         [TestMethod]
         public void ManagerWaypointsAreFlownByTheVasAndGenerationFollows()
@@ -47,10 +47,10 @@ namespace Tests.Integration
                 string[] heard = lines();
                 string report = string.Join("\n", heard.Distinct());
                 int[] sent = ids(heard, "newWp"), reached = ids(heard, "CurrentWaypoint").Distinct().ToArray();
-                // Twenty waypoints first; the VAS names the next of them as each is reached and 010 sends more.
-                CollectionAssert.IsSubsetOf(Enumerable.Range(1, 20).ToArray(), sent, report);
+                // Twenty waypoints first, in order; the VAS names the next of them as each is reached and 010 sends more.
+                CollectionAssert.AreEqual(Enumerable.Range(1, 20).ToArray(), sent.Take(20).ToArray(), report);
                 Assert.IsTrue(reached.Length >= 3, report);
-                CollectionAssert.IsSubsetOf(reached, sent, report);
+                CollectionAssert.AreEqual(Enumerable.Range(reached[0], reached.Length).ToArray(), reached, report);
                 Assert.IsTrue(sent.Max() > 22, report);
                 Assert.IsTrue(heard.Contains("CurrentLeg R1 route"), report);
             }

@@ -129,6 +129,20 @@ namespace Tests
             Assert.AreEqual("start\nstop\n", File.ReadAllText(Path.Combine(folder, "probe.log")));
         }
 
+        /// <summary>
+        /// Stopping from the menu a service that is not running (the VAS Lite's Stop throws then) is answered, and
+        /// the menu goes on.
+        /// </summary>
+        [TestMethod]
+        public void MenuStopOfAServiceThatThrowsIsAnsweredAndTheMenuGoesOn()
+        {
+            string folder = RunMarea("<startup><service name=\"VirtualAutopilotLiteService\" start=\"false\"/></startup>",
+                "3\nVirtual Autopilot System Lite\n1\nq\n");
+            string output = File.ReadAllText(Path.Combine(folder, "out.txt"));
+            StringAssert.Contains(output, "Could not stop the service");
+            StringAssert.Contains(output, "Virtual Autopilot System Lite [stopped]");
+        }
+
         private static string Unique(string name)
         {
             return "T" + Guid.NewGuid().ToString("N").Substring(0, 8) + "." + name;
@@ -179,6 +193,62 @@ namespace Tests
             finally
             {
                 container.UnsubscribeEvent(name, consumer);
+                publisher.Stop(container);
+            }
+        }
+
+        /// <summary>
+        /// Records what reaches it, with a handler slow enough for overlapping calls to show.
+        /// </summary>
+        private class SlowConsumer : Probe
+        {
+            private int running;
+            public int MostAtOnce;
+
+            public SlowConsumer() : base("Slow") { }
+
+            public override void VariableChanged(string id, object value) { EventFired(id, value); }
+
+            public override void EventFired(string id, object value)
+            {
+                MostAtOnce = Math.Max(MostAtOnce, Interlocked.Increment(ref running));
+                Thread.Sleep(1);
+                base.EventFired(id, value);
+                Interlocked.Decrement(ref running);
+            }
+        }
+
+        /// <summary>
+        /// A burst of an event and of a variable: each local consumer gets them one at a time, in the order sent.
+        /// </summary>
+        [TestMethod]
+        public void BurstsReachEachConsumerOneAtATimeInOrder()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string alarm = Unique("alarm"), level = Unique("level");
+            Probe publisher = new Probe("Publisher") { Events = new[] { alarm }, Variables = new[] { level } };
+            SlowConsumer events = new SlowConsumer(), values = new SlowConsumer();
+            publisher.Start(container);
+            container.SubscribeEvent(alarm, events);
+            container.SubscribeVariable(level, values);
+            try
+            {
+                for (int i = 0; i < 200; i++)
+                {
+                    container.EventFired(alarm, i);
+                    container.VariableChange(level, i);
+                }
+                foreach (SlowConsumer c in new[] { events, values })
+                {
+                    Assert.IsTrue(Probe.WaitFor(() => c.Received.Count == 200));
+                    CollectionAssert.AreEqual(Enumerable.Range(0, 200).ToArray(), c.Received.Select(r => (int)r.Value).ToArray());
+                    Assert.AreEqual(1, c.MostAtOnce);
+                }
+            }
+            finally
+            {
+                container.UnsubscribeEvent(alarm, events);
+                container.UnsubscribeVariable(level, values);
                 publisher.Stop(container);
             }
         }

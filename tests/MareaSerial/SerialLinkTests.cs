@@ -339,15 +339,17 @@ namespace Tests
                 marea.Add(ContainerTests.StartMarea(a, port));
                 for (int i = 0; i < 5 && !done(); i++) Probe.WaitFor(done);
                 Assert.IsTrue(done(), "A heard: " + heard(a) + "; B heard: " + heard(b));
+                // The three quit together; the gateway between them, too, ends with exit 0.
+                foreach (Process p in marea) p.StandardOutput.ReadToEndAsync();
+                foreach (Process p in marea) p.StandardInput.Write("q\n");
+                foreach (Process p in marea)
+                    Assert.IsTrue(p.WaitForExit(120000) && p.ExitCode == 0, p.StartInfo.WorkingDirectory + (p.HasExited ? " exit " + p.ExitCode : " runs"));
             }
             finally
             {
-                try { foreach (Process p in marea) ContainerTests.Finish(p, "q\n"); }
-                finally
-                {
-                    socat.Kill();
-                    File.Delete(device);
-                }
+                foreach (Process p in marea) if (!p.HasExited) p.Kill();
+                socat.Kill();
+                File.Delete(device);
             }
         }
     }

@@ -212,7 +212,8 @@ namespace FlightPlanManager
                     List<USAL.Waypoint> usal_wp = new List<USAL.Waypoint>();
                     foreach (LiveWaypoint lw in l)
                         usal_wp.Add(USALConvert.ToWaypoint(lw.Waypoint));
-                    return usal_wp;
+                    // An array: the container's coder carries no generic list to another node.
+                    return usal_wp.ToArray();
                     
 			}
 			return null;
@@ -249,7 +250,7 @@ namespace FlightPlanManager
             description.Functions[0].parameters = new ParameterDescription[1];
             description.Functions[0].parameters[0] = new ParameterDescription();
             description.Functions[0].parameters[0].Name = "null";
-            description.Functions[0].ReturnType = "List<USAL.Waypoint>";
+            description.Functions[0].ReturnType = "USAL.Waypoint[]";
 
 			return description;
 		}
