@@ -15,17 +15,21 @@ namespace Tests
     /// The ground side of the whole chain, loaded by Marea.exe from startup.xml after FlightPlanManagerService and
     /// VirtualAutopilotLiteService: brings the VAS to CONFIGURE_AND_CHECK, sends the flight plan of plan.xml (again
     /// while the manager has no telemetry yet, 104), leads the VAS through MANUAL, PARKING, AUTO_TAXI and AUTO_TAKEOFF
-    /// to WAYPOINT_NAVIGATION, each step once the VAS has taken the one before, and then starts waypoint generation.
+    /// to WAYPOINT_NAVIGATION and, once the VAS publishes that state, starts waypoint generation.
     /// Notes in ground.log each newWp (id_ref leg), CurrentWaypoint (id_ref leg), CurrentLeg (leg stage), ACK and vasstate.
     /// </summary>
     public class ChainGround : Probe
     {
         const string Ident = "ECEPL.";
+        readonly VasStateType[] steps;
         volatile int positions;
         volatile int ack, state = -1;
 
-        public ChainGround() : base("ChainGround")
+        public ChainGround() : this("ChainGround", VasStateType.MANUAL, VasStateType.PARKING, VasStateType.AUTO_TAXI, VasStateType.AUTO_TAKEOFF) { }
+
+        protected ChainGround(string name, params VasStateType[] steps) : base(name)
         {
+            this.steps = steps;
             Variables = new[] { Ident + "ChangeVasState" };
             Events = new[] { Ident + "FlightPlanXML", Ident + "StartWpGeneration" };
         }
@@ -41,7 +45,7 @@ namespace Tests
                 Change(container, VasStateType.CONFIGURE_AND_CHECK);
                 WaitFor(() => positions > 0);
                 do Command(container, "FlightPlanXML", plan); while (ack == 104);
-                foreach (VasStateType s in new[] { VasStateType.MANUAL, VasStateType.PARKING, VasStateType.AUTO_TAXI, VasStateType.AUTO_TAKEOFF, VasStateType.WAYPOINT_NAVIGATION })
+                foreach (VasStateType s in steps.Concat(new[] { VasStateType.WAYPOINT_NAVIGATION }))
                     Change(container, s);
                 Command(container, "StartWpGeneration", null);
             }) { IsBackground = true }.Start();
@@ -59,8 +63,9 @@ namespace Tests
         {
             int frames = positions;
             container.VariableChange(Ident + "ChangeVasState", new VasStates(s));
-            // MANUAL and PARKING are taken but not published: a few more telemetry frames then.
-            WaitFor(() => s == VasStateType.MANUAL || s == VasStateType.PARKING ? positions > frames + 3 : state == (int)s);
+            // The VAS takes the values in turn and does not publish every state: a few more telemetry frames then, but
+            // WAYPOINT_NAVIGATION is awaited.
+            WaitFor(() => state == (int)s || s != VasStateType.WAYPOINT_NAVIGATION && positions > frames + 3);
         }
 
         void Note(string line)
@@ -83,5 +88,13 @@ namespace Tests
             else if (value is LegId) Note(name + " " + ((LegId)value).legId + " " + ((LegId)value).stageId);
             else if (value is int) Note(name + " " + (ack = (int)value));
         }
+    }
+
+    /// <summary>
+    /// The same ground for the virtual autopilot (020), whose states manager goes from CONFIGURE_AND_CHECK to PARKING.
+    /// </summary>
+    public class VasChainGround : ChainGround
+    {
+        public VasChainGround() : base("VasChainGround", VasStateType.PARKING, VasStateType.AUTO_TAXI, VasStateType.AUTO_TAKEOFF) { }
     }
 }

@@ -22,8 +22,23 @@ namespace Tests.Integration
         [TestMethod]
         public void ManagerWaypointsAreFlownByTheVasAndGenerationFollows()
         {
+            Fly("VirtualAutopilotLiteService", "ChainGround");
+        }
+
+        /// <summary>
+        /// The same with the virtual autopilot (020) on the FlightGear back end (ApProperties model 1).
+        /// </summary>
+        [TestMethod]
+        public void ManagerWaypointsAreFlownByTheFullVas()
+        {
+            Tests.VirtualAutopilot.VasRig.WriteSettings(1, "");
+            Fly("VirtualAutopilotService", "VasChainGround");
+        }
+
+        static void Fly(string vas, string ground)
+        {
             string folder = ContainerTests.NewFolder("<startup><service name=\"FlightPlanManagerService\" start=\"true\"/>" +
-                "<service name=\"VirtualAutopilotLiteService\" start=\"true\"/><service name=\"ChainGround\" start=\"true\"/></startup>");
+                "<service name=\"" + vas + "\" start=\"true\"/><service name=\"" + ground + "\" start=\"true\"/></startup>");
             string bin = AppDomain.CurrentDomain.BaseDirectory, exe = typeof(FlightGear.Program).Assembly.Location;
             File.Copy(Path.Combine(bin, "FlightPlanManagerConfiguration.xml"), Path.Combine(folder, "FlightPlanManagerConfiguration.xml"));
             File.Copy(Path.Combine(bin, "FlightPlanManager", "MultiStagePlan.xml"), Path.Combine(folder, "plan.xml"));

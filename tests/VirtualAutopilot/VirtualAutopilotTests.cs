@@ -72,14 +72,17 @@ namespace Tests.VirtualAutopilot
                 Assert.IsTrue(rig.Heard<Position>("uavposition", p => Math.Abs(p.Latitude * 180 / Math.PI - 41.66) < 0.05), "telemetry");
                 Assert.IsTrue(rig.Heard<Speed>("airspeed", s => s.Ind_speed > 50));
 
-                foreach (VasStateType s in new[] { VasStateType.PARKING, VasStateType.AUTO_TAXI, VasStateType.AUTO_TAKEOFF })
+                // The waypoints come once the VAS navigates, as 010 sends them.
+                foreach (VasStateType s in new[] { VasStateType.PARKING, VasStateType.AUTO_TAXI, VasStateType.AUTO_TAKEOFF, VasStateType.WAYPOINT_NAVIGATION })
                     rig.State(s);
+                Assert.IsTrue(rig.HeardState(VasStateType.WAYPOINT_NAVIGATION));
+                Func<int> positions = () => rig.Ground.Received.Count(r => r.Key == VasRig.Ident + ".uavposition");
+                int frames = positions();
+                Assert.IsTrue(Probe.WaitFor(() => positions() > frames + 3), "telemetry goes on with no waypoint yet");
                 rig.Fire(VasRig.Wp(1, 41.67, -1.0));
                 rig.Fire(VasRig.Wp(2, 41.68, -0.99));
                 rig.Fire(VasRig.Wp(3, 41.67, -0.98));
                 rig.Fire(VasRig.Wp(4, 41.66, -0.99));
-                rig.State(VasStateType.WAYPOINT_NAVIGATION);
-                Assert.IsTrue(rig.HeardState(VasStateType.WAYPOINT_NAVIGATION));
                 // The first waypoint is reached: the next one becomes current.
                 Assert.IsTrue(rig.Heard<id_wp>("CurrentWaypoint", id => id.id_ref == 2), "waypoint reached");
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using File = System.IO.File;
 using System.Linq;
@@ -28,6 +29,9 @@ namespace Tests
         static VirtualAutopilotLiteService vas;
         static VasProbe probe;
         static Process simulator;
+        static UdpClient relay;
+        static string lastLine;
+        static int lines;
 
         /// <summary>
         /// Records what the service publishes, copying the values it keeps changing in place.
@@ -103,8 +107,10 @@ namespace Tests
             Directory.CreateDirectory(folder);
             string exe = typeof(FlightGear.Program).Assembly.Location;
             int telemetry = FreeUdpPort(), autopilot = FreeUdpPort();
-            File.WriteAllText(Path.Combine(folder, "FlightGear.config"), "origin AIR\nexe-path " + exe +
-                "\ntelemetry-port " + telemetry + "\nautopilot-port " + autopilot + "\nfg-ip 127.0.0.1\nlat " + Lat0 +
+            relay = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            new Thread(() => Relay(autopilot)) { IsBackground = true }.Start();
+            File.WriteAllText(Path.Combine(folder, "FlightGear.config"), "origin AIR\nexe-path " + exe + "\ntelemetry-port " + telemetry +
+                "\nautopilot-port " + ((IPEndPoint)relay.Client.LocalEndPoint).Port + "\nfg-ip 127.0.0.1\nlat " + Lat0 +
                 "\nlon " + Lon0 + "\naltitude 3000\nvc 100\n");
             probe = new VasProbe();
             probe.Start(container);
@@ -137,6 +143,30 @@ namespace Tests
             vas.Stop(container);
             probe.Stop(container);
             if (!simulator.WaitForExit(20000)) simulator.Kill();
+            relay.Close();
+        }
+
+        /// <summary>
+        /// Stands between the service and the simulator on the autopilot port, keeping the last line sent.
+        /// </summary>
+        static void Relay(int simulatorPort)
+        {
+            IPEndPoint from = null, to = new IPEndPoint(IPAddress.Loopback, simulatorPort);
+            try
+            {
+                while (true)
+                {
+                    byte[] line = relay.Receive(ref from);
+                    lock (relay)
+                    {
+                        lastLine = System.Text.Encoding.ASCII.GetString(line);
+                        lines++;
+                    }
+                    relay.Send(line, line.Length, to);
+                }
+            }
+            catch (SocketException) { }
+            catch (ObjectDisposedException) { }
         }
 
         /// <summary>
@@ -257,6 +287,30 @@ namespace Tests
         public void RemovingAWaypointTheSimulatorDoesNotHoldChangesNothing()
         {
             new VirtualAutopilotLite.FlightGear.FlightGear().RemoveWP(new id_wp(99, "leg", "stage"));
+        }
+
+        /// <summary>
+        /// A ground sets the three holds at once (as 009's send button does), each reaching the service on a pool
+        /// thread of its own: the last autopilot line carries all three.
+        /// </summary>
+        [TestMethod]
+        public void HoldsSetAtOnceAllGoOut()
+        {
+            Reset();
+            TakeOff();
+            for (int round = 1; round <= 50; round++)
+            {
+                int seen = lines;
+                container.VariableChange(Ident + "newUavAltitude", new Altitude(3000f + round));
+                container.VariableChange(Ident + "newUavBearing", new Bearing(round / 100f));
+                container.VariableChange(Ident + "newUavSpeed", new Speed(0f, 60f + round));
+                Assert.IsTrue(Until(() => lines >= seen + 3, 10));
+                string[] f;
+                lock (relay) f = lastLine.Split('\t');
+                Assert.AreEqual(3000 + round, double.Parse(f[5], CultureInfo.InvariantCulture), 1e-3, string.Join(" ", f));
+                Assert.AreEqual(60 + round, double.Parse(f[8], CultureInfo.InvariantCulture), 1e-3, string.Join(" ", f));
+                Assert.AreEqual(round / 100f * 180 / Math.PI, double.Parse(f[9], CultureInfo.InvariantCulture), 1e-3, string.Join(" ", f));
+            }
         }
 
         [TestMethod]

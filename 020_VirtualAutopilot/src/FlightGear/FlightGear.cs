@@ -59,7 +59,11 @@ namespace VirtualAutopilot.FlightGear
                     //now, each parameter is saved in a different order
                     globalAreaFG.allChunks.Create(incomingTemp); //these chunks are necessary to create the TXPackages and compare
                                                                  //the toFG and from FG datas.
-                    if (GlobalArea_VAS.getInstance().vas_States_Manager.VasCurrentState.vasStateType == VasStateType.WAYPOINT_NAVIGATION)
+                    // The waypoint queues change here and on the container's threads (newWp, ClearVAS): one at a time.
+                    lock (GlobalArea_VAS.getInstance().fpmqueue)
+                    {
+                    // Steers once SendWP has filled the slot.
+                    if (GlobalArea_VAS.getInstance().vas_States_Manager.VasCurrentState.vasStateType == VasStateType.WAYPOINT_NAVIGATION && wpQueue[i % wpQueue.Length] != null)
                     {
                         
                         // The current UAV position becomes a throwaway waypoint with id -1.
@@ -69,7 +73,6 @@ namespace VirtualAutopilot.FlightGear
                         // i counts waypoints ever added, so i % 3 is the slot SendWP fills next;
                         // once the ring is full that slot holds the oldest waypoint, the current
                         // target. Example: after three adds i = 3 and slot 0 holds the first one.
-                        // Slots stay null until SendWP has filled them.
                         Waypoint wp2 = wpQueue[i % wpQueue.Length];
                         double bearing = CalculateNewBearing(wp1, wp2);
                         log.Debug("Starting Heading Calculated");
@@ -83,6 +86,8 @@ namespace VirtualAutopilot.FlightGear
 
                         // Values are only staged here and go out with SendAutopilot, so the two
                         // calls must stay in this order.
+                        lock (globalAreaFG.toFGparameters)
+                        {
                         globalAreaFG.toFGparameters.ActualizeAutopilotData(bearing, altitude, speed);
                         
 
@@ -91,6 +96,7 @@ namespace VirtualAutopilot.FlightGear
 
                         //SEND AUTOPILOT PARAMETERS
                         globalAreaFG.toFGparameters.SendAutopilot();
+                        }
                         log.Debug("Autopilot Data has been sent");
 
 
@@ -118,11 +124,14 @@ namespace VirtualAutopilot.FlightGear
 
                         //Send new VAS--->FG Parameters Here
                         //ActualizeAutopilotData
+                        lock (globalAreaFG.toFGparameters)
+                        {
                         globalAreaFG.toFGparameters.ActualizeAutopilotData(newBearing, newAltitude, newSpeed);
                         log.Debug("Autopilot Data Reloaded");
 
                         //SEND AUTOPILOT PARAMETERS
                         globalAreaFG.toFGparameters.SendAutopilot();
+                        }
                         log.Debug("Autopilot Data has been sent");
 
 
@@ -143,6 +152,7 @@ namespace VirtualAutopilot.FlightGear
                         log.Debug("WP Removed From listAP");
                         
                         
+                    }
                     }
                     
 
@@ -262,32 +272,48 @@ namespace VirtualAutopilot.FlightGear
         public void ManualNavigation(SetDeflecSurfCont x)
         {
             ToFGParameters to = globalAreaFG.toFGparameters;
+            lock (to)
+            {
             to.AutopilotHeadingLock(HeadingLocks.NONE);
             to.AutopilotSpeedLock(SpeedLocks.NONE);
             to.AutopilotAltitudeLock(AltitudeLocks.NONE);
             to.ActualizeControlData(x.AileronServoDeflec, x.ElevatorServoDeflec, x.ThrottleServoDeflec, x.RuderServoDeflec);
             to.SendAutopilot();
+            }
         }
 
         /// <summary>
         /// The speed, bearing (radians, sent in degrees) and altitude holds; each send keeps the other holds.
+        /// A field is set and the whole line sent under one lock, so holds set at once all go out.
         /// </summary>
         public void SendIAS(float ias)
         {
-            globalAreaFG.toFGparameters.speedWithThrottleValue = ias;
-            globalAreaFG.toFGparameters.SendAutopilot();
+            ToFGParameters to = globalAreaFG.toFGparameters;
+            lock (to)
+            {
+                to.speedWithThrottleValue = ias;
+                to.SendAutopilot();
+            }
         }
 
         public void SendBRG(float brg)
         {
-            globalAreaFG.toFGparameters.trueHeadingValue = brg * 180.0 / Math.PI;
-            globalAreaFG.toFGparameters.SendAutopilot();
+            ToFGParameters to = globalAreaFG.toFGparameters;
+            lock (to)
+            {
+                to.trueHeadingValue = brg * 180.0 / Math.PI;
+                to.SendAutopilot();
+            }
         }
 
         public void SendALT(float alt)
         {
-            globalAreaFG.toFGparameters.altitudeHoldValue = alt;
-            globalAreaFG.toFGparameters.SendAutopilot();
+            ToFGParameters to = globalAreaFG.toFGparameters;
+            lock (to)
+            {
+                to.altitudeHoldValue = alt;
+                to.SendAutopilot();
+            }
         }
         #endregion
 

@@ -85,9 +85,12 @@ namespace VirtualAutopilotLite.FlightGear
                     Byte nextWPKnown = 0;
 
                     GlobalArea_VAS.getInstance().currentinfoWP.wp_id = currentDest.id;
+                    lock (globalAreaFG.toFGparameters)
+                    {
                     globalAreaFG.toFGparameters.ActualizeAutopilotData(newHeading, newAltitude, newSpeed);
                     log.Debug("Autopilot Data Reloaded");
                     globalAreaFG.toFGparameters.SendAutopilot();
+                    }
                     log.Debug("Autopilot Data has been sent");
                     isFirst = false;
                 }
@@ -108,9 +111,12 @@ namespace VirtualAutopilotLite.FlightGear
                     Byte nextWPKnown = 0;
 
 
+                    lock (globalAreaFG.toFGparameters)
+                    {
                     globalAreaFG.toFGparameters.ActualizeAutopilotData(newHeading, newAltitude, newSpeed);
                     log.Debug("Autopilot Data Reloaded");
                     globalAreaFG.toFGparameters.SendAutopilot();
+                    }
                     log.Debug("Autopilot Data has been sent");
                     GlobalArea_VAS.getInstance().currentinfoWP.wp_id = wpQueue[(i + 1) % 3].id;
                     publisher.CurrentWaypoint();
@@ -194,11 +200,14 @@ namespace VirtualAutopilotLite.FlightGear
         public void ManualNavigation(SetDeflecSurfCont x)
         {
             ToFGParameters to = globalAreaFG.toFGparameters;
+            lock (to)
+            {
             to.AutopilotHeadingLock(HeadingLocks.NONE);
             to.AutopilotSpeedLock(SpeedLocks.NONE);
             to.AutopilotAltitudeLock(AltitudeLocks.NONE);
             to.ActualizeControlData(x.AileronServoDeflec, x.ElevatorServoDeflec, x.ThrottleServoDeflec, x.RuderServoDeflec);
             to.SendAutopilot();
+            }
         }
         /// <summary>
         /// Only listAP is replaced, with a new list of capacity 3. wpQueue and i are left
@@ -216,21 +225,34 @@ namespace VirtualAutopilotLite.FlightGear
         }
         /// <summary>
         /// The speed, bearing (radians, sent in degrees) and altitude holds; each send keeps the other holds.
+        /// A field is set and the whole line sent under one lock, so holds set at once all go out.
         /// </summary>
         public void SendIAS(float ias)
         {
-            globalAreaFG.toFGparameters.speedWithThrottleValue = ias;
-            globalAreaFG.toFGparameters.SendAutopilot();
+            ToFGParameters to = globalAreaFG.toFGparameters;
+            lock (to)
+            {
+                to.speedWithThrottleValue = ias;
+                to.SendAutopilot();
+            }
         }
         public void SendBRG(float brg)
         {
-            globalAreaFG.toFGparameters.trueHeadingValue = brg * 180.0 / Math.PI;
-            globalAreaFG.toFGparameters.SendAutopilot();
+            ToFGParameters to = globalAreaFG.toFGparameters;
+            lock (to)
+            {
+                to.trueHeadingValue = brg * 180.0 / Math.PI;
+                to.SendAutopilot();
+            }
         }
         public void SendALT(float alt)
         {
-            globalAreaFG.toFGparameters.altitudeHoldValue = alt;
-            globalAreaFG.toFGparameters.SendAutopilot();
+            ToFGParameters to = globalAreaFG.toFGparameters;
+            lock (to)
+            {
+                to.altitudeHoldValue = alt;
+                to.SendAutopilot();
+            }
         }
 
 
