@@ -85,8 +85,12 @@ namespace VirtualAutopilot
             if (str[0] == GlobalVasStructure.vassettings.ident && str[1] == "newWp")
             {
                 Waypoint newWp = (Waypoint)value;
-                wpadmin.AddWP(newWp);
-                wpadmin.CheckifRepeated(newWp);
+                // The waypoint queues change on the container's threads and in the back end's listener: one at a time.
+                lock (GlobalVasStructure.fpmqueue)
+                {
+                    wpadmin.AddWP(newWp);
+                    wpadmin.CheckifRepeated(newWp);
+                }
             }
         }
 
@@ -164,11 +168,11 @@ namespace VirtualAutopilot
                     break;
 
                 case "clearWps":
-                    wpadmin.ClearWPs((int)value);
+                    lock (GlobalVasStructure.fpmqueue) wpadmin.ClearWPs((int)value);
                     break;
 
                 case "DiscardWP":
-                    wpadmin.DiscardWp((id_wp)value);
+                    lock (GlobalVasStructure.fpmqueue) wpadmin.DiscardWp((id_wp)value);
                     break;
 
                 case "ChangeNavigationQueue":
@@ -230,7 +234,7 @@ namespace VirtualAutopilot
         {
             string[] str = name.Split('.');
             if (str[0] == GlobalVasStructure.vassettings.ident && str[1] == "ClearVAS")
-                wpadmin.ClearWPs(1);
+                lock (GlobalVasStructure.fpmqueue) wpadmin.ClearWPs(1);
             return null;
         }
 
