@@ -84,19 +84,9 @@ namespace VirtualAutopilot.FlightGear
                         // Set before publishing so CurrentWaypoint reports the target being flown.
                         GlobalArea_VAS.getInstance().currentinfoWP.wp_id = wp2.id;
 
-                        // Values are only staged here and go out with SendAutopilot, so the two
-                        // calls must stay in this order.
-                        lock (globalAreaFG.toFGparameters)
-                        {
-                        globalAreaFG.toFGparameters.ActualizeAutopilotData(bearing, altitude, speed);
-                        
-
-
-                        log.Debug("Autopilot Data Reloaded");
-
+                        // The values are staged and go out in one line.
                         //SEND AUTOPILOT PARAMETERS
-                        globalAreaFG.toFGparameters.SendAutopilot();
-                        }
+                        globalAreaFG.toFGparameters.Send(to => to.ActualizeAutopilotData(bearing, altitude, speed));
                         log.Debug("Autopilot Data has been sent");
 
 
@@ -124,14 +114,8 @@ namespace VirtualAutopilot.FlightGear
 
                         //Send new VAS--->FG Parameters Here
                         //ActualizeAutopilotData
-                        lock (globalAreaFG.toFGparameters)
-                        {
-                        globalAreaFG.toFGparameters.ActualizeAutopilotData(newBearing, newAltitude, newSpeed);
-                        log.Debug("Autopilot Data Reloaded");
-
                         //SEND AUTOPILOT PARAMETERS
-                        globalAreaFG.toFGparameters.SendAutopilot();
-                        }
+                        globalAreaFG.toFGparameters.Send(to => to.ActualizeAutopilotData(newBearing, newAltitude, newSpeed));
                         log.Debug("Autopilot Data has been sent");
 
 
@@ -271,49 +255,31 @@ namespace VirtualAutopilot.FlightGear
         /// </summary>
         public void ManualNavigation(SetDeflecSurfCont x)
         {
-            ToFGParameters to = globalAreaFG.toFGparameters;
-            lock (to)
+            globalAreaFG.toFGparameters.Send(to =>
             {
-            to.AutopilotHeadingLock(HeadingLocks.NONE);
-            to.AutopilotSpeedLock(SpeedLocks.NONE);
-            to.AutopilotAltitudeLock(AltitudeLocks.NONE);
-            to.ActualizeControlData(x.AileronServoDeflec, x.ElevatorServoDeflec, x.ThrottleServoDeflec, x.RuderServoDeflec);
-            to.SendAutopilot();
-            }
+                to.AutopilotHeadingLock(HeadingLocks.NONE);
+                to.AutopilotSpeedLock(SpeedLocks.NONE);
+                to.AutopilotAltitudeLock(AltitudeLocks.NONE);
+                to.ActualizeControlData(x.AileronServoDeflec, x.ElevatorServoDeflec, x.ThrottleServoDeflec, x.RuderServoDeflec);
+            });
         }
 
         /// <summary>
         /// The speed, bearing (radians, sent in degrees) and altitude holds; each send keeps the other holds.
-        /// A field is set and the whole line sent under one lock, so holds set at once all go out.
         /// </summary>
         public void SendIAS(float ias)
         {
-            ToFGParameters to = globalAreaFG.toFGparameters;
-            lock (to)
-            {
-                to.speedWithThrottleValue = ias;
-                to.SendAutopilot();
-            }
+            globalAreaFG.toFGparameters.Send(to => to.speedWithThrottleValue = ias);
         }
 
         public void SendBRG(float brg)
         {
-            ToFGParameters to = globalAreaFG.toFGparameters;
-            lock (to)
-            {
-                to.trueHeadingValue = brg * 180.0 / Math.PI;
-                to.SendAutopilot();
-            }
+            globalAreaFG.toFGparameters.Send(to => to.trueHeadingValue = brg * 180.0 / Math.PI);
         }
 
         public void SendALT(float alt)
         {
-            ToFGParameters to = globalAreaFG.toFGparameters;
-            lock (to)
-            {
-                to.altitudeHoldValue = alt;
-                to.SendAutopilot();
-            }
+            globalAreaFG.toFGparameters.Send(to => to.altitudeHoldValue = alt);
         }
         #endregion
 

@@ -1,4 +1,5 @@
 using Marea;
+using System;
 using System.Text;
 
 namespace VirtualAutopilot.FlightGear
@@ -55,6 +56,19 @@ namespace VirtualAutopilot.FlightGear
             this.elevator = elevator / 10000;
             this.rudder = rudder / 10000;
             this.throttle = throttle / 10000;
+        }
+
+        /// <summary>
+        /// Makes the change and sends the whole line under one lock, so that changes made at once on
+        /// several threads (the holds, manual input, steering) all go out.
+        /// </summary>
+        public void Send(Action<ToFGParameters> change)
+        {
+            lock (this)
+            {
+                change(this);
+                SendAutopilot();
+            }
         }
 
         //Sends the message containing the desired autopilot lock mode and test values.

@@ -85,12 +85,7 @@ namespace VirtualAutopilotLite.FlightGear
                     Byte nextWPKnown = 0;
 
                     GlobalArea_VAS.getInstance().currentinfoWP.wp_id = currentDest.id;
-                    lock (globalAreaFG.toFGparameters)
-                    {
-                    globalAreaFG.toFGparameters.ActualizeAutopilotData(newHeading, newAltitude, newSpeed);
-                    log.Debug("Autopilot Data Reloaded");
-                    globalAreaFG.toFGparameters.SendAutopilot();
-                    }
+                    globalAreaFG.toFGparameters.Send(to => to.ActualizeAutopilotData(newHeading, newAltitude, newSpeed));
                     log.Debug("Autopilot Data has been sent");
                     isFirst = false;
                 }
@@ -111,12 +106,7 @@ namespace VirtualAutopilotLite.FlightGear
                     Byte nextWPKnown = 0;
 
 
-                    lock (globalAreaFG.toFGparameters)
-                    {
-                    globalAreaFG.toFGparameters.ActualizeAutopilotData(newHeading, newAltitude, newSpeed);
-                    log.Debug("Autopilot Data Reloaded");
-                    globalAreaFG.toFGparameters.SendAutopilot();
-                    }
+                    globalAreaFG.toFGparameters.Send(to => to.ActualizeAutopilotData(newHeading, newAltitude, newSpeed));
                     log.Debug("Autopilot Data has been sent");
                     GlobalArea_VAS.getInstance().currentinfoWP.wp_id = wpQueue[(i + 1) % 3].id;
                     publisher.CurrentWaypoint();
@@ -199,15 +189,13 @@ namespace VirtualAutopilotLite.FlightGear
         /// </summary>
         public void ManualNavigation(SetDeflecSurfCont x)
         {
-            ToFGParameters to = globalAreaFG.toFGparameters;
-            lock (to)
+            globalAreaFG.toFGparameters.Send(to =>
             {
-            to.AutopilotHeadingLock(HeadingLocks.NONE);
-            to.AutopilotSpeedLock(SpeedLocks.NONE);
-            to.AutopilotAltitudeLock(AltitudeLocks.NONE);
-            to.ActualizeControlData(x.AileronServoDeflec, x.ElevatorServoDeflec, x.ThrottleServoDeflec, x.RuderServoDeflec);
-            to.SendAutopilot();
-            }
+                to.AutopilotHeadingLock(HeadingLocks.NONE);
+                to.AutopilotSpeedLock(SpeedLocks.NONE);
+                to.AutopilotAltitudeLock(AltitudeLocks.NONE);
+                to.ActualizeControlData(x.AileronServoDeflec, x.ElevatorServoDeflec, x.ThrottleServoDeflec, x.RuderServoDeflec);
+            });
         }
         /// <summary>
         /// Only listAP is replaced, with a new list of capacity 3. wpQueue and i are left
@@ -225,34 +213,18 @@ namespace VirtualAutopilotLite.FlightGear
         }
         /// <summary>
         /// The speed, bearing (radians, sent in degrees) and altitude holds; each send keeps the other holds.
-        /// A field is set and the whole line sent under one lock, so holds set at once all go out.
         /// </summary>
         public void SendIAS(float ias)
         {
-            ToFGParameters to = globalAreaFG.toFGparameters;
-            lock (to)
-            {
-                to.speedWithThrottleValue = ias;
-                to.SendAutopilot();
-            }
+            globalAreaFG.toFGparameters.Send(to => to.speedWithThrottleValue = ias);
         }
         public void SendBRG(float brg)
         {
-            ToFGParameters to = globalAreaFG.toFGparameters;
-            lock (to)
-            {
-                to.trueHeadingValue = brg * 180.0 / Math.PI;
-                to.SendAutopilot();
-            }
+            globalAreaFG.toFGparameters.Send(to => to.trueHeadingValue = brg * 180.0 / Math.PI);
         }
         public void SendALT(float alt)
         {
-            ToFGParameters to = globalAreaFG.toFGparameters;
-            lock (to)
-            {
-                to.altitudeHoldValue = alt;
-                to.SendAutopilot();
-            }
+            globalAreaFG.toFGparameters.Send(to => to.altitudeHoldValue = alt);
         }
 
 
