@@ -19,7 +19,7 @@ namespace ADSBReceiver
         // The ADSB CAT21 message
         CAT21Message ADSB_msg;
         private Boolean ok = false;
-        private Boolean end;
+        private volatile Boolean end;
         private System.Threading.Thread th;
 
         public bool Start(IServiceContainer container)
@@ -38,7 +38,8 @@ namespace ADSBReceiver
             // Start main thread
             th = new System.Threading.Thread(new System.Threading.ThreadStart(Run));
             // Run blocks on each receive, so it runs on its own thread to let Start return to the
-            // container. It never leaves its loop, so it must not keep the process alive on quit.
+            // container. It can stay blocked in ReceiveFrom after Stop until one more datagram comes, so it
+            // must not keep the process alive on quit.
             th.IsBackground = true;
             th.Start();
 
@@ -50,6 +51,9 @@ namespace ADSBReceiver
             container.UnregisterService(this);
 
             log.Info("ADSB Manager service stopped");
+
+            // Ask the receive thread to leave its loop
+            end = true;
 
             // Close eDEP connection
             eDEPManager.eDEPManager.GetInstance().CloseeDEP();
@@ -91,9 +95,8 @@ namespace ADSBReceiver
         {
             AsterixFactory factory = new AsterixFactory();
 
-            // The loop has no exit condition, so this thread keeps receiving until the process
-            // ends; the end flag is never checked here.
-            while(true){
+            // The loop runs until Stop sets the end flag, which is checked before each receive.
+            while(!end){
 
                 // Get ADSB message and Process the header
                 factory.ProcessHeader(eDEPManager.UdpManager.GetInstance().ReceiveFrom());
