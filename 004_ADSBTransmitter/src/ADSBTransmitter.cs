@@ -50,6 +50,11 @@ namespace ADSBTransmitter
         public bool ok = false;
 
         /// <summary>
+        /// Timer that sends the ADS-B messages.
+        /// </summary>
+        System.Timers.Timer aTimer;
+
+        /// <summary>
         /// UAV Platform ID
         /// </summary>
         string UAVPlate = "ECEPL100";
@@ -104,6 +109,11 @@ namespace ADSBTransmitter
         /// </returns>
         public bool Stop(IServiceContainer container)
         {
+            lock (this)
+            {
+                if (aTimer != null)
+                    aTimer.Enabled = false;
+            }
             container.UnregisterService(this);
             log.Info("ADSB Transmitter service stopped");
             eDEPManager.eDEPManager.GetInstance().CloseeDEP();
@@ -178,12 +188,11 @@ namespace ADSBTransmitter
         /// </summary>
         public void Run()
         {
-            System.Timers.Timer aTimer = new System.Timers.Timer();
+            aTimer = new System.Timers.Timer();
             aTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
             aTimer.Interval = 1000;
             aTimer.Enabled = true;
-            // This keeps the timer alive only until this method returns; no field holds it, and
-            // Stop never disables it.
+            // The aTimer field holds the timer, and Stop disables it.
             GC.KeepAlive(aTimer);
         }
         private void OnTimedEvent(object source, ElapsedEventArgs e)
@@ -191,22 +200,21 @@ namespace ADSBTransmitter
             // Lock so that two timer ticks that overlap send their reports one at a time.
             lock (this)
             {
-                if (ok)
+                if (ok && aTimer != null && aTimer.Enabled)
                 {
                     ADSB_msg = new CAT21Message();
 
-                    // Only the millisecond part of the current second is used, so this is always
-                    // between 0 and 0.999.
-                    ADSB_msg.SetTimeOfDay( ((System.DateTime.Now.Millisecond) / 1000.0) );
+                    // Seconds elapsed since midnight.
+                    ADSB_msg.SetTimeOfDay( System.DateTime.Now.TimeOfDay.TotalSeconds );
                     // Position and angles are held in radians and sent in degrees, e.g. 0.7 rad *
                     // 180 / pi = 40.107 degrees.
                     ADSB_msg.SetPositionCoordinates(GlobalArea.Position.Latitude * 180 / Math.PI, GlobalArea.Position.Longitude * 180 / Math.PI);
                     // Metres to feet, e.g. 1000 m / 0.3048 = 3280.8 ft.
                     ADSB_msg.SetGeometricAltitude(GlobalArea.Position.Altitude / 0.3048);
                     ADSB_msg.SetRollAngle(GlobalArea.Angles.Roll * 180 / Math.PI);
-                    // The altitude is used as metres divided by 100 and rounded, e.g. 1000 m gives
-                    // 10.
-                    ADSB_msg.SetFlightLevel(Math.Round(GlobalArea.Position.Altitude / 100));
+                    // The altitude is converted to feet, divided by 100 and rounded, e.g. 1000 m
+                    // gives 33.
+                    ADSB_msg.SetFlightLevel(Math.Round(GlobalArea.Position.Altitude / 0.3048 / 100));
                     // Ind_speed is divided by 1852, the number of metres in a nautical mile.
                     ADSB_msg.SetAirspeed(false, GlobalArea.Speed.Ind_speed / 1852);
                     // Metres per second to knots, cut to a whole number, e.g. 50 m/s * 1.94384 =
