@@ -48,8 +48,8 @@ namespace AP04_Gateway
         public void TAFEOFF()
         {
 
-            // This runs only once per object lifetime, because i is set to 1 and is never cleared
-            // in this class. A second take-off does not resend the locks.
+            // This runs once per take-off, because i is set to 1 and is cleared again once the
+            // mode has left TAKE_OFF.
             if (OldState != AP04statesEnum.TAKE_OFF && i == 0)
             {
                 GlobalArea.getInstance().runway.Actualize();
@@ -161,11 +161,13 @@ namespace AP04_Gateway
                     WPindex = -1;
                     destination_wp = null;
                     // The AUTO branches set mode DIRECTED directly, so OldState will already be
-                    // DIRECTED. DIRECTED() then does not re-latch the fixed values, and only the
-                    // course updated here carries over.
+                    // DIRECTED. DIRECTED() then does not re-latch the fixed values, so they are
+                    // updated here.
                     fixAltitude = GlobalArea.getInstance().All_Chunks.Altitude;
                     fixCourse = GlobalArea.getInstance().All_Chunks.Yaw;
                     GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixCourse(fixCourse);
+                    GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixAltitude(GlobalArea.getInstance().All_Chunks.Altitude);
+                    GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixSpeed(GlobalArea.getInstance().All_Chunks.True_airspeed);
                     break;
                 case 1:
                     FCSGMaths.SGCourseAndDistance(GlobalArea.getInstance().All_Chunks.Latitude, GlobalArea.getInstance().All_Chunks.Longitude, GlobalArea.getInstance().All_Chunks.Altitude, destination_wp.target_lat, destination_wp.target_lon, out course, out dist);
@@ -178,6 +180,8 @@ namespace AP04_Gateway
                         fixAltitude = GlobalArea.getInstance().All_Chunks.Altitude;
                         fixCourse = GlobalArea.getInstance().All_Chunks.Yaw;
                         GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixCourse(fixCourse);
+                        GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixAltitude(GlobalArea.getInstance().All_Chunks.Altitude);
+                        GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixSpeed(GlobalArea.getInstance().All_Chunks.True_airspeed);
                     }
                     else
                     {
@@ -296,18 +300,17 @@ namespace AP04_Gateway
                 if (landWPindex == 4)
                 {
                     GlobalArea.getInstance().ap04States.AP04Mode = AP04statesEnum.MANUAL_HOT;  //LANDED
-                    // Resetting to 0 makes the next ReturnLANDWP call ask for index 0, not 1. A
-                    // later landing starts from whatever waypoint 0 gives unless something resets
-                    // landWPindex elsewhere.
-                    landWPindex = 0;
+                    // Resetting to 1 makes a later landing start again from the first landing
+                    // waypoint.
+                    landWPindex = 1;
                 }                   
                 else
                 {
                     landWPindex++;
-                    // Latching desired_alt here makes it the starting height of the next leg's
-                    // descent. Because it is latched on the call that passes the fly-by distance,
+                    // Latching desired_alt, less the terrain offset, here makes it the starting
+                    // height of the next leg's descent. Because it is latched on the call that passes the fly-by distance,
                     // the next leg starts close to the last commanded altitude.
-                    initialaltitud = desired_alt;
+                    initialaltitud = desired_alt - chunk_langleVSgnd;
                 }
             }
 
@@ -390,12 +393,12 @@ namespace AP04_Gateway
                 if (landWPindex == 4)
                 {
                     GlobalArea.getInstance().ap04States.AP04Mode = AP04statesEnum.MANUAL_HOT;  //LANDED
-                    landWPindex = 0;
+                    landWPindex = 1;
                 }
                 else
                 {
                     landWPindex++;
-                    initialaltitud = desired_alt;
+                    initialaltitud = desired_alt - chunk_langleVSgnd;
                 }
             }
 
@@ -515,7 +518,7 @@ namespace AP04_Gateway
                     TAFEOFF();
                     // The climb-out ends above 150 m AGL. The mode then goes to AUTO when a flight
                     // plan exists and otherwise to DIRECTED. In the DIRECTED case the fixed values
-                    // are only refreshed on the next cycle, through the OldState check.
+                    // are latched here, since OldState is already DIRECTED on the next cycle.
                     if(GlobalArea.getInstance().All_Chunks.Altitude_agl>150.0f)
                     {
                         if(GlobalArea.getInstance().FPqueue.FP())
@@ -526,6 +529,9 @@ namespace AP04_Gateway
                         else
                         {
                             AP04Mode = AP04statesEnum.DIRECTED;
+                            GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixAltitude(GlobalArea.getInstance().All_Chunks.Altitude);
+                            GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixSpeed(GlobalArea.getInstance().All_Chunks.True_airspeed);
+                            GlobalArea.getInstance().CurrentAP04Parameters.ActualizeFixCourse(GlobalArea.getInstance().All_Chunks.Yaw);
                         }
 
                     }
@@ -568,6 +574,7 @@ namespace AP04_Gateway
             // OldState records the mode after any switch made during this tick. The entry checks
             // that compare against it therefore fire on the first tick of each new mode.
             OldState = GlobalArea.getInstance().ap04States.AP04Mode;
+            if (OldState != AP04statesEnum.TAKE_OFF) i = 0;
         }
 
     }
