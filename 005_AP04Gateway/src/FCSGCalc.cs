@@ -20,6 +20,19 @@ namespace AP04_Gateway
         {
         }
 
+        private static double ClampUnit(double v)
+        {
+            return Math.Max(-1.0, Math.Min(1.0, v));
+        }
+
+        /// <summary>
+        /// Quarter-meridian length over the equatorial radius, as a series in e².
+        /// </summary>
+        private static double M0(double e2)
+        {
+            return ((SGD_PI / 2) * (1.0 - e2 * (0.25 + e2 * (0.046875 + e2 * 0.01953125))));
+        }
+
         /// <summary>
         /// All four inputs are radians. This is a spherical approximation, with course in degrees
         /// and dist in metres.
@@ -27,30 +40,36 @@ namespace AP04_Gateway
         public void CourseAndDistance(double cur_lat_rad, double cur_lon_rad, double target_lat, double target_lon, out double course, out double dist)
         {
             // The spherical law of cosines gives the central angle. For coincident points angle is
-            // 0, so the course formula below divides by Math.Sin(0) and course comes out NaN.
-            double angle = Math.Acos(Math.Sin(cur_lat_rad) * Math.Sin(target_lat) + Math.Cos(cur_lat_rad) * Math.Cos(target_lat) * Math.Cos(cur_lon_rad - target_lon));
+            // 0 and course is reported as 0.
+            double angle = Math.Acos(ClampUnit(Math.Sin(cur_lat_rad) * Math.Sin(target_lat) + Math.Cos(cur_lat_rad) * Math.Cos(target_lat) * Math.Cos(cur_lon_rad - target_lon)));
             double angle_deg = angle * 180.0 * 60.0 / SGD_PI;
 
             // Each arc minute counts as one nautical mile of 1852 m. Example: an angle of 0.001
             // rad is about 3.4377 arc minutes, so dist is about 6366.5 m.
             dist = angle_deg * 1852.0;
 
+            if (angle == 0.0)
+            {
+                course = 0.0;
+                return;
+            }
+
             double dif_lon = target_lon - cur_lon_rad;
             double temp = Math.Sin(dif_lon);
 
             double a;
 
-            // The sign of the longitude difference picks the half circle. A negative sine keeps
-            // the Acos result in 0..180 degrees; otherwise it is mirrored into 180..360.
+            // The sign of the longitude difference picks the half circle. A non-negative sine (target
+            // to the east) keeps the Acos result in 0..180 degrees; otherwise it is mirrored into 180..360.
             // 57.29577951308232 is 180/π.
-            if (temp < 0.0)
+            if (temp >= 0.0)
             {
-                a = Math.Acos((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(angle)) / (Math.Sin(angle) * Math.Cos(cur_lat_rad)));
+                a = Math.Acos(ClampUnit((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(angle)) / (Math.Sin(angle) * Math.Cos(cur_lat_rad))));
                 course = a * 57.29577951308232;
             }
             else
             {
-                a = 2 * Math.PI - Math.Acos((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(angle)) / (Math.Sin(angle) * Math.Cos(cur_lat_rad)));
+                a = 2 * Math.PI - Math.Acos(ClampUnit((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(angle)) / (Math.Sin(angle) * Math.Cos(cur_lat_rad))));
                 course = a * 57.29577951308232;
             }
         }
@@ -64,10 +83,10 @@ namespace AP04_Gateway
         {
             val = 0.0;
 
-            // A string is rejected here only when its first character is none of N, S, E, W and
+            // A string is rejected here when its first character is none of N, S, E, W or
             // its second is not a space. Only N and E give positive polarity. Strings shorter than
             // two characters throw rather than return -1.
-            if (s[0] != 'N' && s[0] != 'S' && s[0] != 'E' && s[0] != 'W' && s[1] != ' ')
+            if ((s[0] != 'N' && s[0] != 'S' && s[0] != 'E' && s[0] != 'W') || s[1] != ' ')
             {
                 return -1;
             }
@@ -76,11 +95,10 @@ namespace AP04_Gateway
                 int polarity = ((s[0] == 'N' || s[0] == 'E') ? 1 : -1);
                 s = s.Substring(2);
 
-                // Without a second space k is -1, which passes the length check and makes
-                // Substring throw ArgumentOutOfRangeException.
+                // Without a second space k is -1 and the string is rejected.
                 int k = s.IndexOf(' ');
 
-                if (k > 3)
+                if (k < 0 || k > 3)
                 {
                     return -1;
                 }
@@ -176,8 +194,6 @@ namespace AP04_Gateway
             double glat2 = lat2;
             double glon2 = lon2;
 
-            double PI = 3.14159265358979323846;
-
             double D2R = 0.017453292519943295;
 
             // f is about 0.0033528 and r, the polar radius, about 6356752.3 m.
@@ -194,9 +210,8 @@ namespace AP04_Gateway
 
             s = az1 = az2 = 0.0;
 
-            // && binds tighter than ||, so this catches coincident points, or any point 1 at the
-            // north pole, and returns zeros.
-            if ((Math.Abs(glat1 - glat2) < EPS) && (Math.Abs(glon1 - glon2) < EPS) || (Math.Abs(glat1 - 90.0) < EPS))
+            // Coincident points, or two points at the same pole, return zeros.
+            if ((Math.Abs(glat1 - glat2) < EPS) && ((Math.Abs(glon1 - glon2) < EPS) || (Math.Abs(Math.Abs(glat1) - 90.0) < EPS)))
             {
                 az1 = 0.0;
                 az2 = 0.0;
@@ -206,6 +221,14 @@ namespace AP04_Gateway
             }
             else if (Math.Abs(cosphi1) < EPS)
             {
+                if (Math.Abs(cosphi2) < EPS)
+                {
+                    // Pole to the other pole: half a meridian.
+                    s = 2 * GeodesicMajorRadius * M0(f * (2 - f));
+                    az1 = glat1 > 0 ? 180.0 : 0.0;
+                    az2 = glat1 > 0 ? 0.0 : 180.0;
+                    return 0;
+                }
                 geo_inverse_wgs_84(alt, glat2, glon2, glat1, glon1, out az1, out az2, out s);
 
                 double temp = az1;
@@ -231,6 +254,13 @@ namespace AP04_Gateway
             {
                 double s1;
                 double s2;
+
+                if (Math.Abs(glat1) < EPS)
+                {
+                    // Both on the equator: the shortest path runs along a meridian over a pole.
+                    s = 2 * GeodesicMajorRadius * M0(f * (2 - f));
+                    return 0;
+                }
 
                 geo_inverse_wgs_84(alt, glat1, glon1, glat1, glon2, out az1, out az2, out s1);
                 geo_inverse_wgs_84(alt, glat2, glon2, glat1, glon2, out az1, out az2, out s2);
@@ -282,9 +312,9 @@ namespace AP04_Gateway
 
                     y = dlon + (1 - e) * f * sa * (sx + e * x * (cz + e * cx * (-1 + 2 * cz * cz)));
 
-                    // Because && short-circuits, iter only grows on passes where |y| exceeds π.
-                    // After 51 such passes the count is returned with az1, az2 and s still 0.
-                    if (Math.Abs(y) > PI && iter++ > 50)
+                    // Gives up once more than 50 passes have run; the count is returned with az1,
+                    // az2 and s still 0.
+                    if (iter++ > 50)
                     {
                         return iter;
                     }
