@@ -64,8 +64,8 @@ namespace AP04_Gateway
         {
             if (index >= 0 && index < WPReservedListCount) //primeiro verifica 
             {
+                if (FPQueue[index] != null) CountWP--; //so conta se o indice tinha waypoint
                 FPQueue[index] = null; //remove o current waypoint do indice indicado
-                CountWP--;
                 if (CountWP == 0)//caso FP fique vazio
                 {
                     flightplan = false;
@@ -108,7 +108,7 @@ namespace AP04_Gateway
                         find = true;
                     }
                 }
-                if (tempIndex == 15) tempIndex = -1;
+                if (!find && tempIndex == 15) tempIndex = -1;
             }
 
             if (find)
@@ -181,8 +181,8 @@ namespace AP04_Gateway
 
                     //*verifica se os 2 WPs nao estão demasiado proximos, evitar os circulos
                     double azimuth = 0.0, distance = 0.0;
-                    FCSGMaths.SGCourseAndDistance(GlobalArea.getInstance().All_Chunks.Latitude,
-                                                  GlobalArea.getInstance().All_Chunks.Longitude,
+                    FCSGMaths.SGCourseAndDistance(waypoint.target_lat,
+                                                  waypoint.target_lon,
                                                   GlobalArea.getInstance().All_Chunks.Altitude,
                                                   nextWaypoint.target_lat,
                                                   nextWaypoint.target_lon,

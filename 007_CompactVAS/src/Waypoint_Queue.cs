@@ -106,8 +106,8 @@ namespace CompactVAS
 
             {
 
+                if (FPQueue[index] != null) CountWP--;
                 FPQueue[index] = null;
-                CountWP--;
 
                 if (CountWP==0)
                 {
@@ -269,7 +269,7 @@ namespace CompactVAS
 
                     double Course;
                     double Distance;
-                    FCSGMaths.SGCourseAndDistance(GlobalArea.getInstance().latitude * 180 / Math.PI, GlobalArea.getInstance().longitude * 180 / Math.PI, GlobalArea.getInstance().altitude, wpNext.latitude, wpNext.longitude, out Course, out Distance);
+                    FCSGMaths.SGCourseAndDistance(waypoint.latitude, waypoint.longitude, GlobalArea.getInstance().altitude, wpNext.latitude, wpNext.longitude, out Course, out Distance);
 
                     // A follower closer than 300 m is treated as absent.
                     if (Distance <300)
