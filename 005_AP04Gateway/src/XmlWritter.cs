@@ -27,6 +27,7 @@ namespace AP04_Gateway
 
             textWriter.Formatting = Formatting.Indented;
             textWriter.WriteStartDocument();
+            textWriter.WriteStartElement("landing");
 
             textWriter.WriteStartElement("wp1");
             textWriter.WriteAttributeString("lat", wp1.target_lat.ToString());
