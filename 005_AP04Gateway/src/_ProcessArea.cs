@@ -314,8 +314,11 @@ namespace AP04_Gateway
         {
             byte[] frame = new _FullProcess().Create_FullPacket(packet);
             System.IO.Ports.SerialPort port = GlobalArea.getInstance().connections.stream_GWtoVAS();
-            port.Write(frame, 0, frame.Length);
-            port.BaseStream.Flush();
+            lock (Run.vasWriteLock)
+            {
+                port.Write(frame, 0, frame.Length);
+                port.BaseStream.Flush();
+            }
         }
     }
 }

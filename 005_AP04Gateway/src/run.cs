@@ -18,6 +18,7 @@ namespace AP04_Gateway
         private Packet_Structures structures = Packet_Structures.getInstance();             //singleton
 
         private _ReadingArea readVAS;
+        internal static readonly object vasWriteLock = new object();
 
         //Metodo per leggere i dati ricevuti da FG
         public void readTelemetryFromFG(byte[] dataTelem)
@@ -41,8 +42,11 @@ namespace AP04_Gateway
 
             byte[] telemetriaCompleta = FullProcess.Create_FullPacket(telemetria);
 
-            globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
-            globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
+            lock (vasWriteLock)
+            {
+                globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
+                globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
+            }
  
         }
 
@@ -50,8 +54,11 @@ namespace AP04_Gateway
         {
             byte[] telemetria = structures.telemetry5ahz.Create(globalAP04GWArea.All_Chunks);
             byte[] telemetriaCompleta = FullProcess.Create_FullPacket(telemetria);
-            globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
-            globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
+            lock (vasWriteLock)
+            {
+                globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
+                globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
+            }
             globalAP04GWArea.ap04States.CheckAPStates();
 
         }
@@ -60,16 +67,22 @@ namespace AP04_Gateway
         {
             byte[] telemetria = structures.telemetry1hz.Create(globalAP04GWArea.All_Chunks);
             byte[] telemetriaCompleta = FullProcess.Create_FullPacket(telemetria);
-            globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
-            globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
+            lock (vasWriteLock)
+            {
+                globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
+                globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
+            }
 
             // The guidance packet is only sent in modes other than ON_GROUND and MANUAL_HOT.
             if ((globalAP04GWArea.ap04States.AP04Mode != AP04statesEnum.ON_GROUND) && (globalAP04GWArea.ap04States.AP04Mode != AP04statesEnum.MANUAL_HOT)) //in GW O_G nasce nello stato UP
             {
                 byte[] telemetria_guidance = structures.guidance_1Hz.Create(globalAP04GWArea.All_Chunks);
                 byte[] telemetriaCompleta_guidance = FullProcess.Create_FullPacket(telemetria_guidance);
-                globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta_guidance, 0, telemetriaCompleta_guidance.Length);   //COM
-                globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
+                lock (vasWriteLock)
+                {
+                    globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta_guidance, 0, telemetriaCompleta_guidance.Length);   //COM
+                    globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
+                }
             }
 
         }
@@ -143,8 +156,13 @@ namespace AP04_Gateway
                         
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    t20hz.Stop();
+                    t5hz.Stop();
+                    t1Hz.Stop();
+                    t10Hz.Stop();
+                    Console.Error.WriteLine(ex.Message);
                 }
             }
             catch (SocketException) //se non riesce ad aprire la connessione esco
