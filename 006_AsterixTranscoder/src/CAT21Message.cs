@@ -412,9 +412,10 @@ namespace AsterixTranscoder
                         break;
 
                     case CAT21FSPEC.RATE_OF_TURN:
-                        subset = new byte[2];
-                        Array.Copy(data, 0, subset, 0, 2);
-                        RemoveFromData(2);
+                        int rotLength = (data[0] & 0x01) != 0 ? 2 : 1;
+                        subset = new byte[rotLength];
+                        Array.Copy(data, 0, subset, 0, rotLength);
+                        RemoveFromData(rotLength);
                         rateOfTurn = new RateOfTurn(subset);
                         dataFieldsTemp.Add(rateOfTurn);
                         actCompulsory[(int)CAT21FSPEC.RATE_OF_TURN] = true;
@@ -1245,7 +1246,7 @@ namespace AsterixTranscoder
             byte[] fspec = GenerateFSPEC();
             List<byte> datafs = new List<byte>();
 
-            dataFields = df.ToArray();
+            dataFields = OrderedDataFields();
             for (int i = 0; i < dataFields.Length; i++)
             {
                 datafs.AddRange(dataFields[i].GetBytes());
@@ -1267,6 +1268,27 @@ namespace AsterixTranscoder
 
             this.data = data.ToArray();
             return data.ToArray();
+        }
+
+        /// <summary>
+        /// Returns the present data fields in FSPEC order, each once.
+        /// </summary>
+        private DataFields[] OrderedDataFields()
+        {
+            DataFields[] fields = { dataSourceIdentification, targetReportDescritor, timeOfDay,
+                positionCoordinates, targetAddress, geometricAltitude, figureOfMerit,
+                linkTechnologyIndicator, rollAngle, flightLevel, airSpeed, trueAirSpeed,
+                magneticHeading, barometricVerticalRate, geometricVerticalRate, groundVector,
+                rateOfTurn, targetIdentification, velocityAccuracy, timeOfDayAccuracy,
+                targetStatus, emitterCategory, metInformation, intermediateStateSelectedAltitude,
+                finalStateSelectedAltitude, trajectoryIntent };
+            List<DataFields> ordered = new List<DataFields>();
+            for (int i = 0; i < fields.Length; i++)
+            {
+                if (actCompulsory[i] && fields[i] != null)
+                    ordered.Add(fields[i]);
+            }
+            return ordered.ToArray();
         }
 
         /// <summary>
