@@ -33,8 +33,9 @@ namespace AsterixTranscoder
         /// <param name="b"></param>
         public override void SetBytes(byte[] b)
         {
-            SAC = (ushort)Tools.ProcessOctet(new byte[1] { data[0] }, 1, 0, false);
-            SIC = (ushort)Tools.ProcessOctet(new byte[1] { data[1] }, 1, 0, false);
+            data = b;
+            SAC = (ushort)Tools.ProcessOctet(new byte[1] { b[0] }, 1, 0, false);
+            SIC = (ushort)Tools.ProcessOctet(new byte[1] { b[1] }, 1, 0, false);
         }
 
         /// <summary>

@@ -20,27 +20,27 @@ namespace AsterixTranscoder
 
         public override void SetBytes(Byte[] b)
         {
-            if ((Int32)Tools.ProcessOctet(this.data, 1, 128, false) == 128)
+            if ((Int32)Tools.ProcessOctet(b, 1, 128, false) == 128)
                 this.WS = true;
             else
                 this.WS = false;
 
-            if ((Int32)Tools.ProcessOctet(this.data, 1, 64, false) == 64)
+            if ((Int32)Tools.ProcessOctet(b, 1, 64, false) == 64)
                 this.WD = true;
             else
                 this.WD = false;
 
-            if ((Int32)Tools.ProcessOctet(this.data, 1, 32, false) == 32)
+            if ((Int32)Tools.ProcessOctet(b, 1, 32, false) == 32)
                 this.TMP = true;
             else
                 this.TMP = false;
 
-            if ((Int32)Tools.ProcessOctet(this.data, 1, 16, false) == 16)
+            if ((Int32)Tools.ProcessOctet(b, 1, 16, false) == 16)
                 this.TRB = true;
             else
                 this.TRB = false;
 
-            if ((Int32)Tools.ProcessOctet(this.data, 1, 1, false) == 1)
+            if ((Int32)Tools.ProcessOctet(b, 1, 1, false) == 1)
                 this.FX = true;
             else
                 this.FX = false;
