@@ -54,9 +54,8 @@ namespace AsterixTranscoder
                 case 0x08: dc = eDC.NOT_DIFFERENTIAL_CORRECTION; break;
                 case 0x0C: dc = eDC.INVALID; break;
             }
-            temp0 = new byte[] { b[0] };
-            // The 0x0F mask overlaps the DC bits 3 and 2, so this value includes them. Only b[0]
-            // is read.
+            temp0 = new byte[] { b[1] };
+            // The position accuracy sits in bits 3 to 0 of the second octet, b[1].
             positionAccuracy = (ushort)Tools.ProcessOctet(temp0, 1, 0x0F, false);
         }
 
@@ -72,7 +71,7 @@ namespace AsterixTranscoder
             byte aux1 = (byte)(Tools.GetBytes((int)ac.Value, 2, 6, 1, false)[1] | Tools.GetBytes((int)mn.Value, 2, 4, 1, false)[1] | Tools.GetBytes((int)dc.Value, 2, 2, 1, false)[1]);
             byte aux2 = Tools.GetBytes(positionAccuracy.Value, 4, 0, 1)[0];
 
-            // Encoding produces 2 bytes, while decoding reads only the first one.
+            // Encoding produces 2 bytes, and decoding reads both of them.
             this.data = new byte[] { aux1, aux2 };
         }
         
