@@ -29,7 +29,7 @@ namespace AsterixTranscoder
         /// <param name="b"></param>
         public override void SetBytes(byte[] b)
         {
-            geometricVerticalRate = Tools.ProcessOctet(data, GEOMETRIC_VERTICAL_RATE_RES, 0, true);
+            geometricVerticalRate = Tools.ProcessOctet(b, GEOMETRIC_VERTICAL_RATE_RES, 0, true);
         }
 
         /// <summary>
