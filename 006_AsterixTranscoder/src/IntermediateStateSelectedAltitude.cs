@@ -43,8 +43,8 @@ namespace AsterixTranscoder
                 case 0x60: source = eSource.FMS_SELECTED_ALTITUDE; break;
             }
             // The 0x1F mask keeps the altitude bits of the first octet. The value is read signed
-            // and scaled by 25, then narrowed through short.
-            altitude = (int)(short)Tools.ProcessOctet(b, IntermediateStateSelectedAltitude.ALTITUDE_RES, 0x1F, true);
+            // and scaled by 25.
+            altitude = (int)Tools.ProcessOctet(b, IntermediateStateSelectedAltitude.ALTITUDE_RES, 0x1F, true);
         }
 
         public override void SetObject(params Object[] p)
@@ -58,7 +58,7 @@ namespace AsterixTranscoder
             // This packs the SAS flag (bit 7), the source (bits 6 and 5) and the high altitude
             // bits into the first octet.
             byte aux1 = (byte)(Tools.GetBytes(SAS.Value, 7) | Tools.GetBytes((int)source.Value, 2, 5, 1, false)[1] | altitudeA[0]);
-            data = new byte[] { aux1, altitudeA[0] };
+            data = new byte[] { aux1, altitudeA[1] };
         }
 
         public bool GetSAS(out bool sas)
