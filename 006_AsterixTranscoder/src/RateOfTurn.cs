@@ -47,7 +47,7 @@ namespace AsterixTranscoder
         public override void SetBytes(byte[] b)
         {
             byte[] d = new byte[1] { b[0] };
-            switch ((ushort)Tools.ProcessOctet(d, 1, 0xC0, false))
+            switch ((ushort)((int)Tools.ProcessOctet(d, 1, 0xC0, false) >> 6))
             {
                 case 0:
                     TI = TurnIndicator.NOT_AVAILABLE;
