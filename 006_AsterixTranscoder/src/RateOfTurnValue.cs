@@ -33,11 +33,11 @@ namespace AsterixTranscoder
         public override void SetBytes(byte[] b)
         {
             byte[] d = new byte[1];
-            d[0] = data[1];
-            rateOfTurn = Tools.ProcessOctet(d, RATE_TURN_RES, 0xFE, true);
+            d[0] = b[0];
+            rateOfTurn = Tools.ProcessOctet(d, RATE_TURN_RES / 2, 0xFE, true);
             if (rateOfTurn > 15) rateOfTurn = 15;
             d = new byte[1];
-            d[0] = data[1];
+            d[0] = b[0];
             if ((int)Tools.ProcessOctet(d, 1, 0x01, false) == 1)
                 FX = true;
             else
