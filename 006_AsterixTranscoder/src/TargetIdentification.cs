@@ -47,8 +47,8 @@ namespace AsterixTranscoder
             IA5 = new Dictionary<int, char>();
             LoadIA5();
             targetIdentification = (string)p[0];
-            char[] chars = targetIdentification.ToCharArray();
-            // The input must have at least 8 characters, because keys[0] to keys[7] are read.
+            char[] chars = targetIdentification.PadRight(8).ToCharArray();
+            // Shorter input is padded with spaces to 8 characters, because keys[0] to keys[7] are read.
             // Extra characters are ignored.
             int[] keys = new int[chars.Length];
             for (int i = 0; i < chars.Length; i++)
