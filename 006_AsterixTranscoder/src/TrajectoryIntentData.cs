@@ -61,7 +61,7 @@ namespace AsterixTranscoder
                 this.trajectoryIntentAttributes[j].tcpNumber = (UInt16)Tools.ProcessOctet(new Byte[1] { b[num * j] }, 1, 63, false);
 
                 Byte[] bAltitude = new Byte[2] { b[num * j + 1], b[num * j + 2] };
-                this.trajectoryIntentAttributes[j].altitude = (Int32)Tools.ProcessOctet(bAltitude, 10, 0, false);
+                this.trajectoryIntentAttributes[j].altitude = (Int32)Tools.ProcessOctet(bAltitude, ALTITUDE_RES, 0, true);
 
                 Byte[] bLatitude = new byte[3] { b[num * j + 3], b[num * j + 4], b[num * j + 5] };
                 this.trajectoryIntentAttributes[j].latitude = Tools.ProcessOctet(bLatitude, LATITUDE_RES, 0, true);
@@ -89,22 +89,22 @@ namespace AsterixTranscoder
                     case 0x50:
                         this.trajectoryIntentAttributes[j].pointType = ePointType.PROCEDURE_TURN;
                         break;
-                    case 0x70:
+                    case 0x60:
                         this.trajectoryIntentAttributes[j].pointType = ePointType.RF_LEG;
                         break;
-                    case 0x80:
+                    case 0x70:
                         this.trajectoryIntentAttributes[j].pointType = ePointType.TOP_OF_CLIMB;
                         break;
-                    case 0x90:
+                    case 0x80:
                         this.trajectoryIntentAttributes[j].pointType = ePointType.TOP_OF_DESCENT;
                         break;
-                    case 0xA0:
+                    case 0x90:
                         this.trajectoryIntentAttributes[j].pointType = ePointType.START_LEVEL;
                         break;
-                    case 0xB0:
+                    case 0xA0:
                         this.trajectoryIntentAttributes[j].pointType = ePointType.CROSS_OVER_LATITUDE;
                         break;
-                    case 0xC0:
+                    case 0xB0:
                         this.trajectoryIntentAttributes[j].pointType = ePointType.TRANSITION_ALTITUDE;
                         break;
                 };
@@ -407,7 +407,7 @@ namespace AsterixTranscoder
 
         private static readonly Double LATITUDE_RES = 180.0 / (1 << 23);
         private static readonly Double LONGITUDE_RES = 180.0 / (1 << 23);
-        private static readonly Double ALTITUDE_RES = 25;
+        private static readonly Double ALTITUDE_RES = 10;
         private static readonly Double TTR_RES = 0.01;
 
         private TrajectoryIntentAttributes[] trajectoryIntentAttributes;
