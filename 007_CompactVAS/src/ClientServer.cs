@@ -155,6 +155,7 @@ namespace CompactVAS
         GlobalArea GA = GlobalArea.getInstance();
         Data data = new Data();
         Navigation nav = new Navigation();
+        string pendingTelemetry = "";
 
         public Run(CompactVASService CompactVASservice)
         {
@@ -179,19 +180,22 @@ namespace CompactVAS
             Byte[] bytes = new Byte[1024];
            
 
-            // Each Read result is parsed as one record, split on tab and newline. Data.Read
+            // Each complete newline-terminated record is parsed on its own, split on tab and newline. Data.Read
             // expects at least six fields in the order lat, lon, alt, roll, pitch, yaw.
             Int32 bytesleidos = GA.connections.stream_FGtoGW().Read(bytes, 0, bytes.Length);
           
-            string responseData = System.Text.Encoding.ASCII.GetString(bytes, 0, bytesleidos);
+            pendingTelemetry += System.Text.Encoding.ASCII.GetString(bytes, 0, bytesleidos);
            
+            int recordEnd;
+            while ((recordEnd = pendingTelemetry.IndexOf('\n')) >= 0)
+            {
+                string responseData = pendingTelemetry.Substring(0, recordEnd + 1);
+                pendingTelemetry = pendingTelemetry.Substring(recordEnd + 1);
 
-            string[] lines = responseData.Split(new char[] { '\t', '\n' });
+                string[] lines = responseData.Split(new char[] { '\t', '\n' });
 
-
-
-
-            data.Read(lines,CompactVASservice);
+                data.Read(lines,CompactVASservice);
+            }
            
         }
         
