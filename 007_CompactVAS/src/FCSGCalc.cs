@@ -24,6 +24,19 @@ namespace CompactVAS
         
         }
 
+        private static double ClampUnit(double v)
+        {
+            return Math.Max(-1.0, Math.Min(1.0, v));
+        }
+
+        /// <summary>
+        /// Quarter-meridian length over the equatorial radius, as a series in e2.
+        /// </summary>
+        private static double M0(double e2)
+        {
+            return SGD_PI * (1.0 - e2 * (0.25 + e2 * (0.046875 + e2 * 0.01953125))) / 2.0;
+        }
+
 
 
         /// <summary>
@@ -36,7 +49,7 @@ namespace CompactVAS
             double distance;
 
                
-            distance = Math.Acos(Math.Sin(cur_lat_rad) * Math.Sin(target_lat) + Math.Cos(cur_lat_rad) * Math.Cos(target_lat) * Math.Cos(cur_lon_rad - target_lon));
+            distance = Math.Acos(ClampUnit(Math.Sin(cur_lat_rad) * Math.Sin(target_lat) + Math.Cos(cur_lat_rad) * Math.Cos(target_lat) * Math.Cos(cur_lon_rad - target_lon)));
           
 
          
@@ -44,7 +57,13 @@ namespace CompactVAS
             double dist_nm = distance * 180.0 * 60.0 / Math.PI;
 
             dist = dist_nm * 1852;
-        
+
+            // Identical points have no course; it is reported as 0.
+            if (distance == 0.0)
+            {
+                course = 0.0;
+                return;
+            }
 
 
 
@@ -52,18 +71,17 @@ namespace CompactVAS
          
            double y = Math.Sin(dLon);
 
-            // The sign of sin(dLon) chooses between tc1 and 2*pi - tc1. Identical points give a
-            // zero distance, so the course divides by zero.
-            if (y < 0)
+            // The sign of sin(dLon) chooses between tc1 and 2*pi - tc1.
+            if (y >= 0)
             {
-                double tc1 = Math.Acos((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(distance)) / (Math.Sin(distance) * Math.Cos(cur_lat_rad)));
+                double tc1 = Math.Acos(ClampUnit((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(distance)) / (Math.Sin(distance) * Math.Cos(cur_lat_rad))));
 
 
                 course = tc1 * 360 / (2 * Math.PI);
             }
             else
             {
-                double tc1 = 2 * Math.PI - Math.Acos((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(distance)) / (Math.Sin(distance) * Math.Cos(cur_lat_rad)));
+                double tc1 = 2 * Math.PI - Math.Acos(ClampUnit((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(distance)) / (Math.Sin(distance) * Math.Cos(cur_lat_rad))));
 
             course = tc1 * 360 / (2 * Math.PI);
           
@@ -87,14 +105,14 @@ namespace CompactVAS
         {
 
             val = 0.0;
-            if ((s[0] != 'N') && (s[0] != 'S') && (s[0] != 'E') && (s[0] != 'W') && (s[1] != ' '))
+            if (((s[0] != 'N') && (s[0] != 'S') && (s[0] != 'E') && (s[0] != 'W')) || (s[1] != ' '))
                 return -1;
 
             int sig = ((s[0] == 'N') || (s[0] == 'E')) ? 1 : -1;
 
             s = s.Substring(2);
             int location = s.IndexOf(' ');
-            if (location > 3)
+            if (location < 0 || location > 3)
                 return -1;
             string substring = s.Substring(0,location);
             
@@ -103,7 +121,7 @@ namespace CompactVAS
             {
                 p1 = Convert.ToDouble(substring);
             }
-            catch (InvalidCastException )
+            catch (FormatException )
             {
                 return -1;
             }
@@ -122,7 +140,7 @@ namespace CompactVAS
             {
                 p2 = Convert.ToDouble(substring);
             }
-            catch (InvalidCastException )
+            catch (FormatException )
             {
                 return -1;
             }
@@ -186,10 +204,10 @@ namespace CompactVAS
         /* SEE IF WE HAVE FINISHED BEFORE WE EVEN START */
         if (
                 (Math.Abs (lat1 - lat2) < MAX_ERR) &&
-                (Math.Abs (lon1 - lon2) < MAX_ERR) ||
-                (Math.Abs (lat1 - 90.0) < MAX_ERR))
+                ((Math.Abs (lon1 - lon2) < MAX_ERR) ||
+                (Math.Abs (Math.Abs (lat1) - 90.0) < MAX_ERR)))
         {
-            // Coincident points, or a first point at the north pole, give zero distance and zero
+            // Coincident points, or two points at the same pole, give zero distance and zero
             // azimuths.
             az1 = 0.0;
             az2 = 0.0;
@@ -200,6 +218,14 @@ namespace CompactVAS
         /* first point on a pole: solve from the other point and swap the azimuths */
         if (Math.Abs(coslat1) < MAX_ERR)
         {
+            if (Math.Abs(coslat2) < MAX_ERR)
+            {
+                // Pole to the other pole: half a meridian.
+                s = 2 * a * M0(f * (2 - f));
+                az1 = lat1 > 0 ? 180.0 : 0.0;
+                az2 = lat1 > 0 ? 0.0 : 180.0;
+                return 0;
+            }
             // The reduced-latitude step below divides by cos(lat1), so the ends are swapped and
             // the azimuths swapped back.
             geo_inverse_wgs_84(alt, lat2, lon2, lat1, lon1, out az1, out az2, out s);
@@ -232,6 +258,13 @@ namespace CompactVAS
         if ((Math.Abs(Math.Abs(lon1 - lon2) - 180.0) < MAX_ERR) && (Math.Abs(lat1 + lat2) < MAX_ERR))
         {
             double dist1, dist2;
+
+            if (Math.Abs(lat1) < MAX_ERR)
+            {
+                // Both on the equator: the shortest path runs along a meridian over a pole.
+                s = 2 * a * M0(f * (2 - f));
+                return 0;
+            }
 
             // The antipodal path is split at (lat1, lon2) and the two legs are added.
             geo_inverse_wgs_84(alt, lat1, lon1, lat1, lon2, out az1, out az2, out dist1);
@@ -292,9 +325,8 @@ namespace CompactVAS
             d_snum = snum;
             snum = dlon + (1 - C) * f * sinAlpha * (sig + C * v2 * (cos2sigm + C * cosAz * (-1 + 2 * cos2sigm * cos2sigm)));
        
-                    // The counter only advances while |snum| exceeds pi. After more than 50 such
-                    // steps the method returns, and all outputs stay 0.
-                    if ((Math.Abs(snum) > Math.PI) && (i++ > 50))
+                    // Gives up after more than 50 steps; all outputs stay 0.
+                    if (i++ > 50)
                     {
                         return (i);
                     }
