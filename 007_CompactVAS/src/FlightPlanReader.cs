@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using USAL;
 
 namespace CompactVAS
@@ -33,11 +34,11 @@ namespace CompactVAS
                     switch (tag_name)
                     {
                         case "latitude":
-                            latitude = Convert.ToDouble(file.Value) * 0.0174532925; // Pasaje de sexes a rad
+                            latitude = Convert.ToDouble(file.Value, CultureInfo.InvariantCulture) * 0.0174532925; // Pasaje de sexes a rad
                            
                             break;
                         case "longitude":
-                             longitude = Convert.ToDouble(file.Value) * 0.0174532925; // Pasaje de sexes a rad
+                             longitude = Convert.ToDouble(file.Value, CultureInfo.InvariantCulture) * 0.0174532925; // Pasaje de sexes a rad
                              break;
                         case "id":
                             id = Convert.ToInt32(file.Value);
