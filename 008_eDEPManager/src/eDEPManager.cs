@@ -5,6 +5,8 @@ namespace eDEPManager
     {
         protected Process p;
         protected bool ok;
+        // Services holding the simulation open (the ADS-B receiver and transmitter share it).
+        protected int users = 0;
 
         protected eDEPManager()
         {
@@ -26,6 +28,7 @@ namespace eDEPManager
         /// </summary>
         public void OpeneDEP()
         {
+            users++;
             if (p == null)
             {
                 p = Process.Start("java", "-jar eDEP-ADSB.jar -r eDEP.gsdk");
@@ -33,12 +36,19 @@ namespace eDEPManager
         }
 
         /// <summary>
-        /// Releases this side's handle and clears it, so a later OpeneDEP starts a new process.
+        /// Ends the simulation process once its last user closes and clears the handle, so a later
+        /// OpeneDEP starts a new one.
         /// </summary>
         public void CloseeDEP()
         {
+            if (users > 0) users--;
+            if (users > 0) return;
             if (p != null)
+            {
+                if (!p.HasExited)
+                    p.Kill();
                 p.Close();
+            }
             p = null;
         }
 
