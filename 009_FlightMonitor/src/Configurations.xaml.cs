@@ -225,6 +225,8 @@ namespace FlightMonitor
                         // becomes the device's rounded min and max frame rate, and only the min
                         // and max frame sizes are offered.
                         Capture cap = new Capture(VideoGetFilterByName(cmdVideoDevice.SelectedItem.ToString(), videoFilters.VideoInputDevices), null);
+                        cmdVideoSize.Items.Clear();
+                        cmdVideoSize.Items.Add("None");
                         this.slideFrame.Maximum = Math.Round(cap.VideoCaps.MaxFrameRate);
                         this.slideFrame.Minimum = Math.Round(cap.VideoCaps.MinFrameRate);
                         cmdVideoSize.Items.Add(cap.VideoCaps.MinFrameSize.Width + "x" + cap.VideoCaps.MinFrameSize.Height);
@@ -253,12 +255,15 @@ namespace FlightMonitor
         }
 
         /// <summary>
-        /// The device is written outside the try, so a null selection throws to the caller. Any
+        /// The device is written outside the try; a null selection is saved as "None". Any
         /// failure in the rest resets compression, frames and size to "None", "0", "None".
         /// </summary>
         private void VideoWriteConfigurations()
         {
-            area.ProgramSettings.Settings["VideoConfigurations/Video/Device"].Value = this.cmdVideoDevice.SelectedItem.ToString();
+            if (this.cmdVideoDevice.SelectedItem != null)
+                area.ProgramSettings.Settings["VideoConfigurations/Video/Device"].Value = this.cmdVideoDevice.SelectedItem.ToString();
+            else
+                area.ProgramSettings.Settings["VideoConfigurations/Video/Device"].Value = "None";
 
             try
             {
