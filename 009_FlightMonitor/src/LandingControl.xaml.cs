@@ -68,6 +68,14 @@ namespace FlightMonitor
             else if (btmSend.Content.ToString() == "OK?")
             {
                 btmSend.Content = "Send";
+                double value;
+                if ((cbAltitude.IsChecked == true && !double.TryParse(txtAltitude.Text, out value))
+                    || (cbBearing.IsChecked == true && !double.TryParse(txtBearing.Text, out value))
+                    || (cbSpeed.IsChecked == true && !double.TryParse(txtSpeed.Text, out value)))
+                {
+                    IcarusControls.WPF.LogTerminal.NewMessage("Invalid value, nothing sent");
+                    return;
+                }
                 if (cbAltitude.IsChecked == true)
                 {
                     // Feet are converted to metres by dividing by 3.2808399. For example, 1000 ft
