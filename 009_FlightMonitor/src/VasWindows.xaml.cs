@@ -48,21 +48,22 @@ namespace FlightMonitor
             else if (btmSend.Content.ToString() == "OK?")
             {
                 btmSend.Content = "Send";
-                if (cbAltitude.IsChecked == true)
+                double value;
+                if (cbAltitude.IsChecked == true && double.TryParse(txtAltitude.Text, out value))
                 {
                     // Feet to metres: 1000 ft / 3.2808399 gives about 304.8 m.
                     area.PublishVariable(VariableList.newUavAltitude, new Altitude((float)(Convert.ToDouble(txtAltitude.Text) / 3.2808399)));
                     LogTerminal.NewMessage("Update UAV altitude: " + Math.Round(Convert.ToDouble(txtAltitude.Text), 2).ToString());
                 }
 
-                if (cbBearing.IsChecked == true)
+                if (cbBearing.IsChecked == true && double.TryParse(txtBearing.Text, out value))
                 {
                     // Degrees to radians: 90 deg * PI / 180 gives about 1.5708 rad.
                     area.PublishVariable(VariableList.newUavBearing, new Bearing((float)(Convert.ToDouble(txtBearing.Text) * Math.PI / 180.0)));
                     LogTerminal.NewMessage("Update UAV bearing: " + Math.Round(Convert.ToDouble(txtBearing.Text), 2).ToString());
                 }
 
-                if (cbSpeed.IsChecked == true)
+                if (cbSpeed.IsChecked == true && double.TryParse(txtSpeed.Text, out value))
                 {
                     // Knots to metres per second: 100 kt * 0.5144443101 gives about 51.44 m/s.
                     area.PublishVariable(VariableList.newUavSpeed, new Speed() { True_speed = (float)(Convert.ToDouble(txtSpeed.Text) * 0.5144443101) });
