@@ -204,6 +204,13 @@ namespace FPManager
                 // Count of petitions must be an atomic operation.
                 lock (state_lock)
                 {
+                    if (state == State.Done)
+                    {
+                        // A Standby() or Pause() still waiting is let go before the consumer ends.
+                        if (petitions[PETITION_STANDBY] > 0) standby_pet_wh.Set();
+                        if (petitions[PETITION_PAUSE] > 0) pause_pet_wh.Set();
+                        break;
+                    }
                     // Standby is checked before pause, so when both are pending Standby is served
                     // first and the pause waits for a later pass.
                     if(petitions[PETITION_STANDBY] + petitions[PETITION_PAUSE] > 0)
@@ -850,6 +857,9 @@ namespace FPManager
                         {
                             ctx = lW.Context;
                             found = true;
+                            // The leg in flight has no live waypoint before it: go direct from its own.
+                            if (lastLWP == null)
+                                lastLWP = lW;
                             break;
                         }
                         else if(!lW.Deleted && !lW.IsFake)
