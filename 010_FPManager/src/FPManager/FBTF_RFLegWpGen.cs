@@ -60,7 +60,7 @@ namespace FPManager
 
     		// For example, a 300 m arc with a 37 m maximum step gives 9 substeps: 8 generated
     		// points plus the destination.
-    		int substeps = (int)Math.Ceiling (distance / max_dist_step);
+    		int substeps = max_dist_step > 0 ? (int)Math.Ceiling (distance / max_dist_step) : 1;
             double step = ang_diff / substeps;
 
 			// Radius of a circle fixed on the periferic and tangent ot the wp radius
