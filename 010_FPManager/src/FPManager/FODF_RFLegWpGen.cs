@@ -69,7 +69,7 @@ namespace FPManager
             double delta_x = Angles.DegToRad(desired_bank) * turn_rad;
 
             // Number of waypoints based on the smallest linear displacement
-            int n = (int)Math.Ceiling(arc_len / delta_x);
+            int n = delta_x > 0 ? (int)Math.Ceiling(arc_len / delta_x) : 1;
 
             // Will give us a dat amount of rad
             double delta_sweep = sweep / n;
@@ -111,7 +111,12 @@ namespace FPManager
             // The leg's own destination object is appended, not a copy, so the arc ends exactly
             // there.
             wps.Add(l.destination);
-            origin.Uptade(l.destination, FlightData.LegType.Other);
+            // The next sub-leg reads the origin altitude and speed: a destination without them
+            // leaves the origin with those of the arc's start.
+            Waypoint end = new Waypoint(l.destination);
+            if (!end.hasTargetAlt) end.altitude = dest_alt;
+            if (!end.hasTargetSpeed) end.speed = orig_speed;
+            origin.Uptade(end, FlightData.LegType.Other);
 
             return wps;
         }

@@ -99,8 +99,12 @@ namespace FPManager
             fy.Distance(tb, out resulting_course, out resulting_distance);
             // The destination is always appended, so the list is never empty.
             ret.Add(tb);
-            // Adjust the DF/FO to the correct position.
-            origin.Uptade(tb, FlightData.LegType.Track);
+            // Adjust the DF/FO to the correct position; a destination without altitude or speed
+            // leaves the origin with those of the fly-over point, which the next sub-leg reads.
+            Waypoint end = new Waypoint(tb);
+            if (!end.hasTargetAlt) end.altitude = fy.altitude;
+            if (!end.hasTargetSpeed) end.speed = fy.speed;
+            origin.Uptade(end, FlightData.LegType.Track);
             // Adjust the resulting course, but don't change the context since we
             // can't fly course that we don't have the angle for.
             origin.Course = resulting_course;
