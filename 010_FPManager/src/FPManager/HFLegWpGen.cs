@@ -23,10 +23,10 @@ namespace FPManager
         /// <summary>
         /// Returns, in degrees, the angle of the internal tangent between two circles of radius r
         /// whose centres are dist apart. A gap within 10 of 2r is treated as touching circles and
-        /// gives 45. A smaller gap has no internal tangent and throws.
+        /// gives 90. A smaller gap has no internal tangent and throws.
         /// </summary>
         private double TangentLineSlope(double dist, double r) {
-            if (Math.Abs(dist - 2 * r) < 10) return 45.0;
+            if (Math.Abs(dist - 2 * r) < 10) return 90.0;
             if (dist < 2 * r) throw new System.Exception(String.Format("d1 < d2 in leg {0}.", Leg.id));
             var deltaD = dist / 2;
             // The Abs keeps the square root real if deltaD is slightly less than r. The branch
