@@ -14,7 +14,8 @@ namespace FPManager
                 latitude=lwp.Waypoint.latitude.AsDouble() * Math.PI / 180.0,
                 longitude=lwp.Waypoint.longitude.AsDouble() * Math.PI / 180.0,
                 altitude=(float)lwp.Waypoint.altitude.Value,
-                speed=(float)lwp.Waypoint.speed.Value
+                speed=(float)lwp.Waypoint.speed.Value,
+                fly_over=lwp.Waypoint.flyOver
             };
         }
 
