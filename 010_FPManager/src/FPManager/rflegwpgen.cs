@@ -105,7 +105,7 @@ namespace FPManager
         }
 
         /// <summary>Computes the center of a turn of the given radius that joins the origin with the destination.</summary>
-        /// <remarks>Of the two possible centers, the one best aligned with the current course is discarded.</remarks>
+        /// <remarks>Of the two possible centers, the one on the turn side of the current course is kept; otherwise the one best aligned with the course is discarded.</remarks>
         public static void ComputeTurnCenter(FlightData origin, FlightPlan.GPSCoords latdest, FlightPlan.GPSCoords londest, double radius, FlightPlan.Leg.TurnDir direction, out FlightPlan.GPSCoords latcenter, out FlightPlan.GPSCoords loncenter)
         {
             double latitude_orig = origin.WP.latitude.AsDouble();
@@ -134,9 +134,14 @@ namespace FPManager
             double align_c1 = Math.Abs(Math.Cos(rad_c1) * Math.Cos(rad_course) + Math.Sin(rad_c1) * Math.Sin(rad_course));
             double align_c2 = Math.Abs(Math.Cos(rad_c2) * Math.Cos(rad_course) + Math.Sin(rad_c2) * Math.Sin(rad_course));
 
-            // Keeps the centre less aligned with the course, so it lies closer to abeam; the
-            // direction argument is not used here.
-            if (align_c2 < align_c1)
+            // Keeps the centre lying on the turn side of the course; when both or neither do,
+            // keeps the centre less aligned with the course, so it lies closer to abeam.
+            // azi_c1 and azi_c2 are back azimuths (centre to origin): a centre right of the course
+            // gives a negative sine.
+            bool want_right = direction != FlightPlan.Leg.TurnDir.Left;
+            bool c1_side = (Math.Sin(rad_c1 - rad_course) < 0.0) == want_right;
+            bool c2_side = (Math.Sin(rad_c2 - rad_course) < 0.0) == want_right;
+            if (c1_side != c2_side ? c2_side : align_c2 < align_c1)
             {
                 latitude_c1 = latitude_c2;
                 longitude_c1 = longitude_c2;
