@@ -57,7 +57,8 @@ namespace FlightPlanMonitor
                 if (this.leg.destination.latitude.AsDouble().ToString() != this.txtDestLatitude.Text ||
                         this.leg.destination.longitude.AsDouble().ToString() != this.txtDestLongitude.Text ||
                         this.leg.destination.speed.ToString() != this.txtDestSpeed.Text ||
-                        this.leg.destination.altitude.ToString() != this.txtDestAltitude.Text)
+                        this.leg.destination.altitude.ToString() != this.txtDestAltitude.Text ||
+                        this.leg.destination.flyBy == this.rbFlyOver.IsChecked.Value)
                 {
                     try
                     {
@@ -96,7 +97,10 @@ namespace FlightPlanMonitor
                     result = String.Empty;
                 }
             }
-            else if (this.leg.destination.isNamed && this.leg.destination.fix.Id != selectedFix)
+            else if (this.leg.destination.isNamed && (this.leg.destination.fix.Id != selectedFix ||
+                    this.leg.destination.altitude.ToString() != this.txtDestAltitude.Text ||
+                    this.leg.destination.speed.ToString() != this.txtDestSpeed.Text ||
+                    this.leg.destination.flyBy == this.rbFlyOver.IsChecked.Value))
             {
                 try
                 {
