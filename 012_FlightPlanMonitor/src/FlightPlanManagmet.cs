@@ -217,12 +217,12 @@ namespace FlightPlanMonitor {
         private void UpdateStatus(int code) {
             Updater upd;
             if (code%100==0) {
-                // The update is applied to the plan on the calling thread. Only the UI refresh is
+                // The update is applied to the plan and the UI refreshed on the dispatcher thread,
                 // queued with BeginInvoke, which does not wait for it to run.
                 upd=new Updater(area.Up_CurrentUpdate,area.FP_CurrentFlightPlan);
-                upd.Update();
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,new Action(
                     delegate() {
+                        upd.Update();
                         if (area.FP_CurrentLegSelected!=null)
                             Change_ViewLegDescription(area.FP_CurrentLegSelected.id);
                         area.FP_flightPlanLayer.UpdateFlightPlan(area.FP_CurrentFlightPlan);
@@ -235,10 +235,12 @@ namespace FlightPlanMonitor {
         private void ConditionStatus(int code) {
             if (code%100==0) {
                 // The condition result may change which path the plan follows, so the GoTo combo
-                // is rebuilt from the new path after the map redraws.
-                Updater.UpdateCondition(area.UP_CurrentCondition.condId,area.UP_CurrentCondition.condRes,area.FP_CurrentFlightPlan);
+                // is rebuilt from the new path after the map redraws. The condition is applied on the
+                // dispatcher thread, as the updates are; it is read first, as the Update tab clears it.
+                SetCondition cond=area.UP_CurrentCondition;
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,new Action(
                     delegate() {
+                        Updater.UpdateCondition(cond.condId,cond.condRes,area.FP_CurrentFlightPlan);
                         area.FP_flightPlanLayer.UpdateFlightPlan(area.FP_CurrentFlightPlan);
                         List<Leg> path=FlightPlanHelper.GetPath(area.FP_CurrentFlightPlan);
                         cmbGoTo.Items.Clear();
@@ -259,7 +261,7 @@ namespace FlightPlanMonitor {
         private void Load_FlightPlan() {
             Nullable<bool> result;
             // The view is reset before the dialog opens. If the operator cancels, an empty plan
-            // stays in place and the previous XML text in flightPlan is kept.
+            // stays in place and the previous XML text in flightPlan is cleared.
             ResetView();
             result=filedialog.ShowDialog();
             // GetValueOrDefault is false both when the dialog returns null and when it returns
@@ -289,6 +291,7 @@ namespace FlightPlanMonitor {
                         //Create Detail level
                         ExchangeArea.getInstance().FPMoMapScreen.graphFP.PrintGraph(ExchangeArea.getInstance().FP_CurrentFlightPlan);
                 } catch (Exception e) {
+                   flightPlan=null;
                    area.RecivedFPManagerACK(101);
                     MessageBox.Show(e.Message,"Error");
                 }
@@ -363,13 +366,14 @@ namespace FlightPlanMonitor {
         //reset flightplanlayer, flightplan, treeview
         private void ResetView() {
             area.FP_CurrentFlightPlan=new global::FlightPlan.FlightPlan();
+            flightPlan=null;
             if (area.FP_flightPlanLayer!=null) area.FP_flightPlanLayer.UpdateFlightPlan(null);
             tvFpTree.Items.Clear();
             cmbGoTo.Items.Clear();
         }
 
         /// <summary>
-        /// True once any XML text has been read, even if parsing it then failed.
+        /// True while the XML text of a successfully loaded plan is held.
         /// </summary>
         private bool isLoadFlightPlan {
             get {
