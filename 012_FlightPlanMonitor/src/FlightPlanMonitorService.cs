@@ -18,6 +18,7 @@ namespace FlightPlanMonitor
         private System.Windows.Application app;
         private ThreadStart threadStart;
         private bool isFirsVariable = true;
+        private volatile bool ownsApp;
 
         public FlightPlanMonitorService()
         {
@@ -97,6 +98,7 @@ namespace FlightPlanMonitor
             // may exist per AppDomain, and opens the screen on its dispatcher.
             if (System.Windows.Application.Current == null)
             {
+                ownsApp = true;
                 app = new System.Windows.Application();
                 app.Run(area.FPMoMapScreen);
             }
@@ -116,11 +118,27 @@ namespace FlightPlanMonitor
         }
 
         /// <summary>
-        /// Busy-waits until the dispatcher has shut down and only then aborts the UI thread.
+        /// When this service owns the Application, busy-waits until its dispatcher has shut down
+        /// and only then aborts the UI thread; a shared Application only has the screen closed.
         /// </summary>
         public bool Stop(IServiceContainer container){
-            app.Dispatcher.BeginInvokeShutdown(System.Windows.Threading.DispatcherPriority.Normal);
-            do { } while (!app.Dispatcher.HasShutdownFinished); 
+            System.Windows.Application current = app;
+            if (current != null && ownsApp)
+            {
+                current.Dispatcher.BeginInvokeShutdown(System.Windows.Threading.DispatcherPriority.Normal);
+                do { } while (!current.Dispatcher.HasShutdownFinished);
+            }
+            else if (current != null)
+            {
+                current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    new Action(
+                        delegate()
+                        {
+                            if (ExchangeArea.getInstance().FPMoMapScreen != null)
+                                ExchangeArea.getInstance().FPMoMapScreen.Close();
+                        }
+                    ));
+            }
             thread.Abort();
             this.container.UnregisterService(this);
             return true;
