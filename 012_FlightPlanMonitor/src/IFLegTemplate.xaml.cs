@@ -46,12 +46,12 @@ namespace FlightPlanMonitor
 
         /// <summary>
         /// Wraps the destination fragment in a &lt;leg&gt; element targeting this leg id, typed as
-        /// fp:DFLeg. It returns an empty string when the destination has nothing to send, so no
+        /// fp:IFLeg. It returns an empty string when the destination has nothing to send, so no
         /// empty &lt;leg&gt; is produced.
         /// </summary>
         public String GetUpdateString()
         {
-            String result = "<leg targetId=\"" + this.leg.id + "\" xsi:type=\"fp:DFLeg\">\n";
+            String result = "<leg targetId=\"" + this.leg.id + "\" xsi:type=\"fp:IFLeg\">\n";
 
             String destination = this.destination.GetDestinationUpdate();
 
