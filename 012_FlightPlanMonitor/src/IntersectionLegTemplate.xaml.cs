@@ -47,7 +47,8 @@ namespace FlightPlanMonitor{
                 else
                     cmbnextleg.SelectedItem = leg.next.id;
             }catch{
-                cmbnextleg.SelectedItem = leg.next.id;
+                if (leg.next != null)
+                    cmbnextleg.SelectedItem = leg.next.id;
             }
             if (leg.prevList != null)
             {
