@@ -35,7 +35,7 @@ namespace FlightPlanMonitor {
         public string GetUpdateString() {
             // The result is either empty or a complete <leg> element wrapping the destination
             // update, never an opening tag alone.
-            string upd="<leg targetId=\""+leg.id+"\" xsi:type=\"fp:DFLeg\">\n";
+            string upd="<leg targetId=\""+leg.id+"\" xsi:type=\"fp:TFLeg\">\n";
             string temp=destination.GetDestinationUpdate();
             if (temp==string.Empty)
                 return string.Empty;
