@@ -195,6 +195,11 @@ namespace FlightPlanMonitor
             if(code % 100 ==0)
             {
                 this.isFlightPLanSended =true;
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    this.Fpupdate = null;
+                    this.Clear_Updates();
+                }));
 
             }else if(code % 100 ==99)
             {
@@ -298,6 +303,7 @@ namespace FlightPlanMonitor
                     if (Fpupdate == null)
                         Fpupdate = area.FP_CurrentFlightPlan.DeepCopy();
                     Leg leg = Fpupdate.FindLeg(id);
+                    area.Up_CurrentUpdates[id].NewUpdate -= UpdateManagment_NewUpdate;
                     // A leg that was added but never edited has no stage entry, so the indexer
                     // throws; the catch still removes it from the shared map and the list.
                     try 
@@ -321,6 +327,8 @@ namespace FlightPlanMonitor
             // Order does not matter here, but Apply_Update must come last so the preview shows the
             // emptied set.
             CurrentUpdates.Clear();
+            foreach (string k in area.Up_CurrentUpdates.Keys)
+                area.Up_CurrentUpdates[k].NewUpdate -= UpdateManagment_NewUpdate;
             area.Up_CurrentUpdates.Clear();
             lstUpdates.Items.Clear();
             Apply_Update();
@@ -380,8 +388,7 @@ namespace FlightPlanMonitor
         {
             try
             {
-                if (Fpupdate == null)
-                    Fpupdate = area.FP_CurrentFlightPlan.DeepCopy();
+                Fpupdate = area.FP_CurrentFlightPlan.DeepCopy();
 
                 // The condition is applied to the copy before the leg updates so both show in the
                 // preview.
