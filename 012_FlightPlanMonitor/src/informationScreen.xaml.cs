@@ -104,11 +104,12 @@ namespace FlightPlanMonitor
         }
 
         /// <summary>
-        /// SelectedItem may be null when the selection is cleared, and ToString would then throw.
+        /// SelectedItem may be null when the selection is cleared, and nothing is then shown.
         /// </summary>
         private void lstphotos_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            this.SelectNewItem(this.lstphotos.SelectedItem.ToString());
+            if (this.lstphotos.SelectedItem != null)
+                this.SelectNewItem(this.lstphotos.SelectedItem.ToString());
         }
            
         private void SelectNewItem(string id){
@@ -121,10 +122,13 @@ namespace FlightPlanMonitor
                 txtphlongitude.Text = photo.AlarmInfo.CenterLongitude.ToString();
                 txtphlatitude.Text = photo.AlarmInfo.CenterLatitude.ToString();
                 
-                // Alarms whose fusion image has not arrived show an empty image, and the
-                // temperature field keeps the previous value.
+                // Alarms whose fusion image has not arrived show an empty image and an
+                // empty temperature field.
                 if (!photo.Imageisloaded)
+                {
                     imgimagefussion.Source = null;
+                    txtphtemperature.Text = string.Empty;
+                }
                 else
                 {
                     txtphtemperature.Text = photo.AlarmInfo.MaxTemperature.ToString();
