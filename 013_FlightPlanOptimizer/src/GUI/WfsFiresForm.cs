@@ -638,14 +638,25 @@ namespace FlightPlan.Optimizer.GUI
                 _algorithm.LastResult[i].Nextid = _algorithm.LastResult[i + 1].ID;
             }
 
-            FlightPlan fp = FPGenerator.GetDefaultFlightPlan(new Fix[]{}, _algorithm.LastResult);
-            XMLFPWriter.Save(fp, this.PathToOutputFlightPlan);
-            this.Status = "Done! Fligh Plan saved at " + this.PathToOutputFlightPlan;
-            EnableControlsAfterRun();
-            // Run subscribes again on every click, so the handlers are removed here. Otherwise the
-            // next run would fire WhenEnds once for each earlier run.
-            _algorithm.Ends -= _algorithm_Ends;
-            _algorithm.NotSolutionFound -= _algorithm_NotSolutionFound;
+            try
+            {
+                FlightPlan fp = FPGenerator.GetDefaultFlightPlan(new Fix[]{}, _algorithm.LastResult);
+                XMLFPWriter.Save(fp, this.PathToOutputFlightPlan);
+                this.Status = "Done! Fligh Plan saved at " + this.PathToOutputFlightPlan;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                this.Status = "Error saving flight plan: " + ex.Message;
+            }
+            finally
+            {
+                EnableControlsAfterRun();
+                // Run subscribes again on every click, so the handlers are removed here. Otherwise the
+                // next run would fire WhenEnds once for each earlier run.
+                _algorithm.Ends -= _algorithm_Ends;
+                _algorithm.NotSolutionFound -= _algorithm_NotSolutionFound;
+            }
         }
 
         private void WhenNotSolutionFound()
