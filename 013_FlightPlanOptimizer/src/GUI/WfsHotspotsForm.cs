@@ -838,17 +838,28 @@ namespace FlightPlan.Optimizer.GUI
             }
 
             // save fligh plan
-            FlightPlan plan = FPGenerator.GetDefaultFlightPlan(new Fix[] { }, _algorithm.LastResult);
-            XMLFPWriter.Save(plan, PathToOutputFlightPlan);
+            try
+            {
+                FlightPlan plan = FPGenerator.GetDefaultFlightPlan(new Fix[] { }, _algorithm.LastResult);
+                XMLFPWriter.Save(plan, PathToOutputFlightPlan);
 
-            Status = "Done! Fligh Plan saved at " + PathToOutputFlightPlan;
+                Status = "Done! Fligh Plan saved at " + PathToOutputFlightPlan;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-            EnableControlsAfterRun();
+                Status = "Error saving flight plan: " + ex.Message;
+            }
+            finally
+            {
+                EnableControlsAfterRun();
 
-            // Run subscribes these handlers again on every run. Removing them here keeps them from
-            // piling up and firing several times on the next run.
-            _algorithm.Ends -= _algorithm_Ends;
-            _algorithm.NotSolutionFound -= _algorithm_NotSolutionFound;
+                // Run subscribes these handlers again on every run. Removing them here keeps them from
+                // piling up and firing several times on the next run.
+                _algorithm.Ends -= _algorithm_Ends;
+                _algorithm.NotSolutionFound -= _algorithm_NotSolutionFound;
+            }
 
         }
 
