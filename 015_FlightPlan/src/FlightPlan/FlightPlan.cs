@@ -134,6 +134,7 @@ namespace FlightPlan
 			}
 			if (!found) throw new Exception("Stage not found.");
 			
+			int cs = fs;
 			// Inspect the following stages for availability
 			if (fs < stages.Count-1) 
 			{
@@ -141,7 +142,7 @@ namespace FlightPlan
 			}
 			
 			if (fs < stages.Count-1) 
-				return stages[fs+1].GetInitialLeg(stages[fs].GetIndexOfFinal(l));
+				return stages[fs+1].GetInitialLeg(stages[cs].GetIndexOfFinal(l));
 			else
 				return null;									
 		}
@@ -162,6 +163,7 @@ namespace FlightPlan
 			}
 			if (!found) throw new Exception("Stage not found.");
 			
+			int cs = fs;
 			// Inspect the previous stages for availability
 			if (fs > 0) 
 			{
@@ -170,7 +172,7 @@ namespace FlightPlan
 			
 			if (fs > 0) 
 			{
-				return stages[fs-1].GetFinalLeg(stages[fs].GetIndexOfInitial(l));
+				return stages[fs-1].GetFinalLeg(stages[cs].GetIndexOfInitial(l));
 			} else
 				return null;						
 		}
@@ -210,7 +212,7 @@ namespace FlightPlan
 			FlightPlan fp = this.MemberwiseClone() as FlightPlan;
 									
 			// description
-			fp.description = String.Copy(this.description);
+			fp.description = this.description == null ? null : String.Copy(this.description);
 						
 			// fixes
 			fp.fixes = this.fixes.DeepCopy();  
@@ -218,8 +220,8 @@ namespace FlightPlan
 			// emergencies
 			fp.emergencies = null; 
 						
-			fp.id = String.Copy(this.id);
-			fp.name = String.Copy(this.name);						
+			fp.id = this.id == null ? null : String.Copy(this.id);
+			fp.name = this.name == null ? null : String.Copy(this.name);						
 			
 			// stages
 			// ---------------------------------------------------------------------
