@@ -77,6 +77,7 @@ namespace FlightPlan
             XmlElement lgElement = base.AppendXml (legsElement);
 
             // Here add the IRF specific childs
+            XmlHelper.AddElement (lgElement, "course", this.Course.ToString());
             XmlHelper.AddElement (lgElement, "dimN", this.DimN.ToString());
             XmlHelper.AddElement (lgElement, "dimS", this.DimS.ToString());
             XmlHelper.AddElement (lgElement, "dimE", this.DimE.ToString());
