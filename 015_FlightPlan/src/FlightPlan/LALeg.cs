@@ -261,10 +261,10 @@ namespace FlightPlan
             else if (this.dvrtFrust.GetResult() == 1) dvrFrust = "TRUE";
             else throw new Exception("Internal error on the dvrtFrust condition.");
             
-            // The base copy's destination and nextid are passed in, but the dvrFrust string makes
+            // The base copy's destination and the original next leg are passed in, but the dvrFrust string makes
             // the constructor override them again. The waypoints are shared with the source, not
             // copied.
-            LALeg lg = new LALeg(leg.stage, leg.id, leg.destination, leg.nextid, leg.previd, leg.emergency, 
+            LALeg lg = new LALeg(leg.stage, leg.id, leg.destination, this.nextNonAbortId, leg.previd, leg.emergency, 
                 this.rwyhead, this.course, this.length,
                 this.hwp1, this.hwp2, this.hwp3, this.hwp4, 
                 this.iwp,  this.idwp, this.ibwp, this.ifwp, this.tdwp,
