@@ -287,7 +287,7 @@ namespace FlightPlan
     }
 
     /// <summary>
-    /// Every public field holding a value needs a row for this leg's runtime class, or the update
+    /// Every public field other than id holding a value needs a row for this leg's runtime class, or the update
     /// stops with an exception. Fields copied before that point stay copied on the leg.
     /// </summary>
     public void UpdateLeg(Leg l)
@@ -299,7 +299,7 @@ namespace FlightPlan
       {
         // A null field or an empty nullable means "not given" and is skipped, so UpdateLeg cannot
         // clear a value on the leg.
-        if (helperFields[i].GetValue(this) != null)
+        if (helperFields[i].Name != "id" && helperFields[i].GetValue(this) != null)
         {
           String label = FindLegField(helperFields[i].Name, legtype);
           if (label == null)
