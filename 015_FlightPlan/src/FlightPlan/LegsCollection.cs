@@ -24,10 +24,9 @@ namespace FlightPlan
             XmlElement ele = parent.OwnerDocument.CreateElement(tagName);
             if (textContent != null)
             {
-                // The text is assigned as markup, not plain text, so it must be well-formed XML
-                // fragment content and characters such as '<' or '&' are parsed rather than
-                // escaped.
-                ele.InnerXml = textContent;
+                // The text is assigned as plain text, not markup, so characters such as '<' or
+                // '&' are escaped rather than parsed.
+                ele.InnerText = textContent;
             }
             parent.AppendChild(ele);
             return ele;
