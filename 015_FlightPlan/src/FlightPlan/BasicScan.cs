@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 using Utils;
@@ -80,14 +81,14 @@ namespace FlightPlan
 			XmlElement element = base.AppendXml(legsElement);
 			
 			// dim1 and dim2				
-			XmlHelper.AddElement(element, "dim1", dim1.ToString());
-			XmlHelper.AddElement(element, "dim2", dim2.ToString());
+			XmlHelper.AddElement(element, "dim1", dim1.ToString(CultureInfo.InvariantCulture));
+			XmlHelper.AddElement(element, "dim2", dim2.ToString(CultureInfo.InvariantCulture));
 			
 			// angle
-			XmlHelper.AddElement(element, "angle", this.angle.ToString());
+			XmlHelper.AddElement(element, "angle", this.angle.ToString(CultureInfo.InvariantCulture));
 							
 			// separation
-			XmlHelper.AddElement(element, "separation", this.separation.ToString());
+			XmlHelper.AddElement(element, "separation", this.separation.ToString(CultureInfo.InvariantCulture));
 
 			// startAt
 			if (StartAt != null && StartAt[0] != null && StartAt[1] != null) 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 /// \file Fix.cs
@@ -72,7 +73,7 @@ namespace FlightPlan {
             if ( this._lat == null ) throw new Exception ("The latitude can't be null");
             if ( this._lon == null ) throw new Exception ("The longitude can't be null");
             // Output is "lat lon" in decimal degrees, separated by one space, e.g. "40.5 -3.6".
-            return string.Format ("{0} {1}", this._lat.AsDouble(), this._lon.AsDouble());
+            return string.Format (CultureInfo.InvariantCulture, "{0} {1}", this._lat.AsDouble(), this._lon.AsDouble());
         }
 
         //Appends <fix> XML Element to a given fixesElement.
@@ -154,9 +155,9 @@ namespace FlightPlan {
 			XmlHelper.AddElement (fxElement, "coordinates", this.CoordinatesToStr());
 
             // Here add the RwyFixType Specific childs
-            XmlHelper.AddElement (fxElement, "altitude", this.Altitude.ToString());
-            XmlHelper.AddElement (fxElement, "heading", this.Heading.ToString());
-            XmlHelper.AddElement (fxElement, "length", this.Length.ToString());
+            XmlHelper.AddElement (fxElement, "altitude", this.Altitude.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement (fxElement, "heading", this.Heading.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement (fxElement, "length", this.Length.ToString(CultureInfo.InvariantCulture));
 
 			fixesElement.AppendChild (fxElement);
 		}

@@ -1,6 +1,7 @@
 /// \file IRFLeg.cs
 /// \class IRFLeg
 /// \brief Leg intended for Initial CDA legs of arrivals
+using System.Globalization;
 using System.Xml;
 
 namespace FlightPlan
@@ -77,11 +78,11 @@ namespace FlightPlan
             XmlElement lgElement = base.AppendXml (legsElement);
 
             // Here add the IRF specific childs
-            XmlHelper.AddElement (lgElement, "course", this.Course.ToString());
-            XmlHelper.AddElement (lgElement, "dimN", this.DimN.ToString());
-            XmlHelper.AddElement (lgElement, "dimS", this.DimS.ToString());
-            XmlHelper.AddElement (lgElement, "dimE", this.DimE.ToString());
-            XmlHelper.AddElement (lgElement, "dimW", this.DimW.ToString());
+            XmlHelper.AddElement (lgElement, "course", this.Course.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement (lgElement, "dimN", this.DimN.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement (lgElement, "dimS", this.DimS.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement (lgElement, "dimE", this.DimE.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement (lgElement, "dimW", this.DimW.ToString(CultureInfo.InvariantCulture));
             return lgElement;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 using Utils;
@@ -283,8 +284,8 @@ namespace FlightPlan
             XmlElement lgElement = base.AppendXml (legsElement);
 
             // Here add the landing approach specific childs
-            XmlHelper.AddElement (lgElement, "length", this.Length.ToString());
-            XmlHelper.AddElement (lgElement, "course", this.Course.ToString());
+            XmlHelper.AddElement (lgElement, "length", this.Length.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement (lgElement, "course", this.Course.ToString(CultureInfo.InvariantCulture));
 
             XmlElement wpElement;
 

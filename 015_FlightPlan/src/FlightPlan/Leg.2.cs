@@ -4,6 +4,7 @@ using System;
 #pragma warning disable 169, 649
 
 namespace FlightPlan {
+	using System.Globalization;
 	using System.Xml;
 	using log4net;
 
@@ -123,7 +124,7 @@ namespace FlightPlan {
 				throw new Exception("The latitude can't be null");
 			if (clongitude == null)
 				throw new Exception("The longitude can't be null");
-			return string.Format("{0} {1}", clatitude.AsDouble(), clongitude.AsDouble());
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1}", clatitude.AsDouble(), clongitude.AsDouble());
 		}
 
 		public override XmlElement AppendXml(XmlElement legsElement) {
@@ -221,9 +222,9 @@ namespace FlightPlan {
 		public override XmlElement AppendXml(XmlElement legsElement) {
 			XmlElement legElement = base.AppendXml(legsElement);
 			XmlHelper.AddElement(legElement, "direction", Direction.ToString());
-			XmlHelper.AddElement(legElement, "course", course.ToString());
-			XmlHelper.AddElement(legElement, "d1", d1.ToString());
-			XmlHelper.AddElement(legElement, "d2", d2.ToString());
+			XmlHelper.AddElement(legElement, "course", course.ToString(CultureInfo.InvariantCulture));
+			XmlHelper.AddElement(legElement, "d1", d1.ToString(CultureInfo.InvariantCulture));
+			XmlHelper.AddElement(legElement, "d2", d2.ToString(CultureInfo.InvariantCulture));
 			if (Cond != null)
 				XmlHelper.AddElement(legElement, "cond", Cond.CondId);
 			XmlHelper.AddElement(legElement, "upperBound", UpperBound.ToString());

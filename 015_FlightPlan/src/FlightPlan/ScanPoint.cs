@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 namespace FlightPlan
@@ -64,11 +65,11 @@ namespace FlightPlan
         {
             XmlElement leg = base.AppendXml(legsElement);
 
-            // The numbers are written with the current culture's format, not the flight plan's
-            // locale used when reading.
-            XmlHelper.AddElement(leg, "course", course.ToString());
-            XmlHelper.AddElement(leg, "d1", d1.ToString());
-            XmlHelper.AddElement(leg, "d2", d2.ToString());
+            // The numbers are written with the invariant culture's format, which uses a period
+            // as the decimal separator like the locale used when reading.
+            XmlHelper.AddElement(leg, "course", course.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement(leg, "d1", d1.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement(leg, "d2", d2.ToString(CultureInfo.InvariantCulture));
 
             return leg;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Collections;
 
@@ -271,8 +272,8 @@ namespace FlightPlan
             XmlElement lgElement = base.AppendXml (legsElement);
 
             // Here add the take-off specific childs
-            XmlHelper.AddElement (lgElement, "length", this.Length.ToString());
-            XmlHelper.AddElement (lgElement, "course", this.Course.ToString());
+            XmlHelper.AddElement (lgElement, "length", this.Length.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement (lgElement, "course", this.Course.ToString(CultureInfo.InvariantCulture));
 
             XmlElement wpElement;
 
@@ -326,8 +327,8 @@ namespace FlightPlan
                 wpElement = XmlHelper.AddElement(lgElement, "edwp-cr", null);
                 Edwp_cr.AppendXml(wpElement);
             }
-            XmlHelper.AddElement(lgElement, "rda-w", this.Rda_w.ToString());
-            XmlHelper.AddElement(lgElement, "rda-l", this.Rda_l.ToString());
+            XmlHelper.AddElement(lgElement, "rda-w", this.Rda_w.ToString(CultureInfo.InvariantCulture));
+            XmlHelper.AddElement(lgElement, "rda-l", this.Rda_l.ToString(CultureInfo.InvariantCulture));
 
             // The condition id is written, not its result, so the chosen end code is not in the
             // XML.

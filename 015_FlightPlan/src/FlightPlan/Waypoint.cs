@@ -1,5 +1,6 @@
 namespace FlightPlan {
 	using System;
+	using System.Globalization;
 	using System.Xml;
 	using Utils;
 
@@ -166,7 +167,7 @@ namespace FlightPlan {
 				throw new Exception("The latitude can't be null");
 			if (longitude == null)
 				throw new Exception("The longitude can't be null");
-			return String.Format("{0} {1}", latitude.AsDouble(), longitude.AsDouble());
+			return String.Format(CultureInfo.InvariantCulture, "{0} {1}", latitude.AsDouble(), longitude.AsDouble());
 		}
 
 		public void AppendXml(XmlElement parentElement) {
@@ -180,9 +181,9 @@ namespace FlightPlan {
 				XmlHelper.AddElement(parentElement, "coordinates", CoordinatesToStr());
 
 			if (altitude.HasValue && altitude.HasValue)
-				XmlHelper.AddElement(parentElement, "altitude", altitude.ToString());
+				XmlHelper.AddElement(parentElement, "altitude", altitude.Value.ToString(CultureInfo.InvariantCulture));
 			if (speed.HasValue && speed.HasValue)
-				XmlHelper.AddElement(parentElement, "speed", speed.ToString());
+				XmlHelper.AddElement(parentElement, "speed", speed.Value.ToString(CultureInfo.InvariantCulture));
 			if (flyOver)
 				XmlHelper.AddElement(parentElement, "fly-over", "true");
 		}
