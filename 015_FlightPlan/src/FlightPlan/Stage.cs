@@ -439,6 +439,9 @@ namespace FlightPlan
 						// default
 						if (icl.NextList.Count == 1)
 							currentLeg.next = icl.NextList[0];
+						
+						foreach (Leg l in icl.NextList)
+							UpdatePrevReference(currentLeg,l);
 					} else
 					{
 						// Not a final leg then, we are done trying to establish in which way 
@@ -598,10 +601,10 @@ namespace FlightPlan
 			Stage stg = new Stage(fp);
 
 			// Simple data types first
-			stg.description = String.Copy(description);
+			stg.description = description == null ? null : String.Copy(description);
 			stg.id = String.Copy(id);			
 			stg.manualOnly = manualOnly;
-			stg.name = String.Copy(name);
+			stg.name = name == null ? null : String.Copy(name);
 			stg.type = type;
 			
 			// Legs and references. We must echo the structure of stage legs
