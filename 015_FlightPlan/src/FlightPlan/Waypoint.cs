@@ -139,8 +139,9 @@ namespace FlightPlan {
 			// turns the point about the center at the same range.
 			center.Distance(this, out course, out dist);
 			course += angle;		// be aware of elements en different quadrants
-			// Coordinates are reset to the center before moving; on a named point Move then swaps
-			// them back for the fix position, so the result is taken from the fix, not the center.
+			// Coordinates are reset to the center before moving; a named point drops its fix first,
+			// as Move would, so the move starts from the center.
+			fix = null;
 			_latitude = center.latitude; _longitude = center.longitude;		// update center
 			Move(course, dist);		//move from center, dist and angle
 		}
