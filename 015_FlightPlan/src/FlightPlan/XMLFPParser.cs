@@ -211,7 +211,7 @@ namespace FlightPlan
             else if (legnav.Name == "body")
                 lh.body = ReadLegRefSequence(legnav.Clone(), "body");
             else if (legnav.Name == "upperBound")
-                lh.upperBound = Convert.ToInt32(legnav.ToString(), fp.LocaleInfo.fprovider);
+                lh.upperBound = Convert.ToInt32(legnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
             else if (legnav.Name == "first")
                 lh.first = legnav.ToString();
             else if (legnav.Name == "last")
@@ -228,23 +228,23 @@ namespace FlightPlan
                 lh.prevList = ReadLegRefSequence(legnav.Clone(), "prevList");
             else if (legnav.Name == "dim1")
             {
-                double d = Convert.ToDouble(legnav.ToString(), fp.LocaleInfo.fprovider);
-                lh.dim1 = Utils.Units.LengthConvert(d, fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
+                double d = Convert.ToDouble(legnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
+                lh.dim1 = Utils.Units.LengthConvert(d, common_parser.fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
             }
             else if (legnav.Name == "dim2")
             {
-                double d = Convert.ToDouble(legnav.ToString(), fp.LocaleInfo.fprovider);
-                lh.dim2 = Utils.Units.LengthConvert(d, fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
+                double d = Convert.ToDouble(legnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
+                lh.dim2 = Utils.Units.LengthConvert(d, common_parser.fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
             }
             else if (legnav.Name == "angle")
             {
-                double d = Convert.ToDouble(legnav.ToString(), fp.LocaleInfo.fprovider);
+                double d = Convert.ToDouble(legnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
                 lh.angle = d;
             }
             else if (legnav.Name == "separation")
             {
-                double d = Convert.ToDouble(legnav.ToString(), fp.LocaleInfo.fprovider);
-                lh.separation = Utils.Units.LengthConvert(d, fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
+                double d = Convert.ToDouble(legnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
+                lh.separation = Utils.Units.LengthConvert(d, common_parser.fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
             }
             else if (legnav.Name == "turndirection")
             {
@@ -252,13 +252,13 @@ namespace FlightPlan
             }
             else if (legnav.Name == "d1")
             {
-                double d = Convert.ToDouble(legnav.ToString(), fp.LocaleInfo.fprovider);
-                lh.d1 = Utils.Units.LengthConvert(d, fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
+                double d = Convert.ToDouble(legnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
+                lh.d1 = Utils.Units.LengthConvert(d, common_parser.fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
             }
             else if (legnav.Name == "d2")
             {
-                double d = Convert.ToDouble(legnav.ToString(), fp.LocaleInfo.fprovider);
-                lh.d2 = Utils.Units.LengthConvert(d, fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
+                double d = Convert.ToDouble(legnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
+                lh.d2 = Utils.Units.LengthConvert(d, common_parser.fp.LocaleInfo.distanceUnits, Utils.Units.Length.m);
             }
             else if (legnav.Name == "startAt")
             {
@@ -475,16 +475,16 @@ namespace FlightPlan
                     else if (wpnav.Name == "altitude")
                     {
                         double altaux;
-                        altaux = Convert.ToDouble(wpnav.ToString(), fp.LocaleInfo.fprovider);
+                        altaux = Convert.ToDouble(wpnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
                         alt = Utils.Units.LengthConvert(altaux,
-                          fp.LocaleInfo.altitudeUnits, Utils.Units.Length.m);
+                          common_parser.fp.LocaleInfo.altitudeUnits, Utils.Units.Length.m);
                     }
                     else if (wpnav.Name == "speed")
                     {
                         double spdaux;
-                        spdaux = Convert.ToDouble(wpnav.ToString(), fp.LocaleInfo.fprovider);
+                        spdaux = Convert.ToDouble(wpnav.ToString(), common_parser.fp.LocaleInfo.fprovider);
                         spd = Utils.Units.SpeedConvert(spdaux,
-                          fp.LocaleInfo.speedUnits, Utils.Units.Speed.ms);
+                          common_parser.fp.LocaleInfo.speedUnits, Utils.Units.Speed.ms);
                     }
                     else
                     {
