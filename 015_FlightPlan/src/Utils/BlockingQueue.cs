@@ -7,7 +7,7 @@ using System.Collections;
 namespace Utils
 {
   /// <summary>
-  /// The semaphore count equals the number of items added, so Dequeue blocks until an item exists.
+  /// The semaphore count tracks the items in the queue (Clear drains it), so Dequeue blocks until an item exists.
   /// Peek and Get never wait.
   /// </summary>
   public class BlockingQueue<T> : IEnumerable<T>, IDisposable
@@ -70,7 +70,8 @@ namespace Utils
           {
               _queue.Add(data);
           }
-          // Release comes after the item is in the list, so a woken consumer always finds one.
+          // Release comes after the item is in the list, so a woken consumer finds one unless a
+          // Clear removed it first; that consumer then waits again.
           _semaphore.Release();
       }
 
@@ -78,13 +79,18 @@ namespace Utils
       {
           // The wait happens outside the lock. A blocked consumer must not hold the monitor that
           // Enqueue needs to add the item.
-          _semaphore.WaitOne();
-
-          lock (_queue)
+          while (true)
           {
-              T elem = _queue[0];
-              _queue.RemoveAt(0);
-              return elem;
+              _semaphore.WaitOne();
+
+              lock (_queue)
+              {
+                  if (_queue.Count == 0)
+                      continue;
+                  T elem = _queue[0];
+                  _queue.RemoveAt(0);
+                  return elem;
+              }
           }
       }
 
@@ -100,7 +106,9 @@ namespace Utils
       {
           lock (_queue)
           {
+            int removed = _queue.Count;
             _queue.Clear();
+            for (int i = 0; i < removed && _semaphore.WaitOne(0); i++) { }
           }
       }
 
