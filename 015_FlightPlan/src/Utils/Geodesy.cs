@@ -200,8 +200,8 @@ namespace Utils
             // alt is unused here as well.
             double a = EQURAD;
             double f = iFLATTENING;
-            // Counts iterations that left lambda outside [-pi, pi]; it becomes the return value
-            // when convergence fails.
+            // Counts iterations of the lambda loop; it becomes the return value when convergence
+            // fails.
             int int_result = 0;
 
             //NSWC TR 82-314
@@ -228,7 +228,7 @@ namespace Utils
             // check for some special cases which can be handled much easier
             if ((Math.Abs(lat1 - lat2) < tolerance
                 &&  Math.Abs(lon1 - lon2) < tolerance)
-                || Math.Abs(lat1 - 90.0) < tolerance)
+                || (Math.Abs(Math.Abs(lat1) - 90.0) < tolerance && Math.Abs(lat1 - lat2) < tolerance))
             {
                 az1 = 0.0;
                 az2 = 0.0;
@@ -238,6 +238,14 @@ namespace Utils
             else if ( Math.Abs(cosLat1) < tolerance )
             {
                 // starting at a pole: solve the reverse problem
+                if ( Math.Abs(lat1 + lat2) < tolerance )
+                {
+                    // pole to pole: along any meridian
+                    s = 2.0 * a * M0(inv_f * (2.0 - inv_f));
+                    az1 = lat1 > 0.0 ? 180.0 : 0.0;
+                    az2 = lat1 > 0.0 ? 0.0 : 180.0;
+                    return 0;
+                }
                 geo_inverse_wgs_84 (alt, lat2, lon2, lat1, lon1, out az1, out az2, out s);
                 double temp = az1;
                 az1 = az2;
@@ -262,6 +270,14 @@ namespace Utils
                 (Math.Abs(lat1 + lat2) < tolerance) )
             {
                 // antipodal points
+                if ( Math.Abs(lat1) < tolerance )
+                {
+                    // both points on the equator: the shortest route runs over a pole
+                    s = 2.0 * a * M0(inv_f * (2.0 - inv_f));
+                    az1 = 0.0;
+                    az2 = 0.0;
+                    return 0;
+                }
                 double p1, p2;
                 geo_inverse_wgs_84(alt, lat1, lon1, lat1, lon2, out az1, out az2, out p1);
                 geo_inverse_wgs_84(alt, lat2, lon2, lat1, lon2, out az1, out az2, out p2);
@@ -320,9 +336,8 @@ namespace Utils
                         inv_f*sinAlpha*
                         (sigma+C*sinSigma*(cos2SigmaM+C*cosSigma*(-1.0 + 2.0*cos2SigmaM*cos2SigmaM)));
 
-                    // The counter rises only on passes where |lambda| > pi; the early exit happens
-                    // after more than 51 such passes.
-                    if ( Math.Abs(lambda) > SGD_PI && int_result++ > 50 )
+                    // Gives up once more than 50 passes have run.
+                    if ( int_result++ > 50 )
                     {
                         // no convergence
                         return int_result;
