@@ -28,12 +28,12 @@ namespace Marea
         }
 
         /// <summary>
-        /// Locks on the list, while Add and Remove lock on this object, so the two do not exclude
+        /// Locks on this object, as Add and Remove do, so the two exclude
         /// each other.
         /// </summary>
         public void Close()
         {
-            lock (connections)
+            lock (this)
             {
                 foreach (Connection connection in connections)
                 {
