@@ -245,12 +245,12 @@ namespace Marea
 
         internal void StopDiscovering()
         {
-            if (discoverTimer != null)
+            Timer t = Interlocked.Exchange(ref discoverTimer, null);
+            if (t != null)
             {
                 // An infinite due time and period stop further callbacks; a callback already
                 // running can still finish.
-                discoverTimer.Change(-1, -1);
-                discoverTimer = null;
+                t.Change(-1, -1);
             }
         }
 
@@ -286,7 +286,7 @@ namespace Marea
             {
                 lock (monitorPublishers)
                 {
-                    if (publishers[0] is RemotePublisher)
+                    if (publishers.Count > 0 && publishers[0] is RemotePublisher)
                     {
                         i = (RemotePublisher)publishers[0];
                         i.data = data;

@@ -582,12 +582,12 @@ namespace Marea
 
         internal void StopDiscovering()
         {
-            if (discoverTimer != null)
+            Timer t = Interlocked.Exchange(ref discoverTimer, null);
+            if (t != null)
             {
-                // Setting both times to Infinite stops further callbacks. The timer is then
-                // released by nulling the field, so StartDiscovering can create a new one.
-                discoverTimer.Change(Timeout.Infinite, Timeout.Infinite);
-                discoverTimer = null;
+                // Setting both times to Infinite stops further callbacks. The field is swapped to
+                // null first, so StartDiscovering can create a new one.
+                t.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
 
