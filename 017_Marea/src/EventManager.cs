@@ -68,15 +68,15 @@ namespace Marea
         public void RemovePublisherForEvent(string name, IService s)
         {
             Event evt;
-            if (!names.TryGetValue(name, out evt))
-            {
-                throw new ArgumentException("Event '" + name + "' unknown");
-            }
-
-            evt.RemovePublisher(s);
-
             lock (this)
             {
+                if (!names.TryGetValue(name, out evt))
+                {
+                    throw new ArgumentException("Event '" + name + "' unknown");
+                }
+
+                evt.RemovePublisher(s);
+
                 if (evt.IsEmpty())
                 {
                     ids.Remove(evt.id);
@@ -111,15 +111,15 @@ namespace Marea
         public void RemoveConsumerForEvent(string name, IService s)
         {
             Event evt;
-            if (!names.TryGetValue(name, out evt))
-            {
-                throw new ArgumentException("Event '" + name + "' unknown");
-            }
-
-            evt.RemoveConsumer(s);
-
             lock (this)
             {
+                if (!names.TryGetValue(name, out evt))
+                {
+                    throw new ArgumentException("Event '" + name + "' unknown");
+                }
+
+                evt.RemoveConsumer(s);
+
                 if (evt.IsEmpty())
                 {
                     ids.Remove(evt.id);
@@ -167,7 +167,12 @@ namespace Marea
         {
             if (name == "*")
             {
-                foreach (var evt in names.Values)
+                List<Event> values;
+                lock (this)
+                {
+                    values = new List<Event>(names.Values);
+                }
+                foreach (var evt in values)
                 {
                     evt.DiscoverPublisher();
                 }

@@ -67,20 +67,20 @@ namespace Marea
         }
 
         /// <summary>
-        /// The name lookup runs outside the lock, and an unknown name throws ArgumentException.
+        /// An unknown name throws ArgumentException.
         /// </summary>
         public void RemovePublisherForVariable(string name, IService s)
         {
             Variable var;
-            if (!names.TryGetValue(name, out var))
-            {
-                throw new ArgumentException("Variable '" + name + "' unknown");
-            }
-
-            var.RemovePublisher(s);
-
             lock (this)
             {
+                if (!names.TryGetValue(name, out var))
+                {
+                    throw new ArgumentException("Variable '" + name + "' unknown");
+                }
+
+                var.RemovePublisher(s);
+
                 // The entry is dropped only when both publishers and consumers are empty, so a
                 // consumer still waiting for a publisher keeps the variable alive.
                 if (var.IsEmpty())
@@ -117,15 +117,15 @@ namespace Marea
         public void RemoveConsumerForVariable(string name, IService s)
         {
             Variable var;
-            if (!names.TryGetValue(name, out var))
-            {
-                throw new ArgumentException("Variable '" + name + "' unknown");
-            }
-
-            var.RemoveConsumer(s);
-
             lock (this)
             {
+                if (!names.TryGetValue(name, out var))
+                {
+                    throw new ArgumentException("Variable '" + name + "' unknown");
+                }
+
+                var.RemoveConsumer(s);
+
                 if (var.IsEmpty())
                 {
                     ids.Remove(var.id);
