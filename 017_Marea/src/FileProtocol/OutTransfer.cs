@@ -179,7 +179,7 @@ namespace Marea.FileProtocol
             run.Start();
 
             // send configuration to all subscribers stalled by now
-            lock (stalledConsumers)
+            lock (subscribersMonitor)
             {
                 foreach (RemoteFileConsumer rfc in stalledConsumers)
                 {
@@ -206,8 +206,11 @@ namespace Marea.FileProtocol
                 if (subscribers.Count == 1 && end)
                 {
                     end = false;
-                    run = new Thread(new ThreadStart(Run));
-                    run.Start();
+                    if (run != null)
+                    {
+                        run = new Thread(new ThreadStart(Run));
+                        run.Start();
+                    }
                 }
 
                 // Statistics in fi are updated only while fi tracks this transmission ID.
@@ -216,13 +219,16 @@ namespace Marea.FileProtocol
             }
 
             // send configuration
-            if (Blocks == null)
+            lock (subscribersMonitor)
             {
-                stalledConsumers.Add(rfc);
-            }
-            else
-            {
-                rfc.SendTransferDescription(GetTransferDescription(false));
+                if (stalledConsumers != null)
+                {
+                    stalledConsumers.Add(rfc);
+                }
+                else
+                {
+                    rfc.SendTransferDescription(GetTransferDescription(false));
+                }
             }
         }
 
@@ -263,7 +269,8 @@ namespace Marea.FileProtocol
                     }
                     else
                     {
-                        run.Abort();
+                        if (run != null)
+                            run.Abort();
                     }
                 }
 
