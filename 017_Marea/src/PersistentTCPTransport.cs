@@ -245,7 +245,7 @@ namespace Marea
                     end = true;
 
                     log.Error(e.ToString());
-                    throw new TransportException("Error in PersistentTcpTransport while receiving", e);
+                    break;
                 }
 
                 try

@@ -132,11 +132,14 @@ namespace Marea
 						else
 						{
 							log.Error("TcpTransport socket error while receiving", e);
-							throw new TransportException("TcpTransport socket error while receiving", e);
+							mem = null;
+							received = 0;
 						}
 					}				
 				} while (received != 0);
 				asocket.Close();
+				if (mem == null)
+					continue;
 				if (log.IsDebugEnabled)
 				{
 					log.Debug("TCP Packet received from " + remoteIP.Address);
@@ -152,7 +155,6 @@ namespace Marea
 				{
 					end = true;
 					log.Error(e.ToString());
-					throw new TransportException("TcpTransport error while receiving", e);
 				}
 			}
             }
