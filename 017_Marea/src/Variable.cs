@@ -215,10 +215,10 @@ namespace Marea
 
         internal void StopDiscovering()
         {
-            if (discoverTimer != null)
+            Timer t = Interlocked.Exchange(ref discoverTimer, null);
+            if (t != null)
             {
-                discoverTimer.Change(Timeout.Infinite, Timeout.Infinite);
-                discoverTimer = null;
+                t.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
 
@@ -252,7 +252,7 @@ namespace Marea
         {
             if(consumers.Count>0){
                 lock(monitorPublishers){
-                    if (publishers[0] is RemotePublisher)
+                    if (publishers.Count > 0 && publishers[0] is RemotePublisher)
                     {
                         RemotePublisher rp = (RemotePublisher)publishers[0];
                         rp.data = data;
