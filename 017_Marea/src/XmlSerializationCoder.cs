@@ -77,6 +77,10 @@ namespace Marea
             {
                 log.Error("Buffer cannot be serialized!", e);
             }
+            catch (InvalidOperationException e)
+            {
+                log.Error("Buffer cannot be serialized!", e);
+            }
 
         }
 
@@ -111,6 +115,10 @@ namespace Marea
 
             }
             catch (System.Runtime.Serialization.SerializationException e)
+            {
+                log.Warn("Message cannot be deserializad!!", e);
+            }
+            catch (InvalidOperationException e)
             {
                 log.Warn("Message cannot be deserializad!!", e);
             }
