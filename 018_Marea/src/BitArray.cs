@@ -89,6 +89,9 @@ namespace Marea
                         tmp[i] = data[i];
                     }
 
+                    if (value > this.Count && this.Count % 8 != 0)
+                        tmp[this.Count / 8] &= (byte)((1 << (this.Count % 8)) - 1);
+
                     // Actualizar o array
                     this.data = tmp;
 
