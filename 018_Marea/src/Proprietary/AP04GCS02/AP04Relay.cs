@@ -140,7 +140,11 @@ namespace Marea.Proprietary.AP04GCS02
                 {
                     if (inQueue.Count > 0) 
                     {
-                        return inQueue.Dequeue();
+                        Packet packet = inQueue.Dequeue();
+                        // Packets remain, so pass the wake-up on to another waiting reader
+                        if (inQueue.Count > 0)
+                            outFromSemaphore.Set();
+                        return packet;
                     }
                 }
                 outFromSemaphore.WaitOne(); // Inbound CPU Packet queue is empty, so we have to wait.
@@ -163,10 +167,9 @@ namespace Marea.Proprietary.AP04GCS02
 					inQueue.Dequeue();
                 }
                 inQueue.Enqueue(packet);
-                // Signals only on the change from empty to one, since readers wait only when they
-                // find the queue empty.
-                if (inQueue.Count == 1)
-                    outFromSemaphore.Set(); // Queue is no longer empty, so we can make data available to the waiting thread 
+                // Signals on every packet; a reader that dequeues and still sees packets passes the
+                // signal on, so several waiting readers are each woken.
+                outFromSemaphore.Set(); // Queue is no longer empty, so we can make data available to the waiting thread 
             }
         }
 

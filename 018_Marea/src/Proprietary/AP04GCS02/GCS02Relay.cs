@@ -120,7 +120,11 @@ namespace Marea.Proprietary.AP04GCS02
                 {
                     if (inQueue.Count > 0)
                     {
-                        return inQueue.Dequeue();
+                        Packet packet = inQueue.Dequeue();
+                        // Packets remain, so pass the wake-up on to another waiting reader
+                        if (inQueue.Count > 0)
+                            outFromSemaphore.Set();
+                        return packet;
                     }
                 }
                 outFromSemaphore.WaitOne(); // Inbound RF queue is empty, so we have to wait.
@@ -142,10 +146,9 @@ namespace Marea.Proprietary.AP04GCS02
                     inQueue.Dequeue();
                 }
                 inQueue.Enqueue(packet);
-                // Signals only when the queue goes from empty to one; readers wait only after they
-                // find it empty.
-                if (inQueue.Count == 1)
-                    outFromSemaphore.Set(); // Queue is no longer empty
+                // Signals on every packet; a reader that dequeues and still sees packets passes the
+                // signal on, so several waiting readers are each woken.
+                outFromSemaphore.Set(); // Queue is no longer empty
             }
         }
 
