@@ -179,8 +179,8 @@ namespace Tsp
         // formato: ver /data/TSP_1_a_5_NNodos_0.txt
         public void Load(string path)
         {
-            // Any read or parse error is only printed, leaving a partly built graph behind with
-            // adyM possibly unset.
+            // Any read or parse error is printed and then passed on to the caller, since the graph
+            // may be left partly built with adyM unset.
             try
             {
                 StreamReader lector = new StreamReader(path);
@@ -199,6 +199,7 @@ namespace Tsp
             catch (Exception e)
             {
                 Console.WriteLine("Error: " + e.ToString());
+                throw;
             }
         }
 
