@@ -39,7 +39,7 @@ namespace Tsp {
 
             int n = g.nbNodes;
             // Cutting a node's row and column keeps it out of every shortest path computed below.
-            for (int j = 0; j < avoidNodes.Length - 1; j++ ){
+            for (int j = 0; j < avoidNodes.Length; j++ ){
                 int node = avoidNodes[j];
                 for (int i = 0; i <= n; i++ ){
                     adyM[i,node] = Int32.MaxValue;
