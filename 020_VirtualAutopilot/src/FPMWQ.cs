@@ -53,7 +53,8 @@ namespace VirtualAutopilot
                 // Removing the front shifts every element down one, so all three cursors drop by
                 // one to keep pointing at the same waypoints.
                 VasWaypointQueue.RemoveAt(0);
-                download--;
+                if (download > 0)
+                    download--;
                 head--;
                 tail--;
                 return a;
@@ -171,7 +172,7 @@ namespace VirtualAutopilot
         {
             // Sends the waypoint at download. On 0 (autopilot list full) download stays put, so
             // the next call retries the same waypoint.
-            if (GlobalArea_VAS.getInstance().autopilot.SendWP((Waypoint)VasWaypointQueue[download]) == 1)
+            if (download < VasWaypointQueue.Count && GlobalArea_VAS.getInstance().autopilot.SendWP((Waypoint)VasWaypointQueue[download]) == 1)
             {
                 download++;
             }
