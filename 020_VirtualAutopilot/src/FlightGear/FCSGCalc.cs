@@ -20,6 +20,19 @@ namespace VirtualAutopilot.FlightGear
         public FCSGCalc()
         {}
 
+        private static double ClampUnit(double v)
+        {
+            return Math.Max(-1.0, Math.Min(1.0, v));
+        }
+
+        /// <summary>
+        /// Quarter-meridian length over the equatorial radius, as a series in e2.
+        /// </summary>
+        private static double M0(double e2)
+        {
+            return SGD_PI * (1.0 - e2 * (0.25 + e2 * (0.046875 + e2 * 0.01953125))) / 2.0;
+        }
+
         /// <summary>
         /// Calculates the course and the distance of the first 2 waypoints
         /// </summary>
@@ -33,7 +46,7 @@ namespace VirtualAutopilot.FlightGear
         {
             // Spherical law of cosines: a is the central angle in radians between the points, and
             // all four inputs must already be radians.
-            double a = Math.Acos(Math.Sin(cur_lat_rad) * Math.Sin(target_lat) + Math.Cos(cur_lat_rad) * Math.Cos(target_lat) * Math.Cos(cur_lon_rad - target_lon));
+            double a = Math.Acos(ClampUnit(Math.Sin(cur_lat_rad) * Math.Sin(target_lat) + Math.Cos(cur_lat_rad) * Math.Cos(target_lat) * Math.Cos(cur_lon_rad - target_lon)));
             // One arc-minute of great circle is one nautical mile. Example: a = 0.01 rad is
             // 0.573°, which is 34.38 NM.
             double distNM = a * 180.0 * 60.0 / Math.PI;
@@ -41,23 +54,28 @@ namespace VirtualAutopilot.FlightGear
             // 63,667 m.
             dist = distNM * 1852;
 
+            // Coincident points have no course; it is reported as 0.
+            if (a == 0.0)
+            {
+                course = 0.0;
+                return;
+            }
+
             // determine the course to fly
             double target_lon2 = target_lon-cur_lon_rad;
-            // The sign of sin(dLon) picks the half-circle: b < 0 keeps the acos result (0..180°),
+            // The sign of sin(dLon) picks the half-circle: b >= 0 keeps the acos result (0..180°),
             // otherwise it is reflected to 360° − T.
             double b = Math.Sin(target_lon2);
             double T, C;
 
-            if (b < 0)
+            if (b >= 0)
             {
-                // sin(a) is zero when the points coincide or are antipodal, so the course has no
-                // defined value there.
-                C = Math.Acos((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(a)) / (Math.Sin(a) * Math.Cos(cur_lat_rad)));
+                C = Math.Acos(ClampUnit((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(a)) / (Math.Sin(a) * Math.Cos(cur_lat_rad))));
                 course = C * 180.0 / Math.PI;
             }
             else 
             {
-                T = Math.Acos((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(a)) / (Math.Sin(a) * Math.Cos(cur_lat_rad)));
+                T = Math.Acos(ClampUnit((Math.Sin(target_lat) - Math.Sin(cur_lat_rad) * Math.Cos(a)) / (Math.Sin(a) * Math.Cos(cur_lat_rad))));
                 // 360° is written in radians so the subtraction stays in radians until the final
                 // conversion.
                 C = 360.0 * Math.PI / 180.0 - T;
@@ -79,7 +97,7 @@ namespace VirtualAutopilot.FlightGear
 
             // Expected text is a hemisphere letter, a space, degrees, a space and minutes, e.g. "S
             // 41 30". Returns 0 on success and -1 when rejected.
-            if (s[0] != 'N' && s[0] != 'S' && s[0] != 'E' && s[0] != 'W' && s[1] != ' ')
+            if ((s[0] != 'N' && s[0] != 'S' && s[0] != 'E' && s[0] != 'W') || s[1] != ' ')
                 return -1;
 
             // N and E give a positive sign, every other letter a negative one.
@@ -93,7 +111,7 @@ namespace VirtualAutopilot.FlightGear
 
             int ind = s.IndexOf(' ');
             // The degrees field may be at most three characters, enough for 0..180.
-            if (ind > 3)
+            if (ind > 3 || ind < 0)
                 return -1;
 
             string local = s.Substring(0, ind);
@@ -192,11 +210,11 @@ namespace VirtualAutopilot.FlightGear
 
             az1 = az2 = s = 0.0;
 
-            // The tolerance is 1e-10 degrees. Coincident points and a start at the north pole both
-            // return zeros.
-            if ((Math.Abs(lat1 - lat2) < testv && Math.Abs(lon1 - lon2) < testv) || Math.Abs(lat1 - 90.0) < testv)
+            // The tolerance is 1e-10 degrees. Coincident points and two points at the same pole
+            // both return zeros.
+            if (Math.Abs(lat1 - lat2) < testv && (Math.Abs(lon1 - lon2) < testv || Math.Abs(Math.Abs(lat1) - 90.0) < testv))
             {
-                // same point or starting at the north pole
+                // same point
                 az1 = 0.0;
                 az2 = 0.0;
                 s = 0.0;
@@ -204,6 +222,14 @@ namespace VirtualAutopilot.FlightGear
             }
             else if (Math.Abs(cosphi1) < testv)
             {
+                if (Math.Abs(cosphi2) < testv)
+                {
+                    // Pole to the other pole: half a meridian.
+                    s = 2 * a * M0(f * (2 - f));
+                    az1 = lat1 > 0 ? 180.0 : 0.0;
+                    az2 = lat1 > 0 ? 0.0 : 180.0;
+                    return 0;
+                }
                 // first point at a pole: swap the points
                 geo_inverse_wgs_84(alt, lat2, lon2, lat1, lon1, out az1, out az2, out s);
                 // A start at the south pole is solved from the other end, so the two azimuths swap
@@ -229,6 +255,12 @@ namespace VirtualAutopilot.FlightGear
             {
                 // antipodal points
                 double s1, s2;
+                if (Math.Abs(lat1) < testv)
+                {
+                    // Both on the equator: the shortest path runs along a meridian over a pole.
+                    s = 2 * a * M0(f * (2 - f));
+                    return 0;
+                }
                 // Antipodal points are split into two legs: along the latitude, then along the
                 // meridian. The lengths are summed.
                 geo_inverse_wgs_84(alt, lat1, lon1, lat1, lon2, out az1, out az2, out s1);
@@ -269,9 +301,9 @@ namespace VirtualAutopilot.FlightGear
                 c = f * cos2saz * (4.0 + f * (4.0 - 3.0 * cos2saz)) / 16.0;
                 prevlam = lam;
                 lam = dlam + (1.0 - c) * f * sinaz * (sig + c * sinsig * (c2sigm + c * cossig * (-1.0 + 2.0 * c2sigm * c2sigm)));
-                // iter only counts passes where |lam| > π. On the 52nd such pass it returns the
-                // count, with all outputs still 0.
-                if (Math.Abs(lam) > Math.PI && iter++ > 50)
+                // Gives up once more than 50 passes have run, returning the count with all
+                // outputs still 0.
+                if (iter++ > 50)
                 {
                     return iter;
                 }
