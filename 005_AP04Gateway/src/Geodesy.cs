@@ -219,7 +219,7 @@ namespace AP04_Gateway
             az1 = 0.0;
             az2 = 0.0;
 
-            if ((Math.Abs(lat1 - lat2) < EPS) && (Math.Abs(lon1 - lon2) < EPS) || (Math.Abs(lat1 - 90.0) < EPS))
+            if ((Math.Abs(lat1 - lat2) < EPS) && ((Math.Abs(lon1 - lon2) < EPS) || (Math.Abs(Math.Abs(lat1) - 90.0) < EPS)))
             {
                 az1 = 0.0;
                 az2 = 0.0;
@@ -229,6 +229,14 @@ namespace AP04_Gateway
             }
             else if (Math.Abs(cosphi1) < EPS)
             {
+                if (Math.Abs(cosphi2) < EPS)
+                {
+                    // Pole to the other pole: half a meridian.
+                    s = 2 * GeodesicMajorRadius * M0(f * (2 - f));
+                    az1 = lat1 > 0 ? 180.0 : 0.0;
+                    az2 = lat1 > 0 ? 0.0 : 180.0;
+                    return 0;
+                }
                 geo_inverse_wgs_84(alt, lat2, lon2, lat1, lon1, out az1, out az2, out s);
 
                 double temp = az1;
@@ -254,6 +262,13 @@ namespace AP04_Gateway
             {
                 double s1;
                 double s2;
+
+                if (Math.Abs(lat1) < EPS)
+                {
+                    // Both on the equator: the shortest path runs along a meridian over a pole.
+                    s = 2 * GeodesicMajorRadius * M0(f * (2 - f));
+                    return 0;
+                }
 
                 geo_inverse_wgs_84(alt, lat1, lon1, lat1, lon2, out az1, out az2, out s1);
                 geo_inverse_wgs_84(alt, lat2, lon2, lat1, lon2, out az1, out az2, out s2);
@@ -302,9 +317,9 @@ namespace AP04_Gateway
 
                     y = dlon + (1 - e) * f * sa * (x + e * d * (cz + e * c * (-1 + 2 * cz * cz)));
 
-                    // iter grows only on passes where |y| exceeds π. After 51 such passes the
-                    // count is returned with the outputs still 0.
-                    if (Math.Abs(y) > 3.141592653589793 && iter++ > 50)
+                    // Gives up once more than 50 passes have run; the count is returned with the
+                    // outputs still 0.
+                    if (iter++ > 50)
                     {
                         return iter;
                     }

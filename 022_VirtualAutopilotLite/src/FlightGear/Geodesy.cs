@@ -23,11 +23,6 @@ namespace VirtualAutopilotLite.FlightGear
         private const double SGD_PI = 3.141592653589793;
 
         /// <summary>
-        /// Value of PI used by the inverse calculation.
-        /// </summary>
-        private const double GEOD_INV_PI = 3.1415926535897932384626433832795;
-
-        /// <summary>
         /// This calculates the length of a quarter meridian divided by the equatorial radius.
         /// </summary>
         /// <param name="e2">Eccentricity squared.</param>
@@ -218,7 +213,7 @@ namespace VirtualAutopilotLite.FlightGear
         public static int geo_inverse_wgs_84 (double alt, double lat1, double lon1, double lat2, double lon2, out double az1, out double az2, out double s)
         {
             // Solves the inverse problem in degrees and metres. Returns 0, or a nonzero count when
-            // the longitude series keeps exceeding pi; az1 is the forward azimuth at point 1, az2
+            // the longitude series does not converge; az1 is the forward azimuth at point 1, az2
             // points from point 2 back to point 1.
             double a, d, b, r, il_f, degToRad, dl, rd, delta_lon;
             double lat1_rad, lon1_rad, lat2_rad, lon2_rad;
@@ -260,11 +255,18 @@ namespace VirtualAutopilotLite.FlightGear
             az1=0.0;
             az2 =0.0;
 
-            if ((Math.Abs(lat1-lat2) < r && Math.Abs(lon1 -lon2) < r) || Math.Abs(lat1 -90)< r)
+            if (Math.Abs(lat1-lat2) < r && (Math.Abs(lon1 -lon2) < r || Math.Abs(Math.Abs(lat1) -90)< r))
             {
                 az1 = 0;
                 az2 = 0;
                 s = 0;
+            }
+            else if (Math.Abs(cos_lat1) < r && Math.Abs(cos_lat2) < r)
+            {
+                // Pole to the other pole: half a meridian.
+                s = 2.0 * a * M0(il_f * (2.0 - il_f));
+                az1 = lat1 > 0 ? 180.0 : 0.0;
+                az2 = lat1 > 0 ? 0.0 : 180.0;
             }
             else if( Math.Abs(cos_lat1) < r)
             {
@@ -290,6 +292,11 @@ namespace VirtualAutopilotLite.FlightGear
                 az2 = az1 + 180.0;
                 if (az2 > 360)
                     az2 = az2 - 360.0;
+            }
+            else if (Math.Abs(Math.Abs(lon1 -lon2) - 180.0) < r && Math.Abs(lat1) < r && Math.Abs(lat2) < r)
+            {
+                // Both on the equator: the shortest path runs along a meridian over a pole.
+                s = 2.0 * a * M0(il_f * (2.0 - il_f));
             }
             else if (Math.Abs(Math.Abs(lon1 -lon2) - 180.0) < r && Math.Abs(lat1 + lat2) < r)
             {
@@ -345,9 +352,9 @@ namespace VirtualAutopilotLite.FlightGear
                     delta_lon = 
                         dl +(1.0-f1)
                         * il_f * f4*(theta + f1*sin_theta*(f2 + f1*cos_theta*(-1.0 + 2.0 * f2 *f2)));
-                    // && skips the increment unless delta_lon exceeds pi, so only those passes
-                    // count. The 52nd returns 52 with every output still zero.
-                    if (Math.Abs(delta_lon) > GEOD_INV_PI && iterations++ > 50 )
+                    // Gives up once more than 50 passes have run, returning 52 with every output
+                    // still zero.
+                    if (iterations++ > 50 )
                     {
                         return iterations;
                     }
