@@ -100,13 +100,12 @@ namespace VirtualAutopilot.FlightGear
         /// <returns></returns>
         public int Add(int id_VAS)
         {
-            // Uses Count as the next slot, which only works when slots were filled in order from 0
-            // with nothing removed. On success it returns the new Count, which is the slot plus
-            // one. For example, adding to an empty table fills slot 0 and returns 1.
-            if (Add(ht.Count, id_VAS))
-                return ht.Count;
-            else
-                return -1;
+            // Uses the lowest free slot. On success it returns the slot plus one. For example,
+            // adding to an empty table fills slot 0 and returns 1.
+            for (int i = 0; i < APcapacity; i++)
+                if (!ht.ContainsKey(i) && Add(i, id_VAS))
+                    return i + 1;
+            return -1;
         }
     }
 }

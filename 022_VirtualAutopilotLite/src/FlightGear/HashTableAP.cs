@@ -91,15 +91,15 @@ namespace VirtualAutopilotLite.FlightGear
         }
 
         /// <summary>
-        /// Uses the current count as the key, so this appends only while keys 0..Count-1 are all
-        /// present. Returns the count after insertion, or -1.
+        /// Uses the lowest free slot as the key. Returns that slot plus one, which is the count
+        /// after insertion when the slots below it are filled, or -1 when none is free.
         /// </summary>
         public int Add(int id_VAS) //Añade simplemente a continuación de la posición
         {
-            if (Add(ht.Count,id_VAS))
-                return ht.Count;
-            else
-                return -1;
+            for (int i = 0; i < APcapacity; i++)
+                if (!ht.ContainsKey(i) && Add(i, id_VAS))
+                    return i + 1;
+            return -1;
         }
     }
 }
