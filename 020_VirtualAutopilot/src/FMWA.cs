@@ -81,16 +81,17 @@ namespace VirtualAutopilot
         {
             Waypoint cWp = new Waypoint();
             CloneWP(new_WP, out cWp);
-            CountWP++;
-            FPQueue[index] = new_WP;
+            if (FPQueue[index] == null) CountWP++;
+            flightplan = true;
+            FPQueue[index] = cWp;
         }
         public void RemovePreviousWayPoint(int index)
         {
-            // Clearing an already empty slot still decrements CountWP.
+            // CountWP drops only when the slot was filled.
             if (index >= 0 && index < WPReservedListCount)
             {
+                if (FPQueue[index] != null) CountWP--;
                 FPQueue[index] = null;
-                CountWP--;
                 if (CountWP == 0) flightplan = false;
 
             }
@@ -119,7 +120,7 @@ namespace VirtualAutopilot
                 j++;
                 if (FPQueue[j] != null) nextWP = true;
                 if (j == index) flightplan = false;
-                if (j == 15) j = -1;
+                if (!nextWP && j == 15) j = -1;
             }
             if (nextWP)
             {

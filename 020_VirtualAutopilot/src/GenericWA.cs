@@ -86,8 +86,10 @@ namespace VirtualAutopilot
         {
             Waypoint a = new Waypoint();
             CloneWP(new_WP, out a);
-            CountWP++;
-            Queue[index] = new_WP;
+            if (Queue[index] == null)
+                CountWP++;
+            stateFP = true;
+            Queue[index] = a;
             
         }
 
@@ -99,8 +101,9 @@ namespace VirtualAutopilot
         {
             if (index >= 0 && index < WPReservedListCount)
             {
+                if (Queue[index] != null)
+                    CountWP--;
                 Queue[index] = null;
-                CountWP--;
                 // The flight plan counts as not running once the count reaches zero.
                 if (CountWP == 0)
                     stateFP = false;
@@ -116,6 +119,7 @@ namespace VirtualAutopilot
             }
 
             CountWP = 0;
+            current_wp = 0;
             stateFP = false;
         }
 
@@ -151,6 +155,12 @@ namespace VirtualAutopilot
         {
 
             var i = searchByID(id);
+            if (i >= 0)
+            {
+                CountWP--;
+                if (CountWP == 0)
+                    stateFP = false;
+            }
 
             // A -1 from the search fails DeleteAt's range check, so an unknown id removes nothing.
             DeleteAt(i); //all those checks are inside the method
@@ -204,6 +214,7 @@ namespace VirtualAutopilot
             Waypoint b = new Waypoint();
             // Returns null for an empty slot; the cursor wraps to 0 after the last slot, as FMWA's
             // does, so the hold's waypoints come round again instead of running off the list.
+            if (current_wp >= Queue.Count) current_wp = 0;
             b = (Waypoint)Queue[current_wp];
             current_wp++;
             if (current_wp == Queue.Count) current_wp = 0;
@@ -216,8 +227,8 @@ namespace VirtualAutopilot
         /// <returns></returns>
         public bool FP()
         {
-            // True from the first Add_Waypoint until RemovePreviousWayPoint brings the count to
-            // zero or ClearAll runs.
+            // True from the first add until RemovePreviousWayPoint or RemoveByID brings the count
+            // to zero or ClearAll runs.
             if (stateFP == true)
                 return true;
             else
