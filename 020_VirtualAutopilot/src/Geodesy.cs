@@ -146,7 +146,7 @@ namespace VirtualAutopilot
             // Exceptional cases...
 
             // points are the same (quick check).
-            if ((Math.Abs(lat1 - lat2) < tol && Math.Abs(lon1 - lon2) < tol) || (Math.Abs(lat1 - 90) < tol))
+            if (Math.Abs(lat1 - lat2) < tol && (Math.Abs(lon1 - lon2) < tol || Math.Abs(Math.Abs(lat1) - 90) < tol))
             {
                 az1 = 0.0;
                 az2 = 0.0;
@@ -156,6 +156,14 @@ namespace VirtualAutopilot
             // lat1 is at a pole.
             else if (Math.Abs(cf) < tol)
             {
+                if (Math.Abs(cg) < tol)
+                {
+                    // Pole to the other pole: half a meridian.
+                    s = 2 * a * M0(r * (2 - r));
+                    az1 = lat1 > 0 ? 180.0 : 0.0;
+                    az2 = lat1 > 0 ? 0.0 : 180.0;
+                    return 0;
+                }
                 geo_inverse_wgs_84(alt, lat2, lon2, lat1, lon1, out az1, out az2, out s);
                 double swap = az1;
                 az1 = az2;
@@ -178,6 +186,12 @@ namespace VirtualAutopilot
             else if (Math.Abs(Math.Abs(lon1 - lon2) - 180) < tol && Math.Abs(lat1 + lat2) < tol)
             {
                 double s1, s2;
+                if (Math.Abs(lat1) < tol)
+                {
+                    // Both on the equator: the shortest path runs along a meridian over a pole.
+                    s = 2 * a * M0(r * (2 - r));
+                    return 0;
+                }
                 geo_inverse_wgs_84(alt, lat1, lon1, lat1, lon2, out az1, out az2, out s1);
                 geo_inverse_wgs_84(alt, lat2, lon2, lat1, lon2, out az1, out az2, out s2);
                 az2 = az1;
@@ -214,8 +228,8 @@ namespace VirtualAutopilot
                     x = chi; // old chi.
                     chi = dlon + (1.0 - c2a) * r * sx * (y + c2a * sy * (ec + c2a * cy * (-1.0 + 2.0 * ec * ec)));
 
-                    // Gives up only once lambda leaves +-pi and more than 50 passes have run.
-                    if (Math.Abs(chi) > SGD_PI && iter++ > 50)
+                    // Gives up once more than 50 passes have run.
+                    if (iter++ > 50)
                     {
                         return iter;
                     }
