@@ -89,12 +89,11 @@ namespace VirtualAutopilot.Rover
 
         public int Add(int id_VAS)
         {
-            // Uses Count as the next key, which matches a free slot only while keys are contiguous
-            // from 0; returns the new count, not the key.
-            if (Add(ht.Count, id_VAS))
-                return ht.Count;
-            else
-                return -1;
+            // Uses the lowest free slot as the key and returns that key.
+            for (int id_AP = 0; id_AP < APcapacity; id_AP++)
+                if (Add(id_AP, id_VAS))
+                    return id_AP;
+            return -1;
 
         }
     }
