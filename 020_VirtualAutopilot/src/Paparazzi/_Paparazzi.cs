@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using System.Globalization;
 using VirtualAutopilot.Rover;
 using System.Windows.Forms;
 using USAL;
@@ -46,7 +47,7 @@ namespace VirtualAutopilot.Paparazzi
                 int id_wp_AP1 = listAP.Add(wp.id);
                 // Latitude and longitude are converted from radians to degrees, so pi/2 becomes
                 // 90. The fields are tab-separated and the line ends with a newline.
-                string message_to_ppz_WP = "N\t" + id_wp_AP1 + "\t" + wp.latitude * 360 / (2 * Math.PI) + "\t" + wp.longitude * 360 / (2 * Math.PI) + "\t" + wp.altitude + "\n";
+                string message_to_ppz_WP = string.Format(CultureInfo.InvariantCulture, "N\t{0}\t{1}\t{2}\t{3}\n", id_wp_AP1, wp.latitude * 360 / (2 * Math.PI), wp.longitude * 360 / (2 * Math.PI), wp.altitude);
 
                 con.sendPaparazzi(message_to_ppz_WP);
 
