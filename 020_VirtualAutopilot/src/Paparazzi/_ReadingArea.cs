@@ -24,7 +24,7 @@ namespace VirtualAutopilot.Paparazzi
         {
             int bytes;
             byte[] data = new byte[1024];
-            string responseData;
+            string responseData, pending = "";
             string[] lines, strArray;
 
             Telemetry telemetry = new Telemetry();
@@ -35,10 +35,11 @@ namespace VirtualAutopilot.Paparazzi
             //Read into byte buffer
             while ((bytes = PpzData.Read(data, 0, data.Length)) > 0)
             {
-                responseData = System.Text.Encoding.ASCII.GetString(data, 0, bytes); //get bytes
+                responseData = pending + System.Text.Encoding.ASCII.GetString(data, 0, bytes); //get bytes
                 lines = responseData.Split('\n');
+                pending = lines[lines.Length - 1];
 
-                foreach (string line in lines) //foreach command read
+                foreach (string line in lines.Take(lines.Length - 1)) //foreach command read
                 {
                     strArray = line.Split('\t');
 
