@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.Diagnostics;
 using System.Threading;
 using System.Net.Sockets;
@@ -56,7 +57,7 @@ namespace VirtualAutopilot.Rover
                 wp_ned = calc.RoundEarthLatLon_2_NED(wp.latitude, wp.longitude);
             // The index comes from the three-slot listAP. The final values appear to be fixed
             // parameters of the track command.
-            string s = "objFMC.AddWaypoint_FlyToTrack(" + index + "," + wp_ned.posNorth_ft + "," + wp_ned.posEast_ft + ",0, 60.0, 5.0);";
+            string s = String.Format(CultureInfo.InvariantCulture, "objFMC.AddWaypoint_FlyToTrack({0},{1},{2},0, 60.0, 5.0);", index, wp_ned.posNorth_ft, wp_ned.posEast_ft);
             string end = s + '\0';
             byte[] bytes_data = Encoding.ASCII.GetBytes(end);
             RoverCommandsData.Write(bytes_data, 0, bytes_data.Length);
@@ -96,7 +97,7 @@ namespace VirtualAutopilot.Rover
             {
                 // The front steer is the negated value and the rear steer the plain value, so the
                 // two axles turn opposite ways.
-                string startCommand = "objModem2GS.m_cs_thr_m1p1=" + ThrottleAuxDeflec + ";\0objModem2GS.m_cs_steerF_m1p1=" + AileronAuxDeflec2 * -1 + ";\0objModem2GS.m_cs_steerR_m1p1=" + AileronAuxDeflec2 + ";";
+                string startCommand = String.Format(CultureInfo.InvariantCulture, "objModem2GS.m_cs_thr_m1p1={0};\0objModem2GS.m_cs_steerF_m1p1={1};\0objModem2GS.m_cs_steerR_m1p1={2};", ThrottleAuxDeflec, AileronAuxDeflec2 * -1, AileronAuxDeflec2);
                 string s = startCommand + '\0';
                 byte[] bytes_data = Encoding.ASCII.GetBytes(s);
                 RoverCommandsData.Write(bytes_data, 0, bytes_data.Length);
