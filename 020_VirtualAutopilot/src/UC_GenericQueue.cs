@@ -91,16 +91,17 @@ namespace VirtualAutopilot
 			}
 			else
 			{
-				// Variable-length mode grows the button array by one each call, so the new
+				// Variable-length mode sizes the button array to the list, so the new
 				// button's index equals the count of earlier waypoints.
-				Control[] temporaryArray = new Control[ButQueue.Length + 1];
+				int last = WpQueueData.Count - 1;
+				Control[] temporaryArray = new Control[last + 1];
 				
-				for (int i = 0; i < ButQueue.Length; ++i)
+				for (int i = 0; i < last; ++i)
 				{
 					temporaryArray[i] = ButQueue[i];
 				}
-				temporaryArray[ButQueue.Length] = create_button(ButQueue.Length);
-				temporaryArray[ButQueue.Length].BackColor = color;
+				temporaryArray[last] = create_button(last);
+				temporaryArray[last].BackColor = color;
 				ButQueue  = new Control[temporaryArray.Length];
 				ButQueue = temporaryArray;
 
