@@ -168,9 +168,8 @@ namespace VirtualAutopilot
             {
                 if (Queue[ls] != null)
                 {
-                    // Discard_wp refills the freed slot right away, so the queue can hold new
-                    // waypoints when this returns.
-                    Discard_wp(Queue[ls].id);
+                    GlobalArea_VAS.getInstance().autopilot.RemoveWP(Queue[ls].id);
+                    GlobalArea_VAS.getInstance().VasConsole.VasQueue_Erase_waypoint(ls);
                     Queue[ls] = null;
                 }
             }
