@@ -77,7 +77,10 @@ namespace VirtualAutopilotLite
                 Waypoint aux = (Waypoint)VasWaypointQueue[0];
                 VasWaypointQueue.RemoveAt(0);
               
-                download--;
+                if (download > 0)
+                {
+                    download--;
+                }
                 head--;
                 tail--;
                 return aux;
@@ -200,9 +203,9 @@ namespace VirtualAutopilotLite
         public void WPFlown(int wp_id)
         {
 
-            // download must be below Count, or the indexer throws. It advances only when SendWP
-            // returns 1, so a failed send is retried on the next call.
-            if (GlobalArea_VAS.getInstance().autopilot.SendWP((Waypoint)VasWaypointQueue[download]) == 1)
+            // Nothing is sent once download reaches Count. It advances only when SendWP returns 1,
+            // so a failed send is retried on the next call.
+            if (download < VasWaypointQueue.Count && GlobalArea_VAS.getInstance().autopilot.SendWP((Waypoint)VasWaypointQueue[download]) == 1)
             {
                 download++;
             }
