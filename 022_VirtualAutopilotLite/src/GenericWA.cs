@@ -80,10 +80,11 @@ namespace VirtualAutopilotLite
 
             Waypoint clone_new_WP = new Waypoint();
             CloneWP(new_WP, out clone_new_WP);
-            CountWP++;
-            // Stores the original object rather than the clone, and raises the count even when the
-            // slot was already filled.
-            Queue[index] = new_WP;
+            if (Queue[index] == null)
+                CountWP++;
+            stateFP = true;
+            // Stores the clone, and raises the count only when the slot was empty.
+            Queue[index] = clone_new_WP;
 
         }
 
@@ -97,9 +98,10 @@ namespace VirtualAutopilotLite
 
             if (index >= 0 && index < WPReservedListCount) //controllo dell'indice in input...
             {
+                // The count drops only when the slot was filled.
+                if (Queue[index] != null)
+                    CountWP--;
                 Queue[index] = null;
-                // The count drops even when the slot was already empty, so it can go negative.
-                CountWP--;
                 if (CountWP == 0) // Non si hanno più WPreserved
                     stateFP = false; // FP disattivato in quanto non ci sono più wp
 
@@ -119,6 +121,7 @@ namespace VirtualAutopilotLite
                 Queue[i] = null;
             }
             CountWP = 0;// pulizia del counter
+            current_wp = 0;
             stateFP = false; // FP disattivato in quanto non ci sono più wp
         }
 
@@ -142,7 +145,7 @@ namespace VirtualAutopilotLite
                 // se il controllo supera tutte le posizioni dell'array, si rinizia dalla prima posizione
                 if (i == index)// end of search
                     stateFP = false;
-                if (i == WPReservedListCount - 1)
+                if (!find && i == WPReservedListCount - 1)
                     i = -1;
                 
             }//end of while
@@ -171,7 +174,13 @@ namespace VirtualAutopilotLite
         {
             int i = searchByID(id);
             // searchByID returns -1 when the id is absent, and DeleteAt ignores -1, so removing an
-            // unknown id does nothing. CountWP is not updated here.
+            // unknown id does nothing. CountWP is lowered only when the id is found.
+            if (i >= 0)
+            {
+                CountWP--;
+                if (CountWP == 0)
+                    stateFP = false;
+            }
             DeleteAt(i);//id lo trova la search, la delete non fa la ricerca
         }
 
@@ -227,10 +236,14 @@ namespace VirtualAutopilotLite
         /// <returns></returns>
         public USAL.Waypoint GetNextWP()
         {
-            // The cursor only moves forward, so after eight calls this always returns null. Empty
-            // slots come back as null before that point too.
+            // Empty slots are skipped; at the end null is returned and the cursor restarts.
+            while (current_wp < Queue.Count && Queue[current_wp] == null)
+                current_wp++;
             if (current_wp >= Queue.Count)
+            {
+                current_wp = 0;
                 return null;
+            }
             USAL.Waypoint returned_WA;
             returned_WA = (USAL.Waypoint)Queue[current_wp];
             current_wp++;
