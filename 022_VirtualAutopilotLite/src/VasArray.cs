@@ -224,7 +224,7 @@ namespace VirtualAutopilotLite
             {
                 if (Queue[i] != null)
                 {
-                    Discard_wp(Queue[i].id);
+                    GlobalArea_VAS.getInstance().autopilot.RemoveWP(Queue[i].id);
                     Queue[i] = null;
                 }
             }
