@@ -26,6 +26,7 @@ namespace Tests
             };
             ADSBReceiver.ADSBReceiverService receiver = new ADSBReceiver.ADSBReceiverService();
             ADSBTransmitter.ADSBTransmitter transmitter = new ADSBTransmitter.ADSBTransmitter();
+            byte[] last = null;
             using (UdpClient relay = new UdpClient(new IPEndPoint(IPAddress.Loopback, 8000)))
             {
                 new Thread(() =>
@@ -36,6 +37,7 @@ namespace Tests
                         while (true)
                         {
                             byte[] datagram = relay.Receive(ref from);
+                            last = datagram;
                             relay.Send(datagram, datagram.Length, to);
                         }
                     }
@@ -63,6 +65,14 @@ namespace Tests
                     Assert.AreEqual(-1.02, report.Longitude, 1e-6);
                     Assert.AreEqual(1000.0, report.Altitude, 2.0);              // 6.25 ft steps
                     Assert.AreEqual(1.5 * 180 / Math.PI, report.Heading, 0.006); // degrees
+                    // The report as sent: flight level in hundreds of feet, time of day since midnight.
+                    global::AsterixTranscoder.AsterixFactory factory = new global::AsterixTranscoder.AsterixFactory();
+                    factory.ProcessHeader(last);
+                    global::AsterixTranscoder.CAT21Message sent = (global::AsterixTranscoder.CAT21Message)factory.ReturnMessage();
+                    double d;
+                    Assert.IsTrue(sent.GetFlightLevel().GetFlightLevel(out d)); Assert.AreEqual(33.0, d, 0.25);
+                    Assert.IsTrue(sent.GetTimeOfDay().GetTimeOfDay(out d));
+                    Assert.AreEqual(DateTime.Now.TimeOfDay.TotalSeconds, d, 60.0);
                 }
                 finally
                 {

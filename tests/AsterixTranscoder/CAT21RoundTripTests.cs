@@ -95,5 +95,32 @@ namespace Tests.AsterixTranscoder
             Assert.IsTrue(msg.GetTargetReportDescriptor().GetARC(out arc));
             Assert.AreEqual(TargetReportDescriptor.eARC._100_FT, arc);
         }
+
+        [TestMethod]
+        public void FieldsSetInAnyOrderWithTheOptionalOnesDecode()
+        {
+            // Set out of FSPEC order, a callsign shorter than eight characters, a rate of turn
+            // with no extension, a selected altitude above 32767 ft and a vertical rate.
+            CAT21Message msg = new CAT21Message();
+            msg.SetEmitterCategory(EmitterCategory.eEmitterCategory.UAV);
+            msg.SetRateOfTurn(RateOfTurn.TurnIndicator.RIGHT, false);
+            msg.SetTargetIdentification("AB1");
+            msg.SetIntermediateStateSelectedAltitude(true, IntermediateStateSelectedAltitude.eSource.AIRCRAFT_ALTITUDE, 40000);
+            msg.SetGeometricVerticalRate(-500);
+            msg.SetTimeOfDay(0.5);
+            msg = Decode(msg.CreateMessage());
+            double d;
+            string s;
+            int altitude;
+            RateOfTurn.TurnIndicator ti;
+            Assert.IsTrue(msg.GetTimeOfDay().GetTimeOfDay(out d)); Assert.AreEqual(0.5, d, 1.0 / 128);
+            Assert.IsTrue(msg.GetTargetIdentification().GetTargetIdentification(out s)); Assert.AreEqual("AB1", s.Trim());
+            Assert.IsTrue(msg.GetRateOfTurn().GetTurnIndicator(out ti)); Assert.AreEqual(RateOfTurn.TurnIndicator.RIGHT, ti);
+            Assert.IsTrue(msg.GetIntermediateStateAltitude().GetAltitude(out altitude)); Assert.AreEqual(40000, altitude);
+            Assert.IsTrue(msg.GetGeometricVerticalRate().GetGeometricalVerticalRate(out d)); Assert.AreEqual(-500.0, d, 6.25);
+            EmitterCategory.eEmitterCategory category;
+            Assert.IsTrue(msg.GetEmitterCategory().getEmitterCategory(out category));
+            Assert.AreEqual(EmitterCategory.eEmitterCategory.UAV, category);
+        }
     }
 }
