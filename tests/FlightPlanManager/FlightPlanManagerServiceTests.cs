@@ -155,6 +155,20 @@ namespace Tests.FPManagerTests
         }
 
         [TestMethod]
+        public void SkipInAHoldJoinsItsNextLap()
+        {
+            LoadAndStart();
+            Assert.AreEqual(400, probe.Command(container, "SetCondition", new SetCondition("C1", 0), 4));
+            Reach("R1", 15);
+            Assert.IsTrue(Probe.WaitFor(() => probe.Sent("H1").Count > 0), "the hold is sent");
+            Reach("H1", 0);
+            Assert.IsTrue(Probe.WaitFor(() => probe.Legs.Any(l => l.legId == "H1")), "flying the hold");
+            // The leg in flight heads the sent waypoints: the direct-to starts from its own.
+            Assert.AreEqual(600, probe.Command(container, "Skip", null, 6));
+            Assert.IsTrue(Probe.WaitFor(() => probe.Sent("DFGotoLeg").Count > 0));
+        }
+
+        [TestMethod]
         public void GetAllWaypointsReturnsTheGeneratedList()
         {
             LoadAndStart();

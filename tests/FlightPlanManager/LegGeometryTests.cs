@@ -100,5 +100,22 @@ namespace Tests.FPManagerTests
                 Assert.AreEqual(0, endDist, 1, "each lap ends on the fix");
             }
         }
+
+        [TestMethod]
+        public void ATurnCentreLiesOnTheSideOfTheTurn()
+        {
+            // Heading north with the destination 1000 m ahead: the centre of a 1000 m turn lies east
+            // for a right turn and west for a left one.
+            double lat, lon, back;
+            Geodesy.geo_direct_wgs_84(0, 41.0, 2.0, 0, 1000, out lat, out lon, out back);
+            FlightData origin = new FlightData();
+            origin.WP = new FlightPlan.Waypoint(30.0, 100.0, new GPSCoords(41.0, true), new GPSCoords(2.0, false), false, null);
+            origin.Course = 0;
+            GPSCoords clat, clon;
+            RFLegWpGen.ComputeTurnCenter(origin, new GPSCoords(lat, true), new GPSCoords(lon, false), 1000, Leg.TurnDir.Right, out clat, out clon);
+            Assert.IsTrue(clon.AsDouble() > 2.0, "right turn centre at longitude {0}", clon.AsDouble());
+            RFLegWpGen.ComputeTurnCenter(origin, new GPSCoords(lat, true), new GPSCoords(lon, false), 1000, Leg.TurnDir.Left, out clat, out clon);
+            Assert.IsTrue(clon.AsDouble() < 2.0, "left turn centre at longitude {0}", clon.AsDouble());
+        }
     }
 }
