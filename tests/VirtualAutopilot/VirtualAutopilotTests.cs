@@ -371,5 +371,29 @@ namespace Tests.VirtualAutopilot
                 Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Flight plan") == 0 && VasRig.Painted("Autopilot") == 0));
             }
         }
+
+        [TestMethod]
+        public void ClearingTheWaypointsInHoldLeavesTheVasQueueEmpty()
+        {
+            DrainRelay();
+            using (VasRig rig = new VasRig(4))
+            {
+                foreach (VasStateType s in new[] { VasStateType.CONFIGURE_AND_CHECK, VasStateType.PARKING, VasStateType.AUTO_TAXI,
+                    VasStateType.AUTO_TAKEOFF, VasStateType.WAYPOINT_NAVIGATION, VasStateType.HOLD })
+                    rig.State(s);
+                Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Hold waypoints") == 4));
+                // In HOLD the VAS queue is filled from the hold waypoints, one slot of the eight per
+                // new waypoint, so eight fill it whatever slot is next; clearWps leaves it empty. Twice,
+                // so that the clear meets a hold waypoint next at least once.
+                for (int round = 0; round < 2; round++)
+                {
+                    for (int id = 20; id < 28; id++)
+                        rig.Fire(VasRig.Wp(id, 41.61, 2.1));
+                    Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Autopilot") == 3));
+                    rig.Set("clearWps", 1);
+                    Assert.IsTrue(Probe.WaitFor(() => VasRig.Painted("Autopilot") == 0), "the queue is refilled");
+                }
+            }
+        }
     }
 }
