@@ -1,5 +1,6 @@
 namespace FlightPlan {
 	using System;
+	using System.Globalization;
 	using System.Xml;
 	using Utils;
 
@@ -138,8 +139,9 @@ namespace FlightPlan {
 			// turns the point about the center at the same range.
 			center.Distance(this, out course, out dist);
 			course += angle;		// be aware of elements en different quadrants
-			// Coordinates are reset to the center before moving; on a named point Move then swaps
-			// them back for the fix position, so the result is taken from the fix, not the center.
+			// Coordinates are reset to the center before moving; a named point drops its fix first,
+			// as Move would, so the move starts from the center.
+			fix = null;
 			_latitude = center.latitude; _longitude = center.longitude;		// update center
 			Move(course, dist);		//move from center, dist and angle
 		}
@@ -166,7 +168,7 @@ namespace FlightPlan {
 				throw new Exception("The latitude can't be null");
 			if (longitude == null)
 				throw new Exception("The longitude can't be null");
-			return String.Format("{0} {1}", latitude.AsDouble(), longitude.AsDouble());
+			return String.Format(CultureInfo.InvariantCulture, "{0} {1}", latitude.AsDouble(), longitude.AsDouble());
 		}
 
 		public void AppendXml(XmlElement parentElement) {
@@ -180,9 +182,9 @@ namespace FlightPlan {
 				XmlHelper.AddElement(parentElement, "coordinates", CoordinatesToStr());
 
 			if (altitude.HasValue && altitude.HasValue)
-				XmlHelper.AddElement(parentElement, "altitude", altitude.ToString());
+				XmlHelper.AddElement(parentElement, "altitude", altitude.Value.ToString(CultureInfo.InvariantCulture));
 			if (speed.HasValue && speed.HasValue)
-				XmlHelper.AddElement(parentElement, "speed", speed.ToString());
+				XmlHelper.AddElement(parentElement, "speed", speed.Value.ToString(CultureInfo.InvariantCulture));
 			if (flyOver)
 				XmlHelper.AddElement(parentElement, "fly-over", "true");
 		}
