@@ -193,7 +193,6 @@ namespace ADSBTransmitter
             aTimer.Interval = 1000;
             aTimer.Enabled = true;
             // The aTimer field holds the timer, and Stop disables it.
-            GC.KeepAlive(aTimer);
         }
         private void OnTimedEvent(object source, ElapsedEventArgs e)
         {
