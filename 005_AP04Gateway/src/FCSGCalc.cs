@@ -25,13 +25,6 @@ namespace AP04_Gateway
             return Math.Max(-1.0, Math.Min(1.0, v));
         }
 
-        /// <summary>
-        /// Quarter-meridian length over the equatorial radius, as a series in e².
-        /// </summary>
-        private static double M0(double e2)
-        {
-            return ((SGD_PI / 2) * (1.0 - e2 * (0.25 + e2 * (0.046875 + e2 * 0.01953125))));
-        }
 
         /// <summary>
         /// All four inputs are radians. This is a spherical approximation, with course in degrees
@@ -224,7 +217,7 @@ namespace AP04_Gateway
                 if (Math.Abs(cosphi2) < EPS)
                 {
                     // Pole to the other pole: half a meridian.
-                    s = 2 * GeodesicMajorRadius * M0(f * (2 - f));
+                    s = 2 * GeodesicMajorRadius * Geodesy.M0(f * (2 - f));
                     az1 = glat1 > 0 ? 180.0 : 0.0;
                     az2 = glat1 > 0 ? 0.0 : 180.0;
                     return 0;
@@ -258,7 +251,7 @@ namespace AP04_Gateway
                 if (Math.Abs(glat1) < EPS)
                 {
                     // Both on the equator: the shortest path runs along a meridian over a pole.
-                    s = 2 * GeodesicMajorRadius * M0(f * (2 - f));
+                    s = 2 * GeodesicMajorRadius * Geodesy.M0(f * (2 - f));
                     return 0;
                 }
 

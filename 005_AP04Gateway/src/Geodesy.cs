@@ -27,7 +27,7 @@ namespace AP04_Gateway
         /// 3e⁴/64 - 5e⁶/256). For WGS84, e² ≈ 0.0066944 gives about 1.568164, or about 10001966 m
         /// once multiplied by EQURAD.
         /// </summary>
-        private static double M0(double e2) // e2 = (e^2) 
+        internal static double M0(double e2) // e2 = (e^2) 
         {
             return ((SGD_PI / 2) * (1.0 - e2 * (0.25 + e2 * (0.046875 + e2 * 0.01953125))));
         }

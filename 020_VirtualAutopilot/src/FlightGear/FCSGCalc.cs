@@ -25,13 +25,6 @@ namespace VirtualAutopilot.FlightGear
             return Math.Max(-1.0, Math.Min(1.0, v));
         }
 
-        /// <summary>
-        /// Quarter-meridian length over the equatorial radius, as a series in e2.
-        /// </summary>
-        private static double M0(double e2)
-        {
-            return SGD_PI * (1.0 - e2 * (0.25 + e2 * (0.046875 + e2 * 0.01953125))) / 2.0;
-        }
 
         /// <summary>
         /// Calculates the course and the distance of the first 2 waypoints
@@ -225,7 +218,7 @@ namespace VirtualAutopilot.FlightGear
                 if (Math.Abs(cosphi2) < testv)
                 {
                     // Pole to the other pole: half a meridian.
-                    s = 2 * a * M0(f * (2 - f));
+                    s = 2 * a * Geodesy.M0(f * (2 - f));
                     az1 = lat1 > 0 ? 180.0 : 0.0;
                     az2 = lat1 > 0 ? 0.0 : 180.0;
                     return 0;
@@ -258,7 +251,7 @@ namespace VirtualAutopilot.FlightGear
                 if (Math.Abs(lat1) < testv)
                 {
                     // Both on the equator: the shortest path runs along a meridian over a pole.
-                    s = 2 * a * M0(f * (2 - f));
+                    s = 2 * a * Geodesy.M0(f * (2 - f));
                     return 0;
                 }
                 // Antipodal points are split into two legs: along the latitude, then along the

@@ -13,7 +13,7 @@ namespace VirtualAutopilot.FlightGear
         private const double SGD_PI = 3.14159265358979323846; // Value of pi
         private const double GEOD_INV_PI = 3.14159265358979323846; //Value of pi
 
-        private static double M0(double e2)
+        internal static double M0(double e2)
         {
             // Series in e2 for a quarter meridian; multiplied by EQURAD it gives the distance from
             // the equator to a pole.
