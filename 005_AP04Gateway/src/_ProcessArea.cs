@@ -312,13 +312,7 @@ namespace AP04_Gateway
         /// </summary>
         private void Answer(byte[] packet)
         {
-            byte[] frame = new _FullProcess().Create_FullPacket(packet);
-            System.IO.Ports.SerialPort port = GlobalArea.getInstance().connections.stream_GWtoVAS();
-            lock (Run.vasWriteLock)
-            {
-                port.Write(frame, 0, frame.Length);
-                port.BaseStream.Flush();
-            }
+            Run.SendToVas(new _FullProcess().Create_FullPacket(packet));
         }
     }
 }

@@ -18,7 +18,21 @@ namespace AP04_Gateway
         private Packet_Structures structures = Packet_Structures.getInstance();             //singleton
 
         private _ReadingArea readVAS;
-        internal static readonly object vasWriteLock = new object();
+        private static readonly object vasWriteLock = new object();
+
+        /// <summary>
+        /// Writes a whole frame to the VAS and flushes it; the timers and the answers to the VAS's
+        /// requests write one frame at a time, so their bytes never interleave.
+        /// </summary>
+        internal static void SendToVas(byte[] frame)
+        {
+            lock (vasWriteLock)
+            {
+                System.IO.Ports.SerialPort port = GlobalArea.getInstance().connections.stream_GWtoVAS();
+                port.Write(frame, 0, frame.Length);
+                port.BaseStream.Flush();
+            }
+        }
 
         //Metodo per leggere i dati ricevuti da FG
         public void readTelemetryFromFG(byte[] dataTelem)
@@ -42,11 +56,7 @@ namespace AP04_Gateway
 
             byte[] telemetriaCompleta = FullProcess.Create_FullPacket(telemetria);
 
-            lock (vasWriteLock)
-            {
-                globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
-                globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
-            }
+            SendToVas(telemetriaCompleta);
  
         }
 
@@ -54,11 +64,7 @@ namespace AP04_Gateway
         {
             byte[] telemetria = structures.telemetry5ahz.Create(globalAP04GWArea.All_Chunks);
             byte[] telemetriaCompleta = FullProcess.Create_FullPacket(telemetria);
-            lock (vasWriteLock)
-            {
-                globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
-                globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
-            }
+            SendToVas(telemetriaCompleta);
             globalAP04GWArea.ap04States.CheckAPStates();
 
         }
@@ -67,22 +73,14 @@ namespace AP04_Gateway
         {
             byte[] telemetria = structures.telemetry1hz.Create(globalAP04GWArea.All_Chunks);
             byte[] telemetriaCompleta = FullProcess.Create_FullPacket(telemetria);
-            lock (vasWriteLock)
-            {
-                globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta, 0, telemetriaCompleta.Length);
-                globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
-            }
+            SendToVas(telemetriaCompleta);
 
             // The guidance packet is only sent in modes other than ON_GROUND and MANUAL_HOT.
             if ((globalAP04GWArea.ap04States.AP04Mode != AP04statesEnum.ON_GROUND) && (globalAP04GWArea.ap04States.AP04Mode != AP04statesEnum.MANUAL_HOT)) //in GW O_G nasce nello stato UP
             {
                 byte[] telemetria_guidance = structures.guidance_1Hz.Create(globalAP04GWArea.All_Chunks);
                 byte[] telemetriaCompleta_guidance = FullProcess.Create_FullPacket(telemetria_guidance);
-                lock (vasWriteLock)
-                {
-                    globalAP04GWArea.connections.stream_GWtoVAS().Write(telemetriaCompleta_guidance, 0, telemetriaCompleta_guidance.Length);   //COM
-                    globalAP04GWArea.connections.stream_GWtoVAS().BaseStream.Flush();
-                }
+                SendToVas(telemetriaCompleta_guidance);   //COM
             }
 
         }
