@@ -163,8 +163,11 @@ namespace Tests.FPManagerTests
             Assert.IsTrue(Probe.WaitFor(() => probe.Sent("H1").Count > 0), "the hold is sent");
             Reach("H1", 0);
             Assert.IsTrue(Probe.WaitFor(() => probe.Legs.Any(l => l.legId == "H1")), "flying the hold");
-            // The leg in flight heads the sent waypoints: the direct-to starts from its own.
-            Assert.AreEqual(600, probe.Command(container, "Skip", null, 6));
+            // The leg in flight heads the sent waypoints: the direct-to starts from its own. Until
+            // the next lap is generated there is no leg to skip to (601).
+            int code = 0;
+            Assert.IsTrue(Probe.WaitFor(() => (code = probe.Command(container, "Skip", null, 6)) != 601));
+            Assert.AreEqual(600, code);
             Assert.IsTrue(Probe.WaitFor(() => probe.Sent("DFGotoLeg").Count > 0));
         }
 
