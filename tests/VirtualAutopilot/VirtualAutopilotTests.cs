@@ -293,14 +293,20 @@ namespace Tests.VirtualAutopilot
                 BitConverter.GetBytes(2.1 * Math.PI / 180).CopyTo(t5, 8);
                 BitConverter.GetBytes(900f).CopyTo(t5, 16);
                 BitConverter.GetBytes(30f).CopyTo(t5, 32);
-                relay.SetCPUPacket(new HighLevelTMTC { type = HighLevelTMTCPacket.T5Hz_A, data = t5 });
                 byte[] t1 = new byte[17];
                 BitConverter.GetBytes(5f).CopyTo(t1, 0);
                 t1[12] = 3;   // AUTOMATIC
-                relay.SetCPUPacket(new HighLevelTMTC { type = HighLevelTMTCPacket.T1Hz_A, data = t1 });
-                Assert.IsTrue(rig.Heard<Position>("uavposition", p => Math.Abs(p.Latitude * 180 / Math.PI - 41.6) < 1e-9 && p.Altitude == 900));
-                Assert.IsTrue(rig.Heard<Speed>("airspeed", s => s.Ind_speed == 30));
-                Assert.IsTrue(rig.Heard<WindEstimated>("windestimated", w => w.North == 5));
+                // Sent again every 200 ms, as the CPU sends its telemetry.
+                using (new Timer(_ =>
+                {
+                    relay.SetCPUPacket(new HighLevelTMTC { type = HighLevelTMTCPacket.T5Hz_A, data = t5 });
+                    relay.SetCPUPacket(new HighLevelTMTC { type = HighLevelTMTCPacket.T1Hz_A, data = t1 });
+                }, null, 0, 200))
+                {
+                    Assert.IsTrue(rig.Heard<Position>("uavposition", p => Math.Abs(p.Latitude * 180 / Math.PI - 41.6) < 1e-9 && p.Altitude == 900));
+                    Assert.IsTrue(rig.Heard<Speed>("airspeed", s => s.Ind_speed == 30));
+                    Assert.IsTrue(rig.Heard<WindEstimated>("windestimated", w => w.North == 5));
+                }
 
                 rig.Fire(VasRig.Wp(1, 41.61, 2.1, 950));
                 Guidance wp = NextGuidance(GuidancePacket.SET_WP);
