@@ -17,7 +17,22 @@ namespace Marea
         protected MemoryStream outputBuff = new MemoryStream();
         protected MemoryStream inputBuff = new MemoryStream();
   
-        protected BinaryFormatter formatter = new BinaryFormatter();
+        protected BinaryFormatter formatter = new BinaryFormatter { Binder = new MessageBinder() };
+
+        /// <summary>
+        /// Lets the formatter build only what messages carry: the program's own serializable types
+        /// and the endpoint of an IpTransportAddress.
+        /// </summary>
+        private class MessageBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName, false);
+                if (t == null || !(Marea.Coder.MareaCoder.IsMessageType(t) || t == typeof(System.Net.IPEndPoint) || t == typeof(System.Net.IPAddress)))
+                    throw new SerializationException("Type not carried by messages: " + typeName);
+                return t;
+            }
+        }
  
         #region ICoder Methods
         public void Start(IServiceContainer container, ITransport transport)

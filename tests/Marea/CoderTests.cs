@@ -123,6 +123,22 @@ namespace Tests
             RoundTrip(new NetSerializationCoder());
         }
 
+        /// <summary>
+        /// A framework type named in a message is not built, by either coder that reads type names.
+        /// </summary>
+        [TestMethod]
+        public void NoCoderBuildsATypeThatMessagesDoNotCarry()
+        {
+            object data = new System.Collections.Specialized.StringCollection();
+            Assert.IsNull(MareaCoder.Deserialize(MareaCoder.Serialize(data)));
+            Capture capture = new Capture();
+            ICoder coder = new NetSerializationCoder();
+            coder.Start((IServiceContainer)capture.GetTransparentProxy(), capture);
+            coder.Send(Transport.Broadcast, new SlowData("S.v", data, Primitive.Variable));
+            coder.DataReceived(capture.sent, 0, capture.sent.Length, null);
+            Assert.IsNull(capture.received);
+        }
+
         [TestMethod]
         public void XmlSerializationCoderRoundTripsEveryMessage()
         {

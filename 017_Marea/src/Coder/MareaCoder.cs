@@ -1393,8 +1393,19 @@ namespace Marea.Coder
                     if (t != null)
                         break;
                 }
+                if (t != null && !IsMessageType(t))
+                    t = null;
             }
             return t;
+        }
+
+        /// <summary>
+        /// Whether a type named in a message may be built: the program's own serializable types,
+        /// none of the framework's.
+        /// </summary>
+        internal static bool IsMessageType(Type t)
+        {
+            return t.IsSerializable && t.Assembly != typeof(object).Assembly && !t.Assembly.GlobalAssemblyCache;
         }
 
         public static object DeserializeDefault(byte[] buffer, int offset, String FullNameType, out int bytesRead)
