@@ -40,6 +40,7 @@ namespace AsterixTranscoder
                 return;
             }
             Array.Copy(this.data, 3, this.data, 0, this.data.Length - 3);
+            m = null;
             switch (cat)
             {
                 case 21:

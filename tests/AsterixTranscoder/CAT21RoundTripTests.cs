@@ -122,5 +122,19 @@ namespace Tests.AsterixTranscoder
             Assert.IsTrue(msg.GetEmitterCategory().getEmitterCategory(out category));
             Assert.AreEqual(EmitterCategory.eEmitterCategory.UAV, category);
         }
+
+        [TestMethod]
+        public void ABlockOfAnotherCategoryAfterACAT21OneYieldsNoMessage()
+        {
+            AsterixFactory factory = new AsterixFactory();
+            factory.ProcessHeader(Build(-34.377, -12.34).CreateMessage());
+            Assert.IsNotNull(factory.ReturnMessage());
+            // A category 244 block with an empty body, then an unknown category.
+            factory.ProcessHeader(new byte[] { 244, 0, 3 });
+            Assert.IsNull(factory.ReturnMessage(), "category 244");
+            factory.ProcessHeader(Build(-34.377, -12.34).CreateMessage());
+            factory.ProcessHeader(new byte[] { 48, 0, 3 });
+            Assert.IsNull(factory.ReturnMessage(), "category 48");
+        }
     }
 }
