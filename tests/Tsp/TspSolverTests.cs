@@ -70,6 +70,29 @@ namespace Tests.Tsp
         }
 
         [TestMethod]
+        public void ReducedMatrixStatesFindTheOptimalTour()
+        {
+            Graph g = SmallGraph();
+            State.TheGraph = g;
+            State.N = g.nbNodes;
+            State.BestSolution = null;
+            State.BestValue = int.MaxValue;
+            // Depth first over State3's children until every branch is searched or pruned.
+            List<State> open = new List<State> { new State3(g) };
+            while (open.Count > 0)
+            {
+                State s = open[open.Count - 1];
+                open.RemoveAt(open.Count - 1);
+                List<State> children = s.Branch();
+                if (children != null) open.AddRange(children);
+            }
+
+            Assert.IsNotNull(State.BestSolution);
+            Assert.AreEqual(BruteForceOptimum(g), State.BestValue);
+            Assert.AreEqual(State.BestValue, CycleCost(g, State.BestSolution.path));
+        }
+
+        [TestMethod]
         public void GeneticAlgorithmEndsWithAValidClosedTour()
         {
             Graph g = SmallGraph();

@@ -22,9 +22,8 @@ namespace Tsp.BB
             int idNode1 = path[k - 2];
             int idNode2 = path[k - 1];
 
+            // The reduced matrix entry, not the real edge weight: the reductions already hold the rest.
             int weight = this.m[idNode1, idNode2];
-            // The real edge weight is used instead of the reduced matrix entry.
-            weight = State.TheGraph.GetNode(idNode1).links[idNode2].weight;
 
             int c = m.GetLength(0);
 
@@ -54,7 +53,8 @@ namespace Tsp.BB
                 l = node.GetLinkWith(path[0]);
                 if (l != null)
                 {
-                    value += l.weight;
+                    // The closed tour's cost replaces the bound.
+                    value = GetPathValue();
                     if (value < BestValue)
                     {
                         BestSolution = this;
@@ -76,7 +76,7 @@ namespace Tsp.BB
                     {
                         // Se resume el código de Branch en una sola evaluación
 
-                        if (value + l.weight < BestValue)
+                        if (value + this.m[node.id, idNewNode] < BestValue)
                         {
                             State3 child = new State3(this, idNewNode);
                             if (child.value < BestValue)
