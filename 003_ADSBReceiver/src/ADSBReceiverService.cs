@@ -103,6 +103,8 @@ namespace ADSBReceiver
 
                 // Get the ADSB message
                 ADSB_msg = (CAT21Message) factory.ReturnMessage();
+                if (ADSB_msg == null)
+                    continue; // not a CAT21 block
 
                 string Callsign = "";
                 double Latitude = 0.0;
