@@ -21,7 +21,7 @@ namespace Marea
         protected IpTransportAddress address;
 
         protected Dictionary<TransportAddress, Socket> outSockets;
-        protected Queue<byte[]> outBuffer;
+        protected Queue<KeyValuePair<TransportAddress, byte[]>> outBuffer;
 
         private static readonly ILog log = LogManager.GetLogger("Marea.Transport.PersistentTCP");
 
@@ -42,7 +42,7 @@ namespace Marea
             address = t;
             monitorOutsockets = new object();
             monitorOutBuffer = new object();
-            outBuffer = new Queue<byte[]>();
+            outBuffer = new Queue<KeyValuePair<TransportAddress, byte[]>>();
             outSockets = new Dictionary<TransportAddress, Socket>();
         }
 
@@ -169,7 +169,7 @@ namespace Marea
                 {
                     lock (monitorOutBuffer)
                     {
-                        outBuffer.Enqueue(data);
+                        outBuffer.Enqueue(new KeyValuePair<TransportAddress, byte[]>(t, data));
                         log.Debug("Packet Queued");
                     }
 
@@ -188,17 +188,22 @@ namespace Marea
         }
 
         /// <summary>
-        /// Drains the queue by calling Send again; a new reset during this re-queues the data.
+        /// Drains the queue by calling Send again, each data to the destination it was queued for;
+        /// a new reset during this re-queues the data.
         /// </summary>
         private void TrySending(object ta)
         {
-            TransportAddress add = (TransportAddress)ta;
+            TransportAddress add;
 
             while (outBuffer.Count > 0)
             {
                 byte[] data;
                 lock (monitorOutBuffer)
-                    data = outBuffer.Dequeue();
+                {
+                    KeyValuePair<TransportAddress, byte[]> queued = outBuffer.Dequeue();
+                    add = queued.Key;
+                    data = queued.Value;
+                }
 
                 try
                 {

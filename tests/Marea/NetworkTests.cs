@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Marea;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using File = System.IO.File;
@@ -86,6 +88,62 @@ namespace Tests
                 finally { ContainerTests.Finish(a, "q\n"); }
             }
             Assert.AreEqual("listed\nstart True\nstarted True\ndescribed Idle-" + run + "\nstop True\nstarted False\n", File.ReadAllText(log));
+        }
+
+        /// <summary>
+        /// Lends its socket lock, which the resend thread's Send waits for, so both resets come
+        /// while the resend runs.
+        /// </summary>
+        private class HeldTransport : PersistentTCPTransport
+        {
+            public HeldTransport() : base(new IpTransportAddress(IPAddress.Loopback, 0, TransportMode.PersistentTCP)) { }
+            public object Sockets { get { return outSockets; } }
+            public Socket SocketTo(TransportAddress t) { return outSockets[t]; }
+        }
+
+        /// <summary>
+        /// Two peers reset their connections while the resend runs: each queued frame is resent to
+        /// the peer it was sent to.
+        /// </summary>
+        [TestMethod]
+        public void FramesQueuedAfterResetsGoBackToTheirOwnPeers()
+        {
+            TcpListener a = new TcpListener(IPAddress.Loopback, 0), b = new TcpListener(IPAddress.Loopback, 0);
+            a.Start();
+            b.Start();
+            try
+            {
+                TransportAddress ta = new IpTransportAddress(IPAddress.Loopback, ((IPEndPoint)a.LocalEndpoint).Port, TransportMode.PersistentTCP);
+                TransportAddress tb = new IpTransportAddress(IPAddress.Loopback, ((IPEndPoint)b.LocalEndpoint).Port, TransportMode.PersistentTCP);
+                HeldTransport transport = new HeldTransport();
+                foreach (TransportAddress t in new[] { ta, tb })
+                {
+                    transport.Send(t, new byte[] { 0 });
+                    Socket peer = (t == ta ? a : b).AcceptSocket();
+                    peer.LingerState = new LingerOption(true, 0);
+                    peer.Close();
+                    Assert.IsTrue(transport.SocketTo(t).Poll(5000000, SelectMode.SelectRead));
+                }
+                lock (transport.Sockets)
+                {
+                    transport.Send(ta, new byte[] { 1 });
+                    transport.Send(tb, new byte[] { 2 });
+                }
+                Assert.IsTrue(b.Server.Poll(5000000, SelectMode.SelectRead), "nothing came back to the second peer");
+                using (Socket peer = b.AcceptSocket())
+                {
+                    byte[] frame = new byte[8];
+                    int got = 0;
+                    peer.ReceiveTimeout = 5000;
+                    while (got < frame.Length) got += peer.Receive(frame, got, frame.Length - got, SocketFlags.None);
+                    Assert.AreEqual(2, frame[7]);
+                }
+            }
+            finally
+            {
+                a.Stop();
+                b.Stop();
+            }
         }
     }
 }
