@@ -182,7 +182,7 @@ namespace FlightPlanMonitor
 		    // Nothing is sent when no go-to leg is chosen or the id is not found.
 		    if(legTo!=null)
 		    {
-                ExchangeArea.getInstance().container.EventFired(string.Empty, new LegId(legTo.ID, legTo.stage.ID));
+                ExchangeArea.getInstance().container.EventFired(UAV_PLATE + ".GoToLeg", new LegId(legTo.ID, legTo.stage.ID));
 		    }
 		}
         public void Send_FlightPlan()
@@ -192,7 +192,7 @@ namespace FlightPlanMonitor
             {
                 try
                 {
-                    ExchangeArea.getInstance().container.EventFired("FlightPlanXML", this.flightPlanString);
+                    ExchangeArea.getInstance().container.EventFired(UAV_PLATE + ".FlightPlanXML", this.flightPlanString);
                     LogTerminal.GetInsntance().NewMessage("Enviado FlightPlan al FlightPlan Manager");
                 }catch 
                 {
