@@ -239,17 +239,18 @@ namespace FlightPlanMonitor
 				{
 				// Set filename
 				string filename = filedialog.FileName;
-				// The raw text is kept so updates can later be applied to a fresh parse of the
-				// same file.
-				this.flightPlanString = File.ReadAllText(filename);
+				string text = File.ReadAllText(filename);
 
 				//Parse Fligth Plan
 				XMLFPParser parser=new XMLFPParser();
-				parser.SetContent(this.flightPlanString);
-				this.flightPlan=parser.Parse();
-				// Stage list is filled only after parsing and checking succeed; on failure the
-				// previous combo contents stay.
-				this.flightPlan.Check();
+				parser.SetContent(text);
+				FlightPlan.FlightPlan plan=parser.Parse();
+				plan.Check();
+				// The raw text is kept so updates can later be applied to a fresh parse of the
+				// same file. Text, plan and stage list are replaced only after parsing and
+				// checking succeed; on failure the previous ones stay.
+				this.flightPlanString = text;
+				this.flightPlan=plan;
 
 				this.cmbStage.Items.Clear();
 				foreach(Stage stage in this.flightPlan.stages)
