@@ -207,13 +207,16 @@ namespace FlightMonitor
                     actualState == VasStateType.Awa || actualState == VasStateType.Ali ||
                     actualState == VasStateType.Man)
             {
-                if (this.isAvailable && this.timer != null)
+                if (this.isAvailable && this.timer == null)
                     timer = new Timer(new TimerCallback(Tick), null, 1000, 250);
             }
             else
             {
                 if (this.timer != null) 
+                {
                    timer.Dispose();
+                   timer = null;
+                }
             }
         }     
     }
