@@ -10,7 +10,7 @@ namespace Marea
     /// Shares one named file with local and remote peers. Tracks publishers and consumers, and runs
     /// the multicast uploads and downloads for them. Each list has its own lock; where two are
     /// taken together, the publisher lock is taken before the consumer lock in AddLocalPublisher,
-    /// AddRemoteConsumer and IsEmpty.
+    /// AddLocalConsumer, AddRemoteConsumer and IsEmpty.
     /// </summary>
     public class File : DoubleKeyElement
     {
@@ -121,12 +121,12 @@ namespace Marea
         {
             LocalFileConsumer lfc = new LocalFileConsumer(file, name, closeStream);
       
-            lock (monitorConsumers)
+            lock (monitorPublishers)
             {
-                consumers.Add(lfc);
-                
-                lock (monitorPublishers)
+                lock (monitorConsumers)
                 {
+                    consumers.Add(lfc);
+
                     if (publishers.Count > 0)
                     {
                         LocalFileProducer lfp;
