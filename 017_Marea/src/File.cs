@@ -422,11 +422,16 @@ namespace Marea
                         if (!TryGetLocalPublisher(out lfp))
                         {
                             LocalFileConsumer lfc = (LocalFileConsumer)fc;
-                            lock (downloads)
+                            monitorDownloads.EnterWriteLock();
+                            try
                             {
                                 // Without a local publisher, the new stream is attached to the
                                 // newest download and filled from it.
                                 downloads[downloads.Count - 1].AddConsumer(s, ((LocalFileConsumer)fc).fileId);
+                            }
+                            finally
+                            {
+                                monitorDownloads.ExitWriteLock();
                             }
                             return;
                         }
@@ -832,29 +837,33 @@ namespace Marea
 
         public void SubscribeNotification(TransferDescription td)
         {
-            lock (downloads)
+            // The downloads are changed under their write lock, as ReceiveData and StatusRequest
+            // read them under its read lock; the consumer lock is taken first, as in
+            // AddLocalConsumer and RemoveLocalConsumer.
+            lock (monitorConsumers)
             {
-                InTransfer it;
-                // An update notification opens a fresh download. A first notification configures
-                // the download created when the consumer was added.
-                if (td.Update)
+                monitorDownloads.EnterWriteLock();
+                try
                 {
-                    it = new InTransfer(name);
-                    downloads.Add(it);
-                }
-
-                // The list is scanned from the end, so the newest unconfigured download is the one
-                // configured.
-                for (int i = downloads.Count - 1; i > -1; i--)
-                {
-                    it = downloads[i];
-                    if (!it.Configured)
+                    InTransfer it;
+                    // An update notification opens a fresh download. A first notification configures
+                    // the download created when the consumer was added.
+                    if (td.Update)
                     {
-                        if (!(td.Multicast.transportMode == TransportMode.TCP)) lanes.GetLane("default").AddTransport(new UDPTransport((IpTransportAddress)td.Multicast));
-                        it.Configure(td, tmpPath);
-                        if (td.Update)
+                        it = new InTransfer(name);
+                        downloads.Add(it);
+                    }
+
+                    // The list is scanned from the end, so the newest unconfigured download is the one
+                    // configured.
+                    for (int i = downloads.Count - 1; i > -1; i--)
+                    {
+                        it = downloads[i];
+                        if (!it.Configured)
                         {
-                            lock (monitorConsumers)
+                            if (!(td.Multicast.transportMode == TransportMode.TCP)) lanes.GetLane("default").AddTransport(new UDPTransport((IpTransportAddress)td.Multicast));
+                            it.Configure(td, tmpPath);
+                            if (td.Update)
                             {
                                 foreach (FileConsumer fc in consumers)
                                 {
@@ -868,9 +877,13 @@ namespace Marea
                                     }
                                 }
                             }
+                            break;
                         }
-                        break;
                     }
+                }
+                finally
+                {
+                    monitorDownloads.ExitWriteLock();
                 }
             }
         }
