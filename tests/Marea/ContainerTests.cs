@@ -358,6 +358,32 @@ namespace Tests
         }
 
         [TestMethod]
+        public void TwoDtusOfOneBlockWrittenAtOnceCountTheBlockOnce()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string folder = Path.Combine(TestContainer.Folder, Unique("in"));
+            Directory.CreateDirectory(folder);
+            // Two blocks of two DTUs of 10 bytes.
+            Marea.FileProtocol.InTransfer it = new Marea.FileProtocol.InTransfer(Unique("split"));
+            it.Configure(new Marea.FileProtocol.TransferDescription(1, 7, 2, 4, 2, 10, 40, Transport.Control, Transport.Control, "split", false), folder);
+            // The first DTU of block 0 stops after it is put, waiting for the subscribers' lock to
+            // note its pass; the second completes the block meanwhile.
+            System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object subscribers = typeof(Marea.FileProtocol.InTransfer).GetField("subscribers", field).GetValue(it);
+            Marea.FileProtocol.Block[] blocks = (Marea.FileProtocol.Block[])typeof(Marea.FileProtocol.Transfer).GetField("Blocks", field).GetValue(it);
+            Task first;
+            lock (subscribers)
+            {
+                first = Task.Run(() => it.WriteDTU(new Marea.FileProtocol.DTU(1, 7, 1, 0, 0, new byte[10])));
+                Assert.IsTrue(Probe.WaitFor(() => blocks[0].isDTUComplete(0)));
+                it.WriteDTU(new Marea.FileProtocol.DTU(1, 7, 1, 0, 1, new byte[10]));
+            }
+            first.Wait();
+            // Only block 0 has come, so the transfer is not complete.
+            Assert.IsFalse(it.Completed);
+        }
+
+        [TestMethod]
         public void UnregisterServiceRemovesItFromEveryPrimitive()
         {
             ServiceContainer container = TestContainer.Get();

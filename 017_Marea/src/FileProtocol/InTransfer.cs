@@ -283,7 +283,22 @@ namespace Marea.FileProtocol
 
 
 
-                    Blocks[message.Block].PutDTU(message.Dtu);
+                    // The DTU is put and its block counted under one lock, so of two DTUs of one
+                    // block written at once only the one that completes it counts it, and only the
+                    // block that completes the transfer ends it.
+                    bool ended = false;
+                    lock (Blocks)
+                    {
+                        bool blockWasComplete = Blocks[message.Block].Complete;
+                        Blocks[message.Block].PutDTU(message.Dtu);
+
+                        //Has Block completed?
+                        if (!blockWasComplete && Blocks[message.Block].Complete)
+                        {
+                            Progress++;
+                            ended = Completed;
+                        }
+                    }
 
                     // Pass only moves forward; consumers of this transfer see it as their round
                     // count.
@@ -311,17 +326,8 @@ namespace Marea.FileProtocol
                     }
 
 
-                    //Has Block completed?
-                    if (Blocks[message.Block].Complete)
-                    {
-                        // Counted only when this DTU completes the block; duplicates go to the
-                        // else branch and cannot count a block twice.
-                        Progress++;
-                    }
-
-
                     //Is Transfer complete?
-                    if(Completed)
+                    if(ended)
                         EndTransfer();
                 }
                 else
