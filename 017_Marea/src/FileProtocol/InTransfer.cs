@@ -611,34 +611,36 @@ namespace Marea.FileProtocol
             t = new OutTransfer(fp, lastId);
 
             // Before configuration the out-transfer is parked and configured later by Configure.
-            if (Configured)
+            // The check and the parking are made under the lock of the parked list, which
+            // Configure takes after setting the flag, so none is parked after Configure drained it.
+            bool lockTaken = false;
+            try
             {
-                TransportAddress add = links.GetLocalAddress(rfc.control);
+                Monitor.Enter(stalledOutTransfers, ref lockTaken);
 
-                // Serial addresses need no UDP transport; IP ones get a UDP transport added to the
-                // default lane.
-                if (!(add is SerialTransportAddress))
+                if (Configured)
                 {
-                    add.transportMode = TransportMode.UDP;
-                    LaneManager.GetInstance().GetLane("default").AddTransport(new UDPTransport((IpTransportAddress)add));
+                    TransportAddress add = links.GetLocalAddress(rfc.control);
+
+                    // Serial addresses need no UDP transport; IP ones get a UDP transport added to the
+                    // default lane.
+                    if (!(add is SerialTransportAddress))
+                    {
+                        add.transportMode = TransportMode.UDP;
+                        LaneManager.GetInstance().GetLane("default").AddTransport(new UDPTransport((IpTransportAddress)add));
+                    }
+
+                    t.Configure(Blocks, NumOfDTU, transferName, add, Data, ProductSize);
                 }
-
-                t.Configure(Blocks, NumOfDTU, transferName, add, Data, ProductSize);
-            }
-            else
-            {
-                bool lockTaken = false;
-                try
+                else
                 {
-                    Monitor.Enter(stalledOutTransfers, ref lockTaken);
-
                     stalledOutTransfers.Add(t);
                 }
-                finally
-                {
-                    if (lockTaken)
-                        Monitor.Exit(stalledOutTransfers);
-                }
+            }
+            finally
+            {
+                if (lockTaken)
+                    Monitor.Exit(stalledOutTransfers);
             }
             log.Debug("Forwarded incoming transfer " + transferName + " with ID " + ProductID + " with 1st consumer: " + rfc.control.ToString());
         }
