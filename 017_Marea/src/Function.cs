@@ -231,10 +231,9 @@ namespace Marea
             //Hacemos la llamada
             lock (currentCalls)
             {
-                // Uses a random key so that the reply's idnum matches this wait slot. Two calls
-                // can draw the same key, in which case Add throws.
-                Random rnd = new Random();
-                pos = rnd.Next();
+                // Each call takes the next number, so calls in progress never share a key and the
+                // reply's idnum matches this wait slot.
+                pos = ++lastCall;
                 // The request is sent before the slot is added; both happen under the currentCalls
                 // lock, so Return cannot look up the key before it exists.
                 rp.Call(name, parameters, pos);
