@@ -10,7 +10,7 @@ namespace Marea
     /// Shares one named file with local and remote peers. Tracks publishers and consumers, and runs
     /// the multicast uploads and downloads for them. Each list has its own lock; where two are
     /// taken together, the publisher lock is taken before the consumer lock in AddLocalPublisher,
-    /// AddLocalConsumer, AddRemoteConsumer and IsEmpty.
+    /// AddLocalConsumer, UpdatePublisherFile, AddRemoteConsumer and IsEmpty.
     /// </summary>
     public class File : DoubleKeyElement
     {
@@ -309,7 +309,7 @@ namespace Marea
 
         private void UpdatePublisherFile(FileIdPublisher_ fi, Stream s)
         {
-            lock (publishers)
+            lock (monitorPublishers)
             {
                 foreach (FileProducer fp in publishers)
                 {
@@ -341,7 +341,7 @@ namespace Marea
                             }
 
                             List<TransportAddress> taList = new List<TransportAddress>();
-                            lock (consumers)
+                            lock (monitorConsumers)
                             {
                                 foreach (FileConsumer fc in consumers)
                                 {
@@ -412,7 +412,7 @@ namespace Marea
 
         private void UpdateConsumerFile(FileIdConsumer_ fi, Stream s)
         {
-            lock (consumers)
+            lock (monitorConsumers)
             {
                 foreach (FileConsumer fc in consumers)
                 {
