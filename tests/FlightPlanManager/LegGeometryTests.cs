@@ -117,5 +117,59 @@ namespace Tests.FPManagerTests
             RFLegWpGen.ComputeTurnCenter(origin, new GPSCoords(lat, true), new GPSCoords(lon, false), 1000, Leg.TurnDir.Left, out clat, out clon);
             Assert.IsTrue(clon.AsDouble() < 2.0, "left turn centre at longitude {0}", clon.AsDouble());
         }
+
+        [TestMethod]
+        public void AHeldFlyOverPointIsHandedOutAtTheIntersectionAndAtTheEnd()
+        {
+            // Fly-over points, which the fly-by configuration holds until the next point decides
+            // them: L2's before an intersection waiting for C1, and L3's, last of the plan for C1 = 0.
+            XMLFPParser parser = new XMLFPParser();
+            parser.SetContent(@"<FlightPlan xmlns:fp='http://tortadex.syretia.es/schema/FlightPlan/1.1' xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'>
+  <Locale><speedUnits>ms</speedUnits><altitudeUnits>m</altitudeUnits><distanceUnits>m</distanceUnits><decimalSeparator>.</decimalSeparator><groupSeparator></groupSeparator></Locale>
+  <Fixes/><EmergencyPlans/>
+  <MainFP id='fp'><name>fp</name><description>d</description><stages><stage id='s1' type='Taxi'><name>s1</name><legs>
+    <leg id='L1' xsi:type='fp:IFLeg'><dest><coordinates>41.40 2.00</coordinates><altitude>300</altitude><speed>30</speed></dest><next>L2</next></leg>
+    <leg id='L2' xsi:type='fp:TFLeg'><dest><coordinates>41.42 2.03</coordinates><fly-over>true</fly-over></dest><next>X1</next></leg>
+    <leg id='X1' xsi:type='fp:IntersectionLeg'><nextList>L3 L4</nextList><nextCond>C1</nextCond></leg>
+    <leg id='L3' xsi:type='fp:TFLeg'><dest><coordinates>41.44 2.05</coordinates><fly-over>true</fly-over></dest></leg>
+    <leg id='L4' xsi:type='fp:TFLeg'><dest><coordinates>41.44 1.97</coordinates></dest></leg>
+  </legs><initialLegs>L1</initialLegs><finalLegs>L3 L4</finalLegs></stage></stages></MainFP>
+</FlightPlan>");
+            FlightPlan.FlightPlan fp = parser.Parse();
+            FlightData start = new FlightData();
+            start.WP = new FlightPlan.Waypoint(30.0, 100.0, new GPSCoords(41.39, true), new GPSCoords(1.99, false), true, null);
+            WpGenerator generator = new WpGenerator();
+            generator.SetFlightPlan(fp, start);
+            generator.Start();
+            try
+            {
+                // Taken on another thread, as the manager's consumer takes them: until the queue is
+                // empty or its head is held.
+                Func<List<LiveWaypoint>> take = () =>
+                {
+                    List<LiveWaypoint> taken = new List<LiveWaypoint>();
+                    LiveWaypoint w;
+                    while ((w = generator.GetWaypoint()) != null)
+                        taken.Add(w);
+                    return taken;
+                };
+                Assert.IsTrue(Probe.WaitFor(() => generator.CurrentState == WpGenerator.State.AwaitingUpdate), "waits for C1");
+                var first = System.Threading.Tasks.Task.Run(take);
+                Assert.IsTrue(first.Wait(10000), "a held point does not keep the consumer while C1 is awaited");
+                Assert.AreEqual("L2", first.Result.Last().Waypoint.leg.id);
+
+                Updater.UpdateCondition("C1", 0, fp);
+                generator.Resume();
+                Assert.IsTrue(Probe.WaitFor(() => generator.CurrentState == WpGenerator.State.AwaitingUpdate), "end of plan");
+                var rest = System.Threading.Tasks.Task.Run(take);
+                Assert.IsTrue(rest.Wait(10000));
+                Assert.AreEqual("L3", rest.Result.Last().Waypoint.leg.id);
+                Assert.AreEqual(41.44, rest.Result.Last().Waypoint.latitude.AsDouble(), 1e-9, "the last point of the plan");
+            }
+            finally
+            {
+                generator.Stop();
+            }
+        }
     }
 }

@@ -146,6 +146,16 @@ namespace FPManager
                                 if (CurrentLeg == null)
                                 {
                                     log.Debug("all legs processed.");
+                                    // No next point comes to decide a held last point, so it is
+                                    // released as it is.
+                                    wpQueue.AcquireLock();
+                                    try {
+                                        foreach (LiveWaypoint lw in wpQueue)
+                                            if (lw.OnHold)
+                                                lw.Release(false);
+                                    } finally {
+                                        wpQueue.ReleaseLock();
+                                    }
                                     // With no legs left the generator parks in AwaitingUpdate
                                     // rather than ending, so a plan update can still restart it.
                                     NoPetitionWaitUpdate();
@@ -248,9 +258,10 @@ namespace FPManager
         }
 
         /// <summary>
-        /// Returns the first waypoint that is not deleted, or null when the queue is empty. The
-        /// head is only peeked under the lock; the sleep on an on-hold head happens outside it so
-        /// the generator can release it meanwhile.
+        /// Returns the first waypoint that is not deleted, or null when the queue is empty or its
+        /// head is on hold while the generator is not running. The head is only peeked under the
+        /// lock; the sleep on an on-hold head happens outside it so the generator can release it
+        /// meanwhile.
         /// </summary>
         public LiveWaypoint GetWaypoint()
         {
@@ -270,9 +281,13 @@ namespace FPManager
 
                 if (!found) {
                     // A held point is waiting for the next point to decide whether its turn is
-                    // replaced; polled every 100 ms.
-                    while (lwp.OnHold)
+                    // replaced; polled every 100 ms. A parked generator adds no point until it
+                    // resumes, so the head is then left for a later call.
+                    while (lwp.OnHold && !lwp.Deleted) {
+                        if (CurrentState != State.Running)
+                            return null;
                         Thread.Sleep(100);
+                    }
                     wpQueue.Dequeue();
                     if (!lwp.Deleted) {
                         wp = lwp;
