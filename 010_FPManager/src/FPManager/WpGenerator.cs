@@ -212,13 +212,17 @@ namespace FPManager
             // Before Start() there is no generator thread to answer the petition.
             if (generator == null)
                 return;
+            // Whether this call raised the petition is kept apart from pending_petition, which the
+            // generator clears once it answers, even before the wait below.
+            bool petition = false;
             lock (state_lock) {
                 if (CurrentState != State.AwaitingUpdate) {
                     CurrentState = State.AwaitingUpdate;
                     pending_petition = true;
+                    petition = true;
                 }
             }
-            if (pending_petition) {
+            if (petition) {
                 wait_pet_wh.WaitOne();
             }
         }
