@@ -38,6 +38,16 @@ namespace Tests
         }
 
         [TestMethod]
+        public void ChangingTheConditionOfAHoldKeepsItsResult()
+        {
+            FlightPlan.FlightPlan fp = Parse("41.47 2.09");
+            Updater.UpdateCondition("C1", 1, fp);
+            new Updater(@"<FlightPlanUpdate xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'><Change><MainFP targetId='fp'><stages><stage targetId='s1'><legs>
+                <leg targetId='hold' xsi:type='fp:HFLeg'><cond>C1</cond></leg></legs></stage></stages></MainFP></Change></FlightPlanUpdate>", fp).Update();
+            Assert.AreEqual(1, ((HFLeg)fp.FindLeg("hold")).cond.GetResult());
+        }
+
+        [TestMethod]
         public void ChangingTheCenterOfAnArcRecomputesItsRadius()
         {
             FlightPlan.FlightPlan fp = Parse("41.47 2.09");

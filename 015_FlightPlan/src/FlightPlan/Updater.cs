@@ -238,25 +238,30 @@ namespace FlightPlan {
 						break;
 					}
 					case "cond": {
-						toChange.cond = new Condition(xnav.ToString());
                         // A new condition object would start without a result, so the result is
-                        // copied from the first leg that already uses this condition id.
+                        // copied from the first leg that already uses this condition id, looked up
+                        // before this leg gets the new object.
                         ArrayList condDependants = flight_plan.FindCondition(xnav.ToString());
+                        Condition origCond = null;
                         if(condDependants.Count > 0) {
                             // Only the first dependant is consulted, which assumes all legs with
                             // the same id hold the same result.
-                            Leg l2 = condDependants[0] as Leg; Condition origCond;
+                            Leg l2 = condDependants[0] as Leg;
                             if(l2 is HFLeg) {
                                 origCond = (condDependants[0] as HFLeg).cond;
                             } else if(l2 is IntersectionLeg) {
                                 origCond = (condDependants[0] as IntersectionLeg).nextCond;
                             } else if(l2 is IterativeLeg) {
                                 origCond = (condDependants[0] as IterativeLeg).cond;
+                            } else if(l2 is TOLeg) {
+                                origCond = (condDependants[0] as TOLeg).endOP;
                             } else {
                                 throw new XMLFPException("Unable to get condition");
                             }
-                            toChange.cond.SetResult(origCond.GetResult());
                         }
+						toChange.cond = new Condition(xnav.ToString());
+                        if(origCond != null && origCond.HasResult())
+                            toChange.cond.SetResult(origCond.GetResult());
 						break;
 					}
 					default: {
