@@ -46,7 +46,7 @@ namespace VirtualAutopilot
             // An occupied slot is never overwritten; the caller must Remove it first.
             if (ht[id_AP] != null)
                 return false;
-            ht[id_AP] = id_VAS;
+            ht[id_AP] = new id_wp(id_VAS, "", "");
             APBusyPos++;
             return true;
         }

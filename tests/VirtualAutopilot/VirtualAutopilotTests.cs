@@ -401,5 +401,14 @@ namespace Tests.VirtualAutopilot
                 }
             }
         }
+
+        [TestMethod]
+        public void AWaypointSlotFilledByNumberIsReadAndRemoved()
+        {
+            global::VirtualAutopilot.ListAP list = new global::VirtualAutopilot.ListAP(3);
+            Assert.IsTrue(list.Add(1, 7));
+            Assert.AreEqual(7, list.get_id_VAS(1).id_ref);
+            Assert.IsTrue(list.Remove(1));
+        }
     }
 }

@@ -44,7 +44,7 @@ namespace VirtualAutopilot.FlightGear
                     return false;
                 else
                 {
-                    ht[id_AP]=id_VAS;
+                    ht[id_AP]=new USAL.id_wp(id_VAS, "", "");
                     APBusyPos++;
                     return true;
                 }

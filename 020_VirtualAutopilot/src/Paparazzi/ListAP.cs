@@ -34,7 +34,7 @@ namespace VirtualAutopilot.Paparazzi
                     return false;
                 else
                 {
-                    ht[id_AP] = id_VAS;
+                    ht[id_AP] = new USAL.id_wp(id_VAS, "", "");
                     APBusyPos++;
                     return true;
                 }

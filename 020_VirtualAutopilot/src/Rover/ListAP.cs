@@ -49,7 +49,7 @@ namespace VirtualAutopilot.Rover
                 return false;
             else
             {
-                ht[id_AP] = id_VAS;
+                ht[id_AP] = new USAL.id_wp(id_VAS, "", "");
                 // APBusyPos counts the occupied slots, and IsFull relies on it matching the number
                 // of non-null entries.
                 APBusyPos++;
