@@ -223,8 +223,9 @@ namespace VirtualAutopilot.FlightGear
         /// </summary>
         public void ClearAllWP()
         {
-            // wpQueue and i keep their contents; only the id list is renewed.
+            // The id list is renewed and the ring emptied, so no cleared waypoint is flown; i keeps counting.
             this.listAP = new ListAP(3);
+            this.wpQueue = new Waypoint[3];
 
         }
 

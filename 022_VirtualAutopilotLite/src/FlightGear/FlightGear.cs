@@ -198,12 +198,13 @@ namespace VirtualAutopilotLite.FlightGear
             });
         }
         /// <summary>
-        /// Only listAP is replaced, with a new list of capacity 3. wpQueue and i are left
-        /// unchanged.
+        /// listAP is replaced with a new list of capacity 3 and the ring emptied, so no cleared
+        /// waypoint is flown; i keeps counting.
         /// </summary>
         public void ClearAllWP()
         {
             listAP = new ListAP(3);
+            wpQueue = new Waypoint[3];
         }
         public void RemoveWP(id_wp idWp)
         {
