@@ -283,6 +283,30 @@ namespace Tests
             State(VasStateType.HOLD);
         }
 
+        /// <summary>
+        /// Three waypoints fill the simulator's ring, ClearVAS drops them and two new ones come: with fewer than
+        /// three nothing is steered, so no cleared waypoint is flown, reached, or hands on to a next one.
+        /// </summary>
+        [TestMethod]
+        public void ClearedWaypointsAreNotFlown()
+        {
+            Reset();
+            TakeOff();
+            Position p = Now();
+            for (int i = 31; i <= 33; i++)
+                Command("newWp", At(i, p, -5, -5));
+            Command("ClearVAS", null);
+            Command("newWp", At(34, p, 5, 0));
+            Command("newWp", At(35, p, 6, 0));
+            int mark = probe.Count;
+            State(VasStateType.WAYPOINT_NAVIGATION);
+            int frames = probe.Values<object>("uavposition").Count;
+            Assert.IsTrue(Until(() => probe.Values<object>("uavposition").Count > frames + 100));
+            Assert.AreEqual(0, probe.Values<id_wp>("CurrentWaypoint", mark).Count());
+            State(VasStateType.HOLD);
+            Command("ClearVAS", null);
+        }
+
         [TestMethod]
         public void RemovingAWaypointTheSimulatorDoesNotHoldChangesNothing()
         {
