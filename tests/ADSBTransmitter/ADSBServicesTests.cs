@@ -38,6 +38,8 @@ namespace Tests
                         {
                             byte[] datagram = relay.Receive(ref from);
                             last = datagram;
+                            // A category 244 block before each report: the receiver passes over it.
+                            relay.Send(new byte[] { 244, 0, 3 }, 3, to);
                             relay.Send(datagram, datagram.Length, to);
                         }
                     }
