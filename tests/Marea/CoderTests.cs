@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
@@ -137,6 +138,31 @@ namespace Tests
             coder.Send(Transport.Broadcast, new SlowData("S.v", data, Primitive.Variable));
             coder.DataReceived(capture.sent, 0, capture.sent.Length, null);
             Assert.IsNull(capture.received);
+        }
+
+        [Serializable]
+        public struct Fix { public int Id; public string Name; }
+
+        [Serializable]
+        public class Report { public Fix Fix; public TransportAddress[] Peers; public string Note; public USAL.Waypoint Waypoint; }
+
+        /// <summary>
+        /// Data whose first byte is the one that marks a null (the waypoint numbered 127, a text of
+        /// 127 bytes, a list of 127 items), null fields, a struct field and a FileProtocol class that
+        /// has no codec of its own come back as they went.
+        /// </summary>
+        [TestMethod]
+        public void MareaCoderRoundTripsDataBeginningWithTheNullMarker()
+        {
+            object[] data =
+            {
+                new USAL.Waypoint(new USAL.id_wp(127, null, new string('s', 127)), 0.5, 0.6, 100, 20),
+                new ArrayList(Enumerable.Range(0, 127).ToArray()),
+                new Report { Fix = new Fix { Id = 127, Name = "IAF" }, Note = null, Waypoint = new USAL.Waypoint(new USAL.id_wp(383, "L1", "S1"), 0.1, 0.2, 300, 25) },
+                new FileMessage { TransferId = 3, FileId = 9 },
+            };
+            foreach (object o in data)
+                AssertSame(o, MareaCoder.Deserialize(MareaCoder.Serialize(o)), o.GetType().Name);
         }
 
         [TestMethod]

@@ -219,6 +219,9 @@ namespace Marea.Coder
                                     if (_id) buffer[bytesWritten++]=t;
                                     bytesWritten += FileProtocolTypes.FromGetUpdate(o as Marea.FileProtocol.GetUpdate, buffer, bytesWritten);
                                     break;
+                                default:
+                                    bytesWritten += _SerializeUnkownClassCase(o, _id, buffer, bytesWritten, InsertName); //o is a normal class
+                                    break;
                             }
                             #endregion Marea.FileProtocol
                         }
@@ -617,7 +620,11 @@ namespace Marea.Coder
                 }
                 else
                 {
-                    bytesWritten += _Serialize(field.GetValue(o), false, buffer, bytesWritten, false);
+                    // A reference written without its type id is preceded by 0x00, as a null one is
+                    // written as 0x7F, so that a value beginning with 0x7F is not read as a null.
+                    object value = field.GetValue(o);
+                    if (value != null && !field.FieldType.IsValueType) buffer[bytesWritten++] = 0x00;
+                    bytesWritten += _Serialize(value, false, buffer, bytesWritten, false);
                 }
             }
 
@@ -811,7 +818,7 @@ namespace Marea.Coder
         {
             bytesRead = offset;
             
-            if (t.IsEnum) // written with its name, as its base class is abstract
+            if (t.IsValueType && !t.IsPrimitive && t != typeof(DateTime)) // an enum or struct: written with its name, as its base class is abstract
             {
                 string name;
                 bytesRead += BasicTypes.ToString(buffer, bytesRead, out name);
@@ -1245,7 +1252,7 @@ namespace Marea.Coder
             {
                 
                 //This abstraction is too hight!!
-                o = t.GetConstructor(new Type[] { }).Invoke(null); //&constructor(void)
+                o = Activator.CreateInstance(t); //&constructor(void), or a struct's default
 
                 FieldInfo[] fields = t.GetFields(BindingFlags.Instance
                                    | BindingFlags.Public | BindingFlags.NonPublic);
@@ -1253,13 +1260,13 @@ namespace Marea.Coder
                 foreach (FieldInfo field in fields)
                 {
                     object ob = null;
-                    if (field.FieldType.FullName == "System.Object")
+                    if (field.FieldType.FullName == "System.Object" || field.FieldType.FullName == "Marea.TransportAddress")
                     {
                         ob = _Deserialize(buffer, true, bytesRead, out bytesreadbeforeread);
                     }
-                    else if (!field.FieldType.IsValueType && buffer[bytesRead] == 0x7F)
+                    else if (!field.FieldType.IsValueType && buffer[bytesRead++] == 0x7F)
                     {
-                        bytesreadbeforeread = bytesRead + 1; // null written by _Serialize
+                        bytesreadbeforeread = bytesRead; // null written by _Serialize; a value follows a 0x00
                     }
                     else
                     {
@@ -1276,6 +1283,7 @@ namespace Marea.Coder
                         switch (field.FieldType.FullName)
                         {
                             case "Marea.TransportAddress[]":
+                                if (ob == null) break; // a null array stays null
                                 TransportAddress[] array = new TransportAddress[((object[])ob).Length];
                                 object[] items = (object[])ob;
                                 for (int i = 0; i < array.Length; i++)
@@ -1310,15 +1318,8 @@ namespace Marea.Coder
         {
             bytesRead = offset;
 
-            byte nullbyte;
-            nullbyte = buffer[bytesRead];
-
-            if (nullbyte == 0x7F)   //When the array is null
-            {
-                bytesRead++;
-                return null;
-            }
-
+            // A null array never comes here: it is the type id 0x7F, or the 0x7F that DeserializeClass
+            // reads for a null field, so a count whose first byte is 0x7F is a count.
             int len = BasicTypes.ToInt(buffer, bytesRead);
 
             bytesRead += 4;
@@ -1434,8 +1435,7 @@ namespace Marea.Coder
                         o = DeserializeGenerics(buffer, t, generics[0], bytesRead, out bytesRead);
                     else
                     {
-                        log.Warn("Possible infinite loop");
-                        o = _Deserialize(buffer, t, bytesRead, out bytesRead);
+                        o = DeserializeClass(buffer, t, bytesRead, out bytesRead); // a struct: its fields, as a class's
                     }
                     
                 }
@@ -1463,7 +1463,8 @@ namespace Marea.Coder
 
             foreach (FieldInfo field in fields)
             {
-                object ob = _Deserialize(buffer, field.FieldType, bytesRead, out bytesRead);
+                // A reference comes after a 0x00, or is the 0x7F of a null, as SerializeClass writes it.
+                object ob = !field.FieldType.IsValueType && buffer[bytesRead++] == 0x7F ? null : _Deserialize(buffer, field.FieldType, bytesRead, out bytesRead);
                 field.SetValue(o, ob);
             }
 
