@@ -301,6 +301,7 @@ namespace Marea
                         {
                             monitorDownloads.ExitWriteLock();
                         }
+                        if (((FileIdConsumer_)fi).closeStream) ((LocalFileConsumer)fc).file.Close();
                         break;
                     }
                 }
@@ -317,10 +318,12 @@ namespace Marea
                     {
 
                         LocalFileProducer lfp = (LocalFileProducer)fp;
+                        Stream old = lfp.file;
                         lfp.file = s;
                         monitorUploads.EnterWriteLock();
                         try
                         {
+                            bool oldRead = false;
                             for (int i = uploads.Count - 1; i > -1; i--)
                             {
                                 OutTransfer ot = uploads[i];
@@ -336,9 +339,13 @@ namespace Marea
                                     else
                                     {
                                         ot.Stop();
+                                        oldRead |= !ot.isFinished;
                                     }
                                 }
                             }
+                            // A stream the container opened is closed, as RemoveLocalPublisher does,
+                            // unless an upload of the old content still reads it.
+                            if (fi.closeStream && old != s && !oldRead) old.Close();
 
                             List<TransportAddress> taList = new List<TransportAddress>();
                             lock (monitorConsumers)
@@ -646,11 +653,18 @@ namespace Marea
                     {
                         // Only publishers[0] is ever subscribed to, and only when there is no
                         // local publisher, so only then is an unsubscribe owed.
-                        if (!HasLocalPublisher() && publishers[0].Equals(s))
+                        bool subscribed = !HasLocalPublisher() && publishers[0].Equals(s);
+                        if (subscribed)
                         {
                             s.Unsuscribe(name);
                         }
                         publishers.Remove(s);
+                        // As in RemoveLocalPublisher, local consumers go on with the next remote
+                        // publisher.
+                        if (subscribed && publishers.Count > 0 && HasLocalConsumer())
+                        {
+                            ((RemoteFileProducer)publishers[0]).Subscribe(name);
+                        }
                         monitorDownloads.EnterWriteLock();
                         try
                         {
@@ -749,7 +763,8 @@ namespace Marea
                 for (int i = uploads.Count - 1; i > -1; i--)
                 {
                     OutTransfer ot = uploads[i];
-                    if (ot.ProductID == d.TransferId)
+                    // Uploads of one update share an id, one per network, as in QuitReceived.
+                    if (ot.ProductID == d.TransferId && d.Control.IsSameNetwork(ot.destination))
                     {
                         RemoteFileConsumer rfc;
                         if (links.IsLocalNetwork(d.Control)) rfc = new RemoteFileConsumer(d.Control);
@@ -799,10 +814,10 @@ namespace Marea
             {
                 foreach (OutTransfer tr in uploads)
                 {
-                    if (tr.ProductID == n.TransferId)
+                    if (tr.ProductID == n.TransferId && ta.IsSameNetwork(tr.destination))
                     {
                         // Lost blocks reported in the Nack are queued for retransmission on the
-                        // matching upload.
+                        // upload to the network the Nack came from.
                         tr.AddRetransmission(n);
                         break;
                     }

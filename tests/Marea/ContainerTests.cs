@@ -383,6 +383,33 @@ namespace Tests
             Assert.IsFalse(it.Completed);
         }
 
+        /// <summary>
+        /// A waiting consumer is cancelled beside another, though no producer has been found to
+        /// tell; the files the container opens for a path are closed when it lets them go: a
+        /// consumer's when it is cancelled, a publisher's old one when it is updated.
+        /// </summary>
+        [TestMethod]
+        public void CancelledConsumersAndReplacedFilesAreLetGo()
+        {
+            ServiceContainer container = TestContainer.Get();
+            string folder = Path.Combine(TestContainer.Folder, Unique("paths"));
+            Directory.CreateDirectory(folder);
+            string first = Path.Combine(folder, "first"), second = Path.Combine(folder, "second"), got = Path.Combine(folder, "got");
+            File.WriteAllBytes(first, new byte[] { 1, 2, 3 });
+            File.WriteAllBytes(second, new byte[] { 4, 5 });
+
+            FileId published = container.PublishFile(Unique("plan"), first, new Probe("Publisher"));
+            container.UpdateFile(published, second);
+            new FileStream(first, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+            container.UnpublishFile(published);
+
+            string name = Unique("wanted");
+            FileId toPath = container.GetFile(name, got);
+            container.CancelFile(container.GetFile(name, new MemoryStream()));
+            container.CancelFile(toPath);
+            new FileStream(got, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+        }
+
         [TestMethod]
         public void UnregisterServiceRemovesItFromEveryPrimitive()
         {

@@ -10,12 +10,14 @@ namespace Tests
     /// Loaded by Marea.exe from startup.xml in a working folder whose run.txt holds a name
     /// prefix (its first line): publishes "prefix.level" (changed every 300 ms), "prefix.alarm" (fired every 300 ms),
     /// the function "prefix.next" (returns its argument plus one) and the file "prefix.map"
-    /// (map.bin of the working folder, if there is one).
+    /// (map.bin of the working folder, if there is one; updated every 300 ms, noted in updated.txt,
+    /// if update.txt is there too; unpublished when the service stops).
     /// </summary>
     public class Talker : Probe
     {
         private Timer timer;
         private int count;
+        private FileId map;
 
         public Talker() : base("Talker")
         {
@@ -29,11 +31,14 @@ namespace Tests
         public override bool Start(IServiceContainer container)
         {
             base.Start(container);
-            if (File.Exists("map.bin")) container.PublishFile(Variables[0].Replace(".level", ".map"), Path.GetFullPath("map.bin"), this);
+            if (File.Exists("map.bin")) map = container.PublishFile(Variables[0].Replace(".level", ".map"), Path.GetFullPath("map.bin"), this);
             timer = new Timer(o =>
             {
                 container.VariableChange(Variables[0], ++count);
                 container.EventFired(Events[0], "tick");
+                if (map == null || !File.Exists("update.txt")) return;
+                container.UpdateFile(map, Path.GetFullPath("map.bin"));
+                File.WriteAllText("updated.txt", count.ToString());
             }, null, 0, 300);
             return true;
         }
@@ -41,6 +46,7 @@ namespace Tests
         public override bool Stop(IServiceContainer container)
         {
             timer.Dispose();
+            if (map != null) container.UnpublishFile(map);
             return base.Stop(container);
         }
     }
@@ -48,7 +54,7 @@ namespace Tests
     /// <summary>
     /// The other end of Talker (the prefix in the last line of run.txt): subscribes its variable and event, calls its
     /// function until it answers and fetches its file into received.bin; notes in heard.log the
-    /// first of each ("level", "alarm tick", "next 42", "map").
+    /// first of each ("level", "alarm tick", "next 42", "map", "update" when the file is updated).
     /// </summary>
     public class Listener : Probe
     {
@@ -78,6 +84,7 @@ namespace Tests
             container.SubscribeEvent(prefix + ".alarm", this);
             FileId file = container.GetFile(prefix + ".map", Path.GetFullPath("received.bin"));
             file.OnCompletion += f => Note("map");
+            file.OnUpdateAvailable += f => Note("update");
             new Thread(() =>
             {
                 while (running)

@@ -66,6 +66,45 @@ namespace Tests
             CollectionAssert.AreEqual(map, File.ReadAllBytes(Path.Combine(listener, "received.bin")));
         }
 
+        /// <summary>
+        /// The listener's file comes from the first of two talkers; when that one leaves, the
+        /// listener goes on with the other and hears its updates.
+        /// </summary>
+        [TestMethod]
+        public void AFileConsumerGoesOnWithTheNextPublisherWhenItsOwnLeaves()
+        {
+            string run = "N" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string talker = "<startup><service name=\"Talker\" start=\"true\"/></startup>";
+            string first = ContainerTests.NewFolder(talker), second = ContainerTests.NewFolder(talker);
+            string listener = ContainerTests.NewFolder("<startup><service name=\"Listener\" start=\"true\"/></startup>");
+            foreach (string folder in new[] { first, second, listener }) File.WriteAllText(Path.Combine(folder, "run.txt"), run);
+            File.WriteAllBytes(Path.Combine(first, "map.bin"), new byte[] { 1, 2, 3 });
+            File.WriteAllBytes(Path.Combine(second, "map.bin"), new byte[] { 4, 5 });
+            File.WriteAllText(Path.Combine(second, "update.txt"), "");
+            int port = ContainerTests.FreePort();
+            Process a = ContainerTests.StartMarea(first, port), l = ContainerTests.StartMarea(listener, port), b = null;
+            string heard = Path.Combine(listener, "heard.log");
+            try
+            {
+                Assert.IsTrue(Probe.WaitFor(() => File.Exists(heard) && File.ReadAllText(heard).Contains("map")), "no map from the first talker");
+                b = ContainerTests.StartMarea(second, port);
+                Assert.IsTrue(Probe.WaitFor(() => File.Exists(Path.Combine(second, "updated.txt"))), "the second talker did not start");
+                Process leaving = a;
+                a = null;
+                ContainerTests.Finish(leaving, "q\n");
+                Assert.IsTrue(Probe.WaitFor(() => File.ReadAllText(heard).Contains("update")), "heard: " + File.ReadAllText(heard));
+            }
+            finally
+            {
+                try { ContainerTests.Finish(l, "q\n"); }
+                finally
+                {
+                    if (b != null) ContainerTests.Finish(b, "q\n");
+                    if (a != null) ContainerTests.Finish(a, "q\n");
+                }
+            }
+        }
+
         [TestMethod]
         public void NodeManagerOfTheOtherContainerListsStartsStopsAndDescribes()
         {

@@ -545,7 +545,8 @@ namespace Marea.FileProtocol
                         }
                         else
                         {
-                            master.SendQuit(new Quit(FileID, ProductID, CancelReason.NO_INTEREST, transferName, Transport.Control));
+                            if (master != null) // never configured: no producer to tell
+                                master.SendQuit(new Quit(FileID, ProductID, CancelReason.NO_INTEREST, transferName, Transport.Control));
                             Abort();
                         }
 
