@@ -124,28 +124,31 @@ namespace Marea
             {
                 // One socket per destination, created and connected on first use; the dictionary
                 // lock covers only creation, not writing.
+                Socket socket;
                 lock (outSockets)
                 {
                     if (!outSockets.ContainsKey(t))
                     {
-                        Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                        socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         socket.Connect(ip.ipEndPoint);
                         outSockets.Add(t, socket);
                     }
+                    // Taken under the lock, as another thread may add or drop a socket meanwhile.
+                    socket = outSockets[t];
                 }
 
                 // The per-socket lock keeps magic, length and payload of one frame together when
                 // several threads send to the same destination.
-                lock (outSockets[t])
+                lock (socket)
                 {
 
-                    outSockets[t].Send(magicNumber);
-                    outSockets[t].Send(BitConverter.GetBytes(data.Length));
+                    socket.Send(magicNumber);
+                    socket.Send(BitConverter.GetBytes(data.Length));
 
                     // Socket.Send may write fewer bytes than asked, so the loop continues until
                     // the whole payload is out.
                     while (sent < data.Length)
-                        sent += outSockets[t].Send(data, sent, data.Length - sent, SocketFlags.None);
+                        sent += socket.Send(data, sent, data.Length - sent, SocketFlags.None);
                 }
 
 
