@@ -200,15 +200,18 @@ namespace Marea
                 {
                     if (publishers[i] is RemotePublisher)
                     {
-                        // RemoteCall releases the lock before waiting, so this loop goes on
-                        // without holding it, including the RemoveAt below.
-                        returnValue = RemoteCall((RemotePublisher)publishers[i], s, parameters);
+                        // RemoteCall releases the lock before waiting, and it is taken again for
+                        // the list, which other threads may have changed meanwhile.
+                        RemotePublisher rp = (RemotePublisher)publishers[i];
+                        returnValue = RemoteCall(rp, s, parameters);
+                        publishersLock.WaitOne();
 
                         // A publisher that answers NotImplementedException is dropped, and the
                         // next remote publisher is tried.
                         if (returnValue is NotImplementedException)
                         {
-                            publishers.RemoveAt(i);
+                            publishers.Remove(rp);
+                            i = Math.Min(i, publishers.Count);
                         }
                         else
                         {
