@@ -124,9 +124,9 @@ namespace ADSBReceiver
                 // Geometric altitude arrives in feet; 0.3048 converts it to metres, so 10000 ft
                 // becomes 3048 m.
                 Altitude = Altitude * 0.3048;
-                // Heading is passed on unconverted, so it stays in the units the CAT21 field
-                // gives, unlike latitude and longitude.
+                // The heading is published in radians too; the CAT21 field gives degrees.
                 ADSB_msg.GetMagneticHeading().GetMagneticHeading(out Heading);
+                Heading = Heading * (Math.PI / 180.0);
 
                 // Fields left unread by a getter keep their defaults of empty and 0.0.
                 IADSB.IADSB toSend = new IADSB.IADSB(Callsign, Latitude, Longitude, Altitude, Heading);

@@ -4,7 +4,7 @@ namespace IADSB
 {
     /// <summary>
     /// An ADS-B report as ADSBReceiverService publishes it in the variable "ADSBMessage":
-    /// latitude and longitude in radians, altitude in metres, heading as the CAT21 magnetic heading.
+    /// latitude, longitude and the magnetic heading in radians, altitude in metres.
     /// Public fields and a parameterless constructor, so the container's coder can carry it.
     /// </summary>
     [Serializable]

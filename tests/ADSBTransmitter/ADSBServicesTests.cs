@@ -66,7 +66,7 @@ namespace Tests
                     Assert.AreEqual(-0.6, report.Latitude, 1e-6);
                     Assert.AreEqual(-1.02, report.Longitude, 1e-6);
                     Assert.AreEqual(1000.0, report.Altitude, 2.0);              // 6.25 ft steps
-                    Assert.AreEqual(1.5 * 180 / Math.PI, report.Heading, 0.006); // degrees
+                    Assert.AreEqual(1.5, report.Heading, 1e-4); // radians, as the yaw it came from
                     // The report as sent: flight level in hundreds of feet, time of day since midnight.
                     global::AsterixTranscoder.AsterixFactory factory = new global::AsterixTranscoder.AsterixFactory();
                     factory.ProcessHeader(last);
