@@ -41,7 +41,8 @@ namespace FlightMonitor
 
         /// <summary>
         /// Runs on a thread-pool timer every 250 ms. Any exception, including a missing mapping or
-        /// an unknown axis name, marks the device unavailable and ends polling.
+        /// an unknown axis name, marks the device unavailable, ends polling and raises the joystick
+        /// alarm (199).
         /// </summary>
         private void Tick(Object sender)
         {
@@ -62,6 +63,7 @@ namespace FlightMonitor
             {
                 isAvailable = false;
                 timer.Dispose();
+                this.area.UpdateComponentStatus(Alarms.Joystick, 199);
             }
         }
 
