@@ -242,9 +242,9 @@ namespace FlightPlanMonitor
         {
             if (code % 100 == 0)
             {
+                // Only the condition is done with; the pending leg updates stay, as the list shows them.
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => 
                 {
-                    this.CurrentUpdates.Clear();
                     area.UP_CurrentCondition = null;
                 }));
             }
