@@ -122,19 +122,18 @@ namespace Marea
 
             try
             {
-                // One socket per destination, created and connected on first use; the dictionary
-                // lock covers only creation, not writing.
+                // One socket per destination, created and connected on first use and taken under the
+                // dictionary lock, as another thread may add or drop one meanwhile; the lock does not
+                // cover writing.
                 Socket socket;
                 lock (outSockets)
                 {
-                    if (!outSockets.ContainsKey(t))
+                    if (!outSockets.TryGetValue(t, out socket))
                     {
                         socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                         socket.Connect(ip.ipEndPoint);
                         outSockets.Add(t, socket);
                     }
-                    // Taken under the lock, as another thread may add or drop a socket meanwhile.
-                    socket = outSockets[t];
                 }
 
                 // The per-socket lock keeps magic, length and payload of one frame together when
